@@ -762,5 +762,5 @@ public class ApiManager : MonoBehaviour
         }
     }
 
-    private string url = "http://203.0.113.10:8020";
+    private string url => PlayerPrefs.GetString("serverUrl", "http://203.0.113.10:8020");
 }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// The lobby's waiting room panel.
+/// </summary>
+public class WaitingRoomManager : MonoBehaviour
+{
+    public GameObject panel;
+}
