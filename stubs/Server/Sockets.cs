@@ -1,0 +1,164 @@
+// Stand-in for the product's server: the WebSocket. A connection belongs to the member whose
+// access token it brings; it gets "ServerReady", then "new id". Lobby messages go to the entity's
+// other members, board messages to the others in the room joined with "brainstorm joined".
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace Server
+{
+    public class Client
+    {
+        public WebSocket socket;
+        public Member member;
+        public string name;
+        public Brainstorm room;
+        public readonly SemaphoreSlim sending = new SemaphoreSlim(1, 1);
+    }
+
+    public class Sockets
+    {
+        readonly Store store;
+        readonly List<Client> clients = new List<Client>();
+
+        public Sockets(Store store) { this.store = store; }
+
+        public async Task Run(WebSocket socket, string accessToken)
+        {
+            var client = new Client { socket = socket };
+            lock (store.gate)
+            {
+                client.member = store.Known(accessToken)?.member;
+                client.name = client.member?.Name;
+                clients.Add(client);
+            }
+            await Send(client, "ServerReady", "");
+            if (client.member != null) await Send(client, "new id", client.member.idMember.ToString());
+            try
+            {
+                var buffer = new byte[1 << 16];
+                var message = new MemoryStream();
+                while (socket.State == WebSocketState.Open)
+                {
+                    WebSocketReceiveResult result = await socket.ReceiveAsync(buffer, CancellationToken.None);
+                    if (result.MessageType == WebSocketMessageType.Close) break;
+                    message.Write(buffer, 0, result.Count);
+                    if (!result.EndOfMessage) continue;
+                    JObject data = JObject.Parse(Encoding.UTF8.GetString(message.ToArray()));
+                    message.SetLength(0);
+                    List<(Client, string, string)> outgoing;
+                    lock (store.gate) outgoing = Receive(client, data);
+                    foreach (var (to, action, properties) in outgoing) await Send(to, action, properties);
+                    if ((string)data["action"] == "disconnect") break;
+                }
+                if (socket.State == WebSocketState.Open || socket.State == WebSocketState.CloseReceived)
+                    await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+            }
+            catch (Exception e) when (e is WebSocketException || e is OperationCanceledException) { }
+            finally
+            {
+                lock (store.gate) clients.Remove(client);
+            }
+        }
+
+        static async Task Send(Client to, string action, string properties)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(new JObject { ["action"] = action, ["properties"] = properties }.ToString(Newtonsoft.Json.Formatting.None));
+            await to.sending.WaitAsync();
+            try
+            {
+                if (to.socket.State == WebSocketState.Open)
+                    await to.socket.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None);
+            }
+            catch (WebSocketException) { }
+            finally { to.sending.Release(); }
+        }
+
+        IEnumerable<Client> Others(Client from, Func<Client, bool> to) => clients.Where(c => c != from && c.member != null && to(c));
+
+        IEnumerable<Client> Participants(Client from, Brainstorm b)
+            => Others(from, c => b != null && b.participants.ContainsKey(c.member.idMember));
+
+        /// <summary>What a message sends on: (to whom, action, properties).</summary>
+        List<(Client, string, string)> Receive(Client from, JObject data)
+        {
+            string action = (string)data["action"];
+            string properties = (string)data["properties"] ?? "";
+            var outgoing = new List<(Client, string, string)>();
+            void ToAll(IEnumerable<Client> to, string a, string p) => outgoing.AddRange(to.Select(c => (c, a, p)));
+            JObject props = properties.TrimStart().StartsWith("{") ? JObject.Parse(properties) : new JObject();
+            switch (action)
+            {
+                case "disconnect":
+                case "leave entity":
+                    break;
+                case "user name":
+                    from.name = properties;
+                    break;
+                case "get brainstorm comment":
+                {
+                    Brainstorm b = store.BrainstormByCode((string)props["code"]);
+                    if (b != null && from.member != null && b.participants.ContainsKey(from.member.idMember))
+                        outgoing.Add((from, action, new JArray(b.comments.Select(c => store.CommentJson(b, c))).ToString()));
+                    break;
+                }
+                case "new brainstorm comment":
+                case "update brainstorm comment":
+                case "delete brainstorm comment":
+                case "new comment reaction":
+                    ToAll(Participants(from, store.BrainstormByCode((string)props["brainstormCode"])), action, properties);
+                    break;
+                case "create brainstorm":
+                {
+                    Brainstorm b = store.BrainstormById((int)props["idBrainstorm"]);
+                    foreach (Client c in Participants(from, b)) outgoing.Add((c, action, store.BrainstormJson(b, c.member).ToString()));
+                    break;
+                }
+                case "update brainstorm":
+                {
+                    Brainstorm b = store.BrainstormById((int)props["idBrainstorm"]);
+                    ToAll(Participants(from, b), action, properties);
+                    var before = JArray.Parse((string)props["participant"] ?? "[]").Select(id => (int)id);
+                    var gone = new JObject { ["idBrainstorm"] = props["idBrainstorm"] }.ToString();
+                    ToAll(Others(from, c => before.Contains(c.member.idMember) && b != null && !b.participants.ContainsKey(c.member.idMember)), "delete brainstorm", gone);
+                    break;
+                }
+                case "delete brainstorm":
+                {
+                    var ids = JArray.Parse((string)props["participant"] ?? "[]").Select(id => (int)id).ToList();
+                    ToAll(Others(from, c => ids.Contains(c.member.idMember)), action, properties);
+                    break;
+                }
+                case "try join brainstorm":
+                {
+                    var wanted = JObject.Parse((string)props["brainstormProperties"]);
+                    Brainstorm b = store.BrainstormById((int)wanted["idBrainstorm"]);
+                    bool allowed = b != null && from.member != null && b.participants.TryGetValue(from.member.idMember, out Participant p) && (p.role == 1 || p.invState == 2);
+                    var answer = allowed
+                        ? new JObject { ["brainstormProperties"] = store.BrainstormJson(b, from.member).ToString() }
+                        : new JObject { ["message"] = "You can not join this brainstorm" };
+                    outgoing.Add((from, action, answer.ToString()));
+                    break;
+                }
+                case "brainstorm joined":
+                {
+                    Brainstorm b = store.BrainstormByCode((string)props["code"]);
+                    if (b == null || from.member == null || !b.participants.ContainsKey(from.member.idMember)) break;
+                    from.room = b;
+                    if (b.organiser == from.member) outgoing.Add((from, "BeAdministrator", ""));
+                    break;
+                }
+                default:
+                    if (from.room != null) ToAll(Others(from, c => c.room == from.room), action, properties);
+                    break;
+            }
+            return outgoing;
+        }
+    }
+}
