@@ -89,6 +89,9 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static LoopSynchronizationContext context;
 
+        /// <summary>Where the player hands over what a person did: after Start, before Update, as the event system does.</summary>
+        public static Action input;
+
         /// <summary>Makes the calling thread the loop's thread (its SynchronizationContext is set).</summary>
         public static void Init()
         {
@@ -109,6 +112,7 @@ namespace UnityEngine
                 if (started.Add(b)) Send(b, "Start");
             }
             InputSystem.InputAction.Poll();
+            input?.Invoke();
             foreach (Behaviour b in LiveBehaviours()) if (started.Contains(b)) Send(b, "Update");
             Physics2DEvents.Step();
             RunCoroutines();
@@ -145,7 +149,7 @@ namespace UnityEngine
 
         internal static void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
         internal static void RemoveRoot(GameObject go) => roots.Remove(go);
-        internal static IEnumerable<GameObject> Roots => roots.ToList();
+        public static IEnumerable<GameObject> Roots => roots.ToList();
 
         /// <summary>Brings the lifecycle of every script under go in line with its active and enabled state.</summary>
         internal static void Sync(GameObject go)

@@ -1,0 +1,60 @@
+// Stand-in for the engine's player: the scenes in build order, each built with the objects that
+// its scripts look up, reference or show.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        public static void Register()
+        {
+            SceneManager.scenes.Clear();
+            SceneManager.scenes.Add(("ConnexionClientToServer", Connection));
+            SceneManager.scenes.Add(("Login", Login));
+            SceneManager.scenes.Add(("Dashboard", Dashboard));
+            SceneManager.scenes.Add(("BrainstormLobby", Lobby));
+        }
+
+        static Transform Canvas()
+        {
+            var canvas = Ui.Add<Canvas>("Canvas", null);
+            return canvas.transform;
+        }
+
+        /// <summary>Scene 0: the start (GameManager) and the client that waits for the server.</summary>
+        static void Connection()
+        {
+            var gameManager = Ui.Go("GameManager").AddComponent<GameManager>();
+            gameManager.keyboardManager = gameManager.gameObject.AddComponent<KeyboardManager>();
+            Ui.Wire(gameManager.keyboardManager, "gameManager", gameManager);
+            gameManager.cursorManager = gameManager.gameObject.AddComponent<CursorManager>();
+            Ui.Go("Client").AddComponent<WS_Connection>();
+            Ui.Text("Status", Canvas(), "Connecting to the server...");
+        }
+
+        static void Login()
+        {
+            var login = Ui.Add<LoginManager>("Login", Canvas());
+            Transform t = login.transform;
+            login.emailInput = Ui.Input("Email", t, "E-mail");
+            login.passwordInput = Ui.Input("Password", t, "Password");
+            Ui.Button("SendPassword", t, "Log in", login.SendPassword);
+            Ui.Button("OAuth", t, "Log in with OAuth", login.OAuth);
+            Ui.Button("ForgotPassword", t, "Forgot password", login.ForgotPassword);
+            login.codePanel = Ui.Go("CodePanel", t, false);
+            login.codeInput = Ui.Input("Code", login.codePanel.transform, "Validation code");
+            Ui.Button("SendCode", login.codePanel.transform, "Validate", login.SendCode);
+            Ui.Button("NewCode", login.codePanel.transform, "Send a new code", login.AskNewCode);
+            login.answerText = Ui.Text("Answer", t);
+        }
+
+        static void Dashboard()
+        {
+            var dashboard = Ui.Add<DashboardManager>("Dashboard", Canvas());
+            Ui.Button("Entity", dashboard.transform, "Demo entity", () => dashboard.OpenEntity("1"));
+            Ui.Button("Logout", dashboard.transform, "Log out", dashboard.Disconnect);
+            Ui.Go("Client").AddComponent<WS_Dashboard>();
+        }
+    }
+}

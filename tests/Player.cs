@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Microsoft.AspNetCore.Builder;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Runs the player in the test: the server stand-in on a free loopback port, the scenes the player
+/// builds, the player's commands, and frames until something shows.
+/// </summary>
+sealed class PlayerRun : IDisposable
+{
+    static readonly StringWriter console = new StringWriter();
+    static readonly TextWriter synced = TextWriter.Synchronized(console);
+    readonly WebApplication server;
+    readonly Commands commands = new Commands(synced);
+    public readonly string url;
+
+    public PlayerRun(int tokenLifeSeconds = 3600)
+    {
+        Console.SetOut(synced);
+        // Off the loop's thread: the loop's context only runs during frames.
+        server = System.Threading.Tasks.Task.Run(() => Server.ServerProgram.Start(0, TimeSpan.FromSeconds(tokenLifeSeconds))).Result;
+        url = server.Urls.First();
+        World.New();
+        Restart();
+    }
+
+    /// <summary>Starts the player again, keeping its settings (as quitting and starting again does).</summary>
+    public void Restart()
+    {
+        EngineLoop.Reset();
+        Program.Start(url, false);
+    }
+
+    /// <summary>Carries out a command inside a frame, where the player does.</summary>
+    public void Do(string line)
+    {
+        Exception failure = null;
+        EngineLoop.input = () =>
+        {
+            EngineLoop.input = null;
+            try { commands.Execute(line); }
+            catch (Exception e) { failure = e; }
+        };
+        EngineLoop.Frame(0.05f);
+        if (failure != null) throw failure;
+    }
+
+    public string Scene => SceneManager.GetActiveScene().name;
+
+    /// <summary>Runs frames (a twentieth of a second each) until the condition holds.</summary>
+    public void Until(Func<bool> condition, string what)
+    {
+        for (int i = 0; i < 600; i++)
+        {
+            EngineLoop.Frame(0.05f);
+            if (condition()) return;
+            Thread.Sleep(10);
+        }
+        string log = console.ToString();
+        Assert.Fail("Timed out waiting for " + what + "; the log ends with: " + log.Substring(Math.Max(0, log.Length - 1500)));
+    }
+
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) { EngineLoop.Frame(0.05f); Thread.Sleep(5); }
+    }
+
+    public void UntilScene(string name) => Until(() => Scene == name && Commands.Find("Canvas") != null, "scene " + name);
+
+    public static T Find<T>(string path) => Commands.Find(path).GetComponent<T>();
+
+    public static string Text(string path) => Find<TMPro.TMP_Text>(path).text;
+
+    /// <summary>The last code the server mailed to that address.</summary>
+    public static string MailedCode(string email)
+        => Regex.Matches(console.ToString(), "\\[mail to " + Regex.Escape(email) + "\\] .*code is (\\d+)").Last().Groups[1].Value;
+
+    public void LogIn(string email, string password)
+    {
+        UntilScene("Login");
+        Do("type Canvas/Login/Email " + email);
+        Do("type Canvas/Login/Password " + password);
+        Do("click Canvas/Login/SendPassword");
+        Until(() => Commands.Find("Canvas/Login/CodePanel") != null, "the code panel");
+        Do("type Canvas/Login/CodePanel/Code " + MailedCode(email));
+        Do("click Canvas/Login/CodePanel/SendCode");
+        UntilScene("Dashboard");
+    }
+
+    public void OpenLobby()
+    {
+        Do("click Canvas/Dashboard/Entity");
+        UntilScene("BrainstormLobby");
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        System.Threading.Tasks.Task.Run(() => server.StopAsync(new CancellationTokenSource(200).Token)).Wait();
+    }
+}
