@@ -7,6 +7,9 @@ public class BrainstormOptionsManager : MonoBehaviour
 {
     public BrainstormInfo brainstormInfo;
     public GameObject brainstormOptions;
+    public CreateBrainstormPanel createBrainstormPanel;
+    public DeleteManager deleteManager;
+    public LobbyManager lobbyManager;
 
     public void SetActiveOptions(bool value)
     {
@@ -26,5 +29,26 @@ public class BrainstormOptionsManager : MonoBehaviour
     public void SetPositionOptions(Vector3 position)
     {
         brainstormOptions.transform.position = position;
+    }
+
+    /// <summary>
+    /// Opens the panel in edit mode, filled with this brainstorm.
+    /// </summary>
+    public void EditBrainstorm()
+    {
+        SetActiveOptions(false);
+        createBrainstormPanel.SetModeCreation(false);
+        createBrainstormPanel.ShowPanel();
+        createBrainstormPanel.SetData(brainstormInfo.properties);
+    }
+
+    /// <summary>
+    /// Deletes this brainstorm once the confirmation panel says yes.
+    /// </summary>
+    public void AskDeleteBrainstorm()
+    {
+        SetActiveOptions(false);
+        deleteManager.SetInfo(brainstormInfo.properties.idBrainstorm.ToString(), id => lobbyManager.DeleteBrainstormOnBDD(int.Parse(id)));
+        deleteManager.ShowPanel();
     }
 }

@@ -327,7 +327,7 @@ public class LobbyManager : MonoBehaviour
         DateTime localTime = utcTime.ToLocalTime();
         properties.brainstormDate = localTime.ToString("yyyy-MM-dd HH:mm");
         properties.idBrainstormStatus = (int)roomInfo["idBrainstormStatus"];
-        properties.libBrainstormStatus = roomInfo["idBrainstormStatus"]?.ToString();
+        properties.libBrainstormStatus = roomInfo["libBrainstormStatus"]?.ToString();
         properties.idBrainstormRole = (int)roomInfo["idBrainstormRole"];
         properties.libBrainstormRole = roomInfo["libBrainstormRole"]?.ToString();
         properties.idBrainstormBackground = (int)roomInfo["idBrainstormBackground"];
@@ -374,8 +374,7 @@ public class LobbyManager : MonoBehaviour
                         brainstormInfo.properties.idBrainstormStatus = item.Value.ToObject<int>();
                     break;
                     case "idBrainstormBackground":
-                        // This adds 1 to the incoming value.
-                        brainstormInfo.properties.idBrainstormBackground = (item.Value.ToObject<int>() + 1);
+                        brainstormInfo.properties.idBrainstormBackground = item.Value.ToObject<int>();
                     break;
                     case "imageID":
                         brainstormInfo.properties.imageID = item.Value.ToString();
@@ -492,6 +491,7 @@ public class LobbyManager : MonoBehaviour
             rightPanelManager.ShowPanel();
         }
         lobbyBrainstormCode = (brainstorm.properties.code);
+        brainstormInvitationManager.SetStateBtn(actualBrainstormProperties.idInvState == 1);
         organisatorName.text = brainstorm.organisatorName.text;
         creationDate.text = brainstorm.dateText.text;
         creationHour.text = brainstorm.hourText.text;

@@ -94,10 +94,13 @@ sealed class PlayerRun : IDisposable
         UntilScene("Dashboard");
     }
 
+    /// <summary>Opens the lobby and waits, as a person would, until the entity's members have arrived.</summary>
     public void OpenLobby()
     {
         Do("click Canvas/Dashboard/Entity");
         UntilScene("BrainstormLobby");
+        var members = typeof(CreateBrainstormPanel).GetField("jsonMembers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Until(() => members.GetValue(Commands.Find("Canvas").transform.Find("CreatePanel").GetComponent<CreateBrainstormPanel>()) != null, "the members");
     }
 
     public void Dispose()

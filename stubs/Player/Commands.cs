@@ -1,6 +1,7 @@
 // Stand-in for the engine's player: the commands a person types (show, click, hover, type, pick,
 // toggle, press, drag, release, key, wait, quit), carried out on the scene's objects.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -18,17 +19,24 @@ namespace Player
 
         public Commands(TextWriter output) { this.output = output; }
 
-        /// <summary>Finds an active object by its path from a root, e.g. "Canvas/Login/Email".</summary>
+        /// <summary>
+        /// Finds an active object by its path from a root, e.g. "Canvas/Login/Email"; "name[i]" takes
+        /// the i-th of the active siblings with that name (from 0).
+        /// </summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Trim('/').Split('/');
-            foreach (GameObject root in EngineLoop.Roots)
+            IEnumerable<Transform> level = EngineLoop.Roots.Select(r => r.transform);
+            Transform current = null;
+            foreach (string part in path.Trim('/').Split('/'))
             {
-                if (root.name != parts[0] || !root.activeInHierarchy) continue;
-                Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                int bracket = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+                string name = bracket > 0 ? part.Substring(0, bracket) : part;
+                int index = bracket > 0 ? int.Parse(part.Substring(bracket + 1, part.Length - bracket - 2)) : 0;
+                current = level.Where(t => t.name == name && t.gameObject.activeSelf).ElementAtOrDefault(index);
+                if (current == null) return null;
+                level = current.Cast<Transform>();
             }
-            return null;
+            return current.gameObject.activeInHierarchy ? current.gameObject : null;
         }
 
         /// <summary>Carries out one command line; returns the seconds to wait after it (for "wait").</summary>
@@ -153,7 +161,9 @@ namespace Player
         void Show(Transform t, int depth)
         {
             if (!t.gameObject.activeSelf || (t.GetComponent<TMP_Text>() && t.parent != null && t.parent.GetComponent<TMP_InputField>())) return;
-            output.WriteLine(new string(' ', depth * 2) + t.name + Describe(t.gameObject));
+            var twins = t.parent == null ? new List<Transform>() : t.parent.Cast<Transform>().Where(c => c.name == t.name && c.gameObject.activeSelf).ToList();
+            string index = twins.Count > 1 ? "[" + twins.IndexOf(t) + "]" : "";
+            output.WriteLine(new string(' ', depth * 2) + t.name + index + Describe(t.gameObject));
             foreach (Transform child in t) Show(child, depth + 1);
         }
 

@@ -1,5 +1,8 @@
-// Stand-in for the engine's player: the brainstorm lobby scene.
+// Stand-in for the engine's player: the brainstorm lobby scene (the widget grid, the create/edit
+// panel with its photo picker, the right panel with details, participants, comments and
+// invitation buttons, the options menu and the confirmation panel).
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,6 +10,9 @@ namespace Player
 {
     public static partial class Scenes
     {
+        static readonly string[] hours = Enumerable.Range(0, 24).Select(h => h.ToString("00")).ToArray();
+        static readonly string[] minutes = Enumerable.Range(0, 12).Select(m => (m * 5).ToString("00")).ToArray();
+
         static void Lobby()
         {
             Transform canvas = Canvas();
@@ -16,11 +22,173 @@ namespace Player
             lobby.wsClient = client;
             lobby.brainstormRoles = Enumerable.Range(1, 3).Select(Role).ToList();
 
-            var panel = Ui.Add<CreateBrainstormPanel>("CreatePanel", canvas, false);
-            panel.memberSelectorManager = Ui.Add<MemberSelectorManager>("Members", panel.transform);
-            Ui.Wire(lobby, "createBrainstormPanel", panel);
+            var grid = Ui.Add<ScrollRectEx>("Brainstorms", canvas);
+            grid.content = (RectTransform)grid.transform;
+            lobby.brainstormGrid = grid.gameObject;
+            Ui.Wire(lobby, "searchBrainstorm", grid.gameObject.AddComponent<SearchBrainstorm>());
+            lobby.widgetSelectFeedBack = grid.gameObject.AddComponent<WidgetSelectFeedBack>();
+            lobby.widgetSelectFeedBack.frame = Ui.Go("SelectFrame", grid.transform, false);
 
+            var comments = Ui.Add<BrainstormCommentsManager>("Comments", canvas);
+            comments.ws = client;
+            comments.brainstormGrid = grid.gameObject;
+            client.brainstormCommentsManager = comments;
+            lobby.brainstormCommentsManager = comments;
+
+            CreateBrainstormPanel panel = CreatePanel(canvas, lobby);
+            lobby.brainstormPrefab = Widget();
+            RightPanel(canvas, lobby, comments);
+
+            var confirm = Ui.Add<DeleteManager>("Confirm", canvas);
+            confirm.panel = confirm.gameObject;
+            Ui.Text("Question", confirm.transform, "Are you sure?");
+            Ui.Button("Yes", confirm.transform, "Yes", confirm.Confirm);
+            Ui.Button("No", confirm.transform, "No", confirm.Cancel);
+            confirm.gameObject.SetActive(false);
+            lobby.brainstormInvitationManager.deleteManager = confirm;
+
+            var options = Ui.Add<BrainstormOptionsManager>("Options", canvas);
+            lobby.brainstormOptionsManager = options;
+            options.brainstormOptions = Ui.Go("Menu", options.transform, false);
+            options.createBrainstormPanel = panel;
+            options.deleteManager = confirm;
+            options.lobbyManager = lobby;
+            Ui.Button("Edit", options.brainstormOptions.transform, "Edit", options.EditBrainstorm);
+            Ui.Button("Delete", options.brainstormOptions.transform, "Delete", options.AskDeleteBrainstorm);
+
+            Button create = Ui.Button("Create", canvas, "New brainstorm", panel.ResetPanel);
+            create.onClick.AddPersistentListener(() => panel.SetModeCreation(true));
+            create.onClick.AddPersistentListener(panel.ShowPanel);
             Ui.Button("Back", canvas, "Back to the dashboard", lobby.LeaveLobby);
+        }
+
+        static CreateBrainstormPanel CreatePanel(Transform canvas, LobbyManager lobby)
+        {
+            var panel = Ui.Add<CreateBrainstormPanel>("CreatePanel", canvas, false);
+            Transform t = panel.transform;
+            Ui.Wire(lobby, "createBrainstormPanel", panel);
+            Ui.Wire(panel, "lobbyManager", lobby);
+            var background = Ui.Add<FlexibleAnimationController>("Frame", t);
+            ((RectTransform)background.transform).sizeDelta = new Vector2(400, 600);
+            Ui.Wire(panel, "fondPanel", background);
+            Ui.Wire(panel, "fondPanelRectTransform", background.transform);
+            Ui.Wire(panel, "closeImage", Ui.Button("Close", t, "X", panel.ClosePanel).targetGraphic);
+            panel.brainstormTheme = Ui.Input("Theme", t, "Theme");
+            panel.brainstormDate = Ui.Input("Date", t, "dd-MM-yyyy");
+            panel.brainstormHour = Ui.Dropdown("Hour", t, hours);
+            panel.brainstormMinute = Ui.Dropdown("Minute", t, minutes);
+
+            panel.chooseBrainstormBkgd = Ui.Add<ChooseBrainstormBkgd>("BackgroundChooser", t);
+            ChooseBrainstormBkgd chooser = panel.chooseBrainstormBkgd;
+            chooser.backgrounds = new System.Collections.Generic.List<string> { "Blanc", "Quadrillé", "Pointillé" };
+            chooser.bkgdTitle = Ui.Text("Title", chooser.transform, "Blanc");
+            Ui.Button("Previous", chooser.transform, "<", () => chooser.ChangeBackground(-1));
+            Ui.Button("Next", chooser.transform, ">", () => chooser.ChangeBackground(1));
+
+            panel.memberSelectorManager = Ui.Add<MemberSelectorManager>("Members", t);
+            GameObject member = Ui.Template("Member");
+            var selector = member.AddComponent<MemberSelector>();
+            selector.toggle = Ui.Toggle("Invite", member.transform, "");
+            selector.dropdown = Ui.Dropdown("Role", member.transform, new[] { "Participant", "Animateur" });
+            panel.memberSelectorManager.prefabMember = member;
+
+            var gallery = Ui.Add<GalleryExampleScript>("Photos", t);
+            Ui.Wire(lobby, "galleryExampleScript", gallery);
+            Ui.Wire(panel, "galleryExampleScript", gallery);
+            panel.brainstormImage = Ui.Add<RawImage>("Image", t);
+            Ui.Button("ChoosePhoto", t, "Choose a photo", panel.OpenUnsplash);
+            GameObject container = Ui.Go("Picker", t, false);
+            Ui.Wire(panel, "container", container);
+            GameObject content = Ui.Go("Content", container.transform);
+            Ui.Go("LoadingIndicator", content.transform);
+            Ui.Wire(panel, "viewportContent", content);
+            gallery.viewportContent = content.transform;
+            GameObject photo = Ui.Template("Photo");
+            photo.AddComponent<RawImage>();
+            photo.AddComponent<Button>();
+            gallery.photoPrefab = photo;
+            GameObject preview = Ui.Go("Preview", t, false);
+            Ui.Wire(panel, "preview", preview);
+            gallery.preview = preview;
+            gallery.previewImage = preview.AddComponent<RawImage>();
+
+            Ui.Button("Validate", t, "Validate", panel.ValidateInfo).onClick.AddPersistentListener(panel.ClosePanel);
+            return panel;
+        }
+
+        /// <summary>The widget template: one brainstorm of the grid.</summary>
+        static GameObject Widget()
+        {
+            GameObject widget = Ui.Template("Brainstorm");
+            var info = widget.AddComponent<BrainstormInfo>();
+            widget.AddComponent<Button>();
+            info.brainstormImage = Ui.Add<RawImage>("Photo", widget.transform);
+            info.brainstormImage.gameObject.AddComponent<AspectRatioFitter>();
+            info.brainstormName = Ui.Text("Name", widget.transform);
+            info.dateText = Ui.Text("Date", widget.transform);
+            info.hourText = Ui.Text("Hour", widget.transform);
+            info.organisatorName = Ui.Text("Organiser", widget.transform);
+            info.wait = Ui.Go("Waiting", widget.transform);
+            info.paused = Ui.Go("Paused", widget.transform, false);
+            info.started = Ui.Go("Started", widget.transform, false);
+            info.cancel = Ui.Go("Cancelled", widget.transform, false);
+            info.tool = Ui.Button("Tool", widget.transform, "...", info.ShowOptions).gameObject;
+            info.pin = Ui.Go("Pin", info.tool.transform).transform;
+            return widget;
+        }
+
+        static void RightPanel(Transform canvas, LobbyManager lobby, BrainstormCommentsManager comments)
+        {
+            GameObject right = Ui.Go("RightPanel", canvas, false);
+            lobby.rightPanel = right;
+            lobby.rightPanelManager = right.AddComponent<RightPanelManager>();
+            lobby.rightPanelManager.panel = right;
+            Ui.Button("Close", right.transform, "X", () => right.SetActive(false));
+            Transform details = Ui.Go("Details", right.transform, false).transform;
+            Ui.Wire(lobby, "brainstormName", Ui.Text("Name", details));
+            Ui.Wire(lobby, "creationDate", Ui.Text("Date", details));
+            Ui.Wire(lobby, "creationHour", Ui.Text("Hour", details));
+            Ui.Wire(lobby, "organisatorName", Ui.Text("Organiser", details));
+            Ui.Wire(lobby, "wait", Ui.Go("Waiting", details));
+            Ui.Wire(lobby, "paused", Ui.Go("Paused", details, false));
+            Ui.Wire(lobby, "started", Ui.Go("Started", details, false));
+            Ui.Wire(lobby, "cancel", Ui.Go("Cancelled", details, false));
+
+            GameObject participantsTab = Ui.Go("Participants", details);
+            GameObject commentsTab = Ui.Go("CommentsTab", details, false);
+            Ui.Wire(lobby, "participantsTab", participantsTab);
+            Ui.Wire(lobby, "commentsTab", commentsTab);
+            Button showParticipants = Ui.Button("ParticipantsButton", details, "Participants", () => participantsTab.SetActive(true));
+            showParticipants.onClick.AddPersistentListener(() => commentsTab.SetActive(false));
+            showParticipants.onClick.AddPersistentListener(lobby.GetParticipant);
+            Button showComments = Ui.Button("CommentsButton", details, "Comments", () => commentsTab.SetActive(true));
+            showComments.onClick.AddPersistentListener(() => participantsTab.SetActive(false));
+            showComments.onClick.AddPersistentListener(lobby.GetComment);
+
+            var participants = participantsTab.AddComponent<BrainstormParticipantsManager>();
+            lobby.brainstormParticipantsManager = participants;
+            participants.participantsParent = Ui.Go("List", participantsTab.transform).transform;
+            GameObject row = Ui.Template("Participant");
+            Ui.Text("Name", row.transform);
+            participants.participantPrefab = row;
+
+            var list = Ui.Add<ScrollRectEx>("List", commentsTab.transform);
+            list.content = (RectTransform)list.transform;
+            comments.commentParent = list.gameObject;
+            comments.scrollRect = list;
+            comments.commentsInputField = Ui.Input("Input", commentsTab.transform, "Write a comment");
+            Ui.Wire(lobby, "commentInputField", comments.commentsInputField);
+            Ui.Button("Send", commentsTab.transform, "Send", comments.CommentInteraction);
+
+            var invitation = Ui.Add<InvitationManager>("Invitation", details);
+            lobby.brainstormInvitationManager = invitation;
+            invitation.lobbyManager = lobby;
+            invitation.btnsObject = Ui.Go("Answer", invitation.transform);
+            Ui.Button("Accept", invitation.btnsObject.transform, "Accept", invitation.AcceptInvitation);
+            Ui.Button("Decline", invitation.btnsObject.transform, "Decline", invitation.AskDeclineInvitation);
+            Button join = Ui.Button("Join", invitation.transform, "Join", lobby.JoinBrainstorm);
+            invitation.btnJoin = join.gameObject;
+            Ui.Wire(lobby, "joinBrainstorm", join);
         }
 
         /// <summary>The board actions allowed to a role: 1 organiser, 2 animator, 3 participant.</summary>

@@ -10,10 +10,13 @@ namespace Player
         public static void Register()
         {
             SceneManager.scenes.Clear();
+            // The project's script execution order: the member list clears its sample rows first.
+            EngineLoop.executionOrder[typeof(MemberSelectorManager)] = -10;
             SceneManager.scenes.Add(("ConnexionClientToServer", Connection));
             SceneManager.scenes.Add(("Login", Login));
             SceneManager.scenes.Add(("Dashboard", Dashboard));
             SceneManager.scenes.Add(("BrainstormLobby", Lobby));
+            SceneManager.scenes.Add(("Brainstorm-View", Board));
         }
 
         static Transform Canvas()

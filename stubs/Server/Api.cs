@@ -111,10 +111,12 @@ namespace Server
 
         (bool, string) Refresh(IFormCollection f)
         {
+            // The refresh token stays the same, so two requests that expired together both refresh.
             Token old = store.tokens.FirstOrDefault(t => t.refresh == f["refreshToken"]);
             if (old == null) return (false, "Problem refresh token");
-            store.tokens.Remove(old);
-            return (true, Store.TokenJson(store.NewToken(old.member, old.entity)).ToString());
+            Token fresh = store.NewToken(old.member, old.entity);
+            fresh.refresh = old.refresh;
+            return (true, Store.TokenJson(fresh).ToString());
         }
 
         (bool, string) ForgotPwd(IFormCollection f)

@@ -121,8 +121,12 @@ namespace UnityEngine
             SceneManagement.SceneManager.LoadPending();
         }
 
+        /// <summary>The project's script execution order (Type: order, lower first; others 0), set by the player.</summary>
+        public static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
+
         static List<Behaviour> LiveBehaviours()
-            => roots.ToList().SelectMany(r => r.GetComponentsInChildren<Behaviour>()).Where(b => live.Contains(b)).ToList();
+            => roots.ToList().SelectMany(r => r.GetComponentsInChildren<Behaviour>()).Where(b => live.Contains(b))
+                .OrderBy(b => executionOrder.TryGetValue(b.GetType(), out int order) ? order : 0).ToList();
 
         /// <summary>Builds objects as a scene file holds them: their scripts wake once all is wired.</summary>
         public static void Build(Action build)
