@@ -122,11 +122,12 @@ public class BrainstormCommentReaction : MonoBehaviour
         // the local one, otherwise reactionReceived.reactionList[i] throws.
         for (int i = 0; i < commentObject.properties.reactionListWrapper.reactionList.Count; i++)
         {
-            // Only the first count that differs is refreshed on screen; the stored usersId list is
-            // left as it was.
+            // Only the first count that differs is refreshed, on screen and in the stored usersId
+            // list, so a later local toggle starts from the users the others see.
             if (commentObject.properties.reactionListWrapper.reactionList[i].usersId.Count != reactionReceived.reactionList[i].usersId.Count)
             {
                 transform.GetChild(i).GetComponentInChildren<TextMeshProUGUI>().text = reactionReceived.reactionList[i].usersId.Count.ToString();
+                commentObject.properties.reactionListWrapper.reactionList[i].usersId = reactionReceived.reactionList[i].usersId;
                 break;
             }
         }

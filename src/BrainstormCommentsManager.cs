@@ -501,6 +501,10 @@ public class BrainstormCommentsManager : MonoBehaviour
             {
                 if (actualBrainstormCode == updateComment.brainstormCode)
                 {
+                    // The edit lands on the comment it names, found at its place in the list.
+                    int index = go.GetComponent<BrainstormInfo>().commentsList.FindIndex(c => c.idComment == updateComment.idComment);
+                    if (index < 0) return;
+                    actualComment = commentParent.transform.GetChild(index).gameObject;
                     actualCommentProperties = updateComment;
                     ModifyComment(true);
                 }
@@ -570,6 +574,7 @@ public class BrainstormCommentsManager : MonoBehaviour
                     .GetComponent<BrainstormInfo>();
                 if (brainstormReceived.properties.code == messageReceived["brainstormCode"]?.ToString())
                 {
+                    bool found = false;
                     for (int j = 0; j < brainstormReceived.commentsList.Count; j++)
                     {
                         if (brainstormReceived.commentsList[j].idComment == id.ToString())
@@ -578,15 +583,15 @@ public class BrainstormCommentsManager : MonoBehaviour
                             // Destroy only acts at the end of the frame, so they still count in
                             // childCount.
                             actualComment = commentParent.transform.GetChild(j + localCounter).gameObject;
+                            actualCommentProperties = brainstormReceived.commentsList[j];
                             brainstormReceived.commentsList.Remove(brainstormReceived.commentsList[j]);
-
+                            found = true;
                             break;
                         }
                     }
 
-                    // If no id matched, DeleteComment still runs, using the actualComment that was
-                    // set before.
-                    if (actualBrainstormCode == messageReceived["brainstormCode"]?.ToString())
+                    // Only a comment that was found is deleted.
+                    if (found && actualBrainstormCode == messageReceived["brainstormCode"]?.ToString())
                     {
                         DeleteComment(true);
                         localCounter += 1;

@@ -23,7 +23,7 @@ public class BrainstormParticipantsManager : MonoBehaviour
         {
             GameObject row = Instantiate(participantPrefab, participantsParent);
             row.SetActive(true);
-            row.GetComponentInChildren<TextMeshProUGUI>().text = participant["firstname"] + " " + participant["lastname"] + " - " + participant["libBrainstormRole"];
+            row.GetComponentInChildren<TextMeshProUGUI>(true).text = participant["firstname"] + " " + participant["lastname"] + " - " + participant["libBrainstormRole"];
         }
     }
 }

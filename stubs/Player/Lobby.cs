@@ -179,6 +179,7 @@ namespace Player
             comments.commentsInputField = Ui.Input("Input", commentsTab.transform, "Write a comment");
             Ui.Wire(lobby, "commentInputField", comments.commentsInputField);
             Ui.Button("Send", commentsTab.transform, "Send", comments.CommentInteraction);
+            CommentParts(commentsTab.transform, comments);
 
             var invitation = Ui.Add<InvitationManager>("Invitation", details);
             lobby.brainstormInvitationManager = invitation;
@@ -189,6 +190,62 @@ namespace Player
             Button join = Ui.Button("Join", invitation.transform, "Join", lobby.JoinBrainstorm);
             invitation.btnJoin = join.gameObject;
             Ui.Wire(lobby, "joinBrainstorm", join);
+        }
+
+        /// <summary>The comment template, the comment menu and the reaction sprites (blank placeholders).</summary>
+        static void CommentParts(Transform parent, BrainstormCommentsManager comments)
+        {
+            comments.commentReactionSprites = new[] { "like", "love", "laugh", "idea" }.Select(name =>
+            {
+                Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                sprite.name = name;
+                return sprite;
+            }).ToList();
+
+            GameObject comment = Ui.Template("Comment");
+            var data = comment.AddComponent<BrainstormCommentObject>();
+            var trigger = comment.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            trigger.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerEnter });
+            comment.AddComponent<HoverPassTrough>();
+            data.classicComment = Ui.Go("Classic", comment.transform);
+            data.classicName = Ui.Text("Name", data.classicComment.transform);
+            data.classicCommentText = Ui.Text("Text", data.classicComment.transform);
+            data.answerComment = Ui.Go("Answer", comment.transform, false);
+            data.textToAnswer = Ui.Text("Quote", data.answerComment.transform);
+            data.answerName = Ui.Text("Name", data.answerComment.transform);
+            data.answerCommentText = Ui.Text("Text", data.answerComment.transform);
+            comment.AddComponent<tools.TMPSizeFitter>().text = data.classicCommentText;
+            data.menuAnchor = (RectTransform)Ui.Go("MenuAnchor", comment.transform).transform;
+            data.commentReaction = Ui.Add<BrainstormCommentReaction>("Reactions", comment.transform);
+            data.reactionParent = data.commentReaction.gameObject;
+            Ui.Wire(data.commentReaction, "commentObject", data);
+            GameObject reaction = Ui.Template("Reaction");
+            reaction.AddComponent<Button>();
+            var reactionData = reaction.AddComponent<CommentReactionUIObject>();
+            reactionData.reactionImage = Ui.Add<Image>("Emoji", reaction.transform);
+            Ui.Text("Count", reaction.transform);
+            data.commentReaction.reactionPrefab = reaction;
+            comments.commentPrefab = comment;
+
+            var menu = Ui.Add<SetCommentMenu>("CommentMenu", parent);
+            comments.commentAction = menu;
+            menu.commentManager = comments;
+            Ui.Button("React", menu.transform, "React", menu.ChangeReactionPanelState);
+            menu.reactPanel = Ui.Go("Emojis", menu.transform, false);
+            foreach (Sprite sprite in comments.commentReactionSprites)
+            {
+                Button emoji = Ui.Button(sprite.name, menu.reactPanel.transform, null);
+                ((Image)emoji.targetGraphic).sprite = sprite;
+                emoji.onClick.AddPersistentListener(() => menu.CommentMenuReactionInteraction(emoji.gameObject));
+            }
+            menu.modifyBtn = Ui.Button("Modify", menu.transform, "Edit", menu.CommentMenuModificationInteraction).gameObject;
+            menu.answerBtn = Ui.Button("Reply", menu.transform, "Reply", menu.CommentMenuAnswerInteraction).gameObject;
+            Transform more = Ui.Go("More", menu.transform).transform;
+            menu.modifyOption = Ui.Button("Modify", more, "Edit", menu.CommentMenuModificationInteraction).gameObject;
+            menu.answerOption = Ui.Button("Reply", more, "Reply", menu.CommentMenuAnswerInteraction).gameObject;
+            menu.copyOption = Ui.Button("Copy", more, "Copy").gameObject;
+            menu.copyOption.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            menu.deleteOption = Ui.Button("Delete", more, "Delete", comments.TryDeleteCommentOnBdd).gameObject;
         }
 
         /// <summary>The board actions allowed to a role: 1 organiser, 2 animator, 3 participant.</summary>

@@ -93,6 +93,9 @@ namespace Server
             var outgoing = new List<(Client, string, string)>();
             void ToAll(IEnumerable<Client> to, string a, string p) => outgoing.AddRange(to.Select(c => (c, a, p)));
             JObject props = properties.TrimStart().StartsWith("{") ? JObject.Parse(properties) : new JObject();
+            // A dictionary written by the engine's JsonUtility comes as parallel key and value lists.
+            if (props["keys"] is JArray keys && props["values"] is JArray values)
+                props = new JObject(keys.Zip(values, (k, v) => new JProperty(((string)k).Trim(), v)));
             switch (action)
             {
                 case "disconnect":
