@@ -155,8 +155,35 @@ namespace Server
                     if (b == null || from.member == null || !b.participants.ContainsKey(from.member.idMember)) break;
                     from.room = b;
                     if (b.organiser == from.member) outgoing.Add((from, "BeAdministrator", ""));
+                    foreach (JObject note in b.notes) outgoing.Add((from, "new note", note.ToString()));
                     break;
                 }
+                case "new note":
+                case "show note":
+                    if (from.room == null) break;
+                    from.room.notes.RemoveAll(n => (string)n["id"] == (string)props["id"]);
+                    from.room.notes.Add(props);
+                    ToAll(Others(from, c => c.room == from.room), action, properties);
+                    break;
+                case "update note":
+                case "release note":
+                case "hide note":
+                case "new reaction":
+                {
+                    JObject note = from.room?.Note((string)props["id"]);
+                    if (note == null) break;
+                    foreach (JProperty field in props.Properties())
+                        note[field.Name] = field.Name == "reactionListWrapper" ? JObject.Parse((string)field.Value) : field.Value;
+                    ToAll(Others(from, c => c.room == from.room), action, properties);
+                    break;
+                }
+                case "anonymous note":
+                    if (from.room != null) ToAll(Others(from, c => c.room == from.room && c.member == from.room.organiser), action, properties);
+                    break;
+                case "get full json":
+                    if (from.room != null && from.room.organiser == from.member)
+                        outgoing.Add((from, "full json", new JArray(from.room.notes).ToString()));
+                    break;
                 default:
                     if (from.room != null) ToAll(Others(from, c => c.room == from.room), action, properties);
                     break;

@@ -38,6 +38,9 @@ namespace Server
         public Member organiser;
         public readonly Dictionary<int, Participant> participants = new Dictionary<int, Participant>();
         public readonly List<Comment> comments = new List<Comment>();
+        /// <summary>The board: each note's properties as last sent, in creation order.</summary>
+        public readonly List<JObject> notes = new List<JObject>();
+        public JObject Note(string id) => notes.FirstOrDefault(n => (string)n["id"] == id);
     }
 
     public class Comment

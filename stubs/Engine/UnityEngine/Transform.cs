@@ -59,6 +59,11 @@ namespace UnityEngine
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (newParent == parentTransform) return;
+            if (newParent != null && newParent.IsChildOf(this))
+            {
+                Debug.LogError("Cannot make " + name + " a child of its own child " + newParent.name);
+                return;
+            }
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             if (parentTransform != null) parentTransform.children.Remove(this);
