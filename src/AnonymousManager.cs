@@ -7,6 +7,14 @@ public class AnonymousManager : MonoBehaviour
 {
     public NewNoteProperties actualNoteInPanel;
 
+    /// <summary>
+    /// Starts hidden, once the organiser's manager has found the panel's parts.
+    /// </summary>
+    private void Start()
+    {
+        gameObject.SetActive(false);
+    }
+
     public void ClosePanel()
     {
         actualNoteInPanel = null;

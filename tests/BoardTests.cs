@@ -9,7 +9,7 @@ using Xunit;
 public class BoardTests
 {
     /// <summary>Ada (the player) joins a brainstorm that Bea organises; Bea joins the room too.</summary>
-    static PlayerRun OnBoard(out Peer bea, out string code)
+    static PlayerRun OnBoard(out Peer bea, out string code, System.Action<Peer> before = null)
     {
         var run = new PlayerRun();
         run.UntilScene("Login");
@@ -18,6 +18,7 @@ public class BoardTests
             ("idBrainstormBackground", "1"), ("participant", "[{\"idMb\":1,\"idBrRl\":2}]"), ("imageID", " "));
         code = (string)JObject.Parse(created)["code"];
         bea.Send("brainstorm joined", new JObject { ["code"] = code }.ToString());
+        before?.Invoke(bea);
         run.LogIn("ada@example.com", "ada-pass");
         run.OpenLobby();
         run.Until(() => Player.Commands.Find("Canvas/Brainstorms/Brainstorm(Clone)") != null, "the widget");
@@ -59,6 +60,135 @@ public class BoardTests
             Assert.Equal(1, (int)sent["shapeIndex"]);
             Assert.Equal("1#1", (string)sent["id"]);
             Assert.Equal("#8CD966FF", (string)sent["color"]);
+        }
+    }
+
+    static string Label(NoteGestion note, string name) => note.GetComponentsInChildren<TextMeshPro>().First(t => t.name == name).text;
+
+    /// <summary>Bea's note, as her player sends it.</summary>
+    static void BeaNote(Peer bea, string id, string text) => bea.Send("new note", new JObject
+    {
+        ["id"] = id, ["position"] = new JObject { ["x"] = 3, ["y"] = 2, ["z"] = 0 }, ["isVisible"] = true, ["text"] = text,
+        ["textColor"] = "#1A1A1AFF", ["color"] = "#FFEB3BFF", ["shapeIndex"] = 2, ["creatorName"] = "Bea", ["creatorNameColor"] = "#1A1A1AB3",
+        ["parentId"] = "", ["reactionListWrapper"] = new JObject { ["reactionList"] = new JArray() }
+    }.ToString());
+
+    [Fact]
+    public void ArrivingDrawsTheNotesAlreadyOnTheBoard()
+    {
+        using var run = OnBoard(out Peer bea, out string code, b => BeaNote(b, "2#1", "Already here"));
+        using (bea)
+        {
+            run.Until(() => Notes().Length == 1, "Bea's note");
+            NoteGestion note = Notes()[0];
+            Assert.Equal("Already here", Label(note, "NoteTMP"));
+            Assert.Equal("Bea", Label(note, "NameTMP"));
+            Assert.Equal(new Vector3(3, 2, 0), note.transform.localPosition);
+            Assert.Equal(new Color32(255, 235, 59, 255), (Color32)note.GetComponent<SpriteRenderer>().color);
+        }
+    }
+
+    /// <summary>Presses the note at its place on screen and lets go, which opens its settings.</summary>
+    static void Select(PlayerRun run, NoteGestion note)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(note.transform.position);
+        run.Do($"press Notes/note(Clone) {screen.x} {screen.y}");
+        run.Frames(2);
+        run.Do("release");
+        run.Frames(2);
+    }
+
+    [Fact]
+    public void EditedNoteIsSentWithTheChangedTextAndColour()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            CreateNote(run, "Ship it");
+            run.Until(() => Notes().Length == 1, "the note");
+            Select(run, Notes()[0]);
+            run.Do("click Canvas/NotePanel/Settings/Modify");
+            run.Do("type Canvas/Panels/ModifyNote/Body/ModifierTextNote Ship it now");
+            run.Do("click Canvas/Panels/ModifyNote/Body/Colour4");
+            run.Do("click Canvas/Panels/ModifyNote/Body/Confirm");
+            run.Until(() => bea.Got("update note") != null, "Bea's update");
+            JToken sent = bea.Got("update note");
+            Assert.Equal("Ship it now", (string)sent["text"]);
+            Assert.Equal("#F28099FF", (string)sent["color"]);
+            Assert.Null(sent["position"]);
+            Assert.Equal("Ship it now", Label(Notes()[0], "NoteTMP"));
+        }
+    }
+
+    [Fact]
+    public void DraggedNoteIsSentWhileMovingAndReleasedAtTheEnd()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            CreateNote(run, "Move me");
+            run.Until(() => Notes().Length == 1, "the note");
+            run.Frames(25);
+            run.Do("press Notes/note(Clone) 960 540");
+            run.Frames(2);
+            run.Do("drag 1095 608");
+            run.Frames(2);
+            run.Do("release");
+            run.Until(() => bea.Got("release note") != null, "Bea's release");
+            JToken moving = bea.Got("update note");
+            Assert.True((bool)moving["isPicked"]);
+            Assert.Equal(2, (double)moving["position"]["x"], 1);
+            Assert.Equal(1, (double)moving["position"]["y"], 1);
+            Assert.False((bool)bea.Got("release note")["isPicked"]);
+        }
+    }
+
+    [Fact]
+    public void HiddenNoteStaysInTheBacklogAndCanBeShownAgain()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            CreateNote(run, "Hide me");
+            run.Until(() => Notes().Length == 1, "the note");
+            Select(run, Notes()[0]);
+            run.Do("click Canvas/NotePanel/Settings/Delete");
+            run.Until(() => bea.Got("hide note") != null, "Bea's hide");
+            run.Until(() => Notes().Length == 0, "the note to go");
+            run.Do("click Canvas/Open");
+            run.Until(() => Player.Commands.Find("Canvas/Backlog/List/NoteView(Clone)") != null, "the backlog entry");
+            Assert.Equal("Hide me", PlayerRun.Text("Canvas/Backlog/List/NoteView(Clone)/Text"));
+            run.Do("click Canvas/Backlog/List/NoteView(Clone)");
+            Assert.Equal("Show note", PlayerRun.Text("Canvas/Backlog/Options/ShowHide/Label"));
+            run.Do("click Canvas/Backlog/Options/ShowHide");
+            run.Until(() => bea.Got("show note") != null, "Bea's show");
+            run.Until(() => Notes().Length == 1, "the note again");
+        }
+    }
+
+    [Fact]
+    public void ReactionsAreSentCountedAndRemoved()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            CreateNote(run, "React");
+            run.Until(() => Notes().Length == 1, "the note");
+            Select(run, Notes()[0]);
+            run.Do("click Canvas/NotePanel/Settings/Emojis/love");
+            run.Until(() => bea.Got("new reaction") != null, "Bea's reaction");
+            var wrapper = JObject.Parse((string)bea.Got("new reaction")["reactionListWrapper"]);
+            Assert.Equal(1, (int)wrapper["reactionList"][0]["reactionIndex"]);
+            string count = "Notes/note(Clone)/Reactions/Reaction(Clone)/Count";
+            Assert.Equal("1", PlayerRun.Find<TextMeshPro>(count).text);
+
+            wrapper["reactionList"][0]["usersId"] = new JArray("1", "2");
+            bea.Send("new reaction", new JObject { ["id"] = "1#1", ["reactionListWrapper"] = wrapper.ToString() }.ToString());
+            run.Until(() => PlayerRun.Find<TextMeshPro>(count).text == "2", "a count of two");
+
+            Select(run, Notes()[0]);
+            run.Do("click Canvas/NotePanel/Settings/Emojis/love");
+            run.Until(() => PlayerRun.Find<TextMeshPro>(count).text == "1", "Ada's reaction to go");
         }
     }
 }

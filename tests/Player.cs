@@ -24,6 +24,7 @@ sealed class PlayerRun : IDisposable
     public PlayerRun(int tokenLifeSeconds = 3600)
     {
         Console.SetOut(synced);
+        lock (synced) console.GetStringBuilder().Clear();
         // Off the loop's thread: the loop's context only runs during frames.
         server = System.Threading.Tasks.Task.Run(() => Server.ServerProgram.Start(0, TimeSpan.FromSeconds(tokenLifeSeconds))).Result;
         url = server.Urls.First();
@@ -49,7 +50,7 @@ sealed class PlayerRun : IDisposable
             catch (Exception e) { failure = e; }
         };
         EngineLoop.Frame(0.05f);
-        if (failure != null) throw failure;
+        if (failure != null) throw new InvalidOperationException(failure.Message + "; the log ends with: " + LogTail(), failure);
     }
 
     public string Scene => SceneManager.GetActiveScene().name;
@@ -63,8 +64,13 @@ sealed class PlayerRun : IDisposable
             if (condition()) return;
             Thread.Sleep(10);
         }
+        Assert.Fail("Timed out waiting for " + what + "; the log ends with: " + LogTail());
+    }
+
+    static string LogTail()
+    {
         string log = console.ToString();
-        Assert.Fail("Timed out waiting for " + what + "; the log ends with: " + log.Substring(Math.Max(0, log.Length - 1500)));
+        return log.Substring(Math.Max(0, log.Length - 1500));
     }
 
     public void Frames(int count)

@@ -46,7 +46,7 @@ namespace Player
             GameObject multiple = Ui.Go("MultipleNotes");
             Ui.Wire(notes, "multipleNoteSelectionManager", multiple.AddComponent<MultipleNoteSelectionManager>());
             multiple.AddComponent<MultipleNoteMovementManager>();
-            notes.notesParent = Ui.Go("--- NOTES ---");
+            notes.notesParent = Ui.Go("Notes");
 
             var selector = Ui.Go("SubjectSelector").AddComponent<SubjectSelector>();
             selector.selectSubjectBorder = Ui.Go("Border", selector.transform);
@@ -60,12 +60,13 @@ namespace Player
             var capture = sections.gameObject.AddComponent<BoxCollider2D>();
             capture.enabled = false;
             Ui.Wire(sections, "managerCollider", capture);
-            sections.sectionParent = Ui.Go("--- SECTIONS ---");
+            sections.sectionParent = Ui.Go("Sections");
             sections.sectionPanel = Ui.Add<SectionPanel>("SectionPanel", canvas);
             sections.sectionPanel.sectionSettings = Ui.Go("Settings", sections.sectionPanel.transform, false);
             Ui.Wire(sections, "sectionModeBtn", Ui.Button("SectionMode", canvas, "Section", sections.StartSectionCreation));
 
             var closeUi = Ui.Go("CloseUI").AddComponent<BoxCollider2D>();
+            closeUi.transform.position = new Vector3(0, 0, 1);
             closeUi.size = new Vector2(1000, 1000);
             closeUi.enabled = false;
 
@@ -93,7 +94,7 @@ namespace Player
             Ui.Text("Text", Ui.Add<Image>("Note", layout).transform);
             Ui.Button("Close", anonymous.transform, "Close", anonymous.ClosePanel);
             view.anonymousCanvas = anonymous.gameObject;
-            anonymous.gameObject.SetActive(false);
+            EngineLoop.executionOrder[typeof(AnonymousManager)] = 10;
             Ui.Go("Organiser").AddComponent<OrganisatorManager>();
 
             var admin = Ui.Add<Administrator>("Administrator", canvas);
@@ -122,6 +123,7 @@ namespace Player
             Ui.Add<TextMeshPro>("NameTMP", note.transform);
             Ui.Add<TextMeshPro>("NoteTMP", note.transform);
             var reactions = Ui.Add<NoteReaction>("Reactions", note.transform);
+            reactions.transform.localPosition = new Vector3(0, -0.7f, -0.01f);
             reactions.gameObject.AddComponent<SpriteRenderer>();
             reactions.noteGestion = gestion;
             movement.settingsAnchor = Ui.Go("SettingsAnchor", note.transform).transform;

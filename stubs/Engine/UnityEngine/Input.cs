@@ -125,14 +125,14 @@ namespace UnityEngine
             {
                 Vector2 point = cam.ScreenToWorldPoint(Input.mousePosition);
                 pressed = Enabled().Where(c => c.OverlapPoint(point)).OrderBy(c => c.transform.position.z).FirstOrDefault();
-                if (pressed) EngineLoop.Send(pressed, "OnMouseDown");
+                if (pressed) SendAll(pressed, "OnMouseDown");
             }
-            else if (pressed && Input.GetMouseButton(0)) EngineLoop.Send(pressed, "OnMouseDrag");
+            else if (pressed && Input.GetMouseButton(0)) SendAll(pressed, "OnMouseDrag");
             else if (pressed && Input.GetMouseButtonUp(0))
             {
                 Collider2D released = pressed;
                 pressed = null;
-                EngineLoop.Send(released, "OnMouseUp");
+                SendAll(released, "OnMouseUp");
             }
 
             List<Collider2D> colliders = Enabled();
@@ -145,16 +145,22 @@ namespace UnityEngine
                 }
             foreach (var (a, b) in now.Where(p => !touching.Contains(p)).ToList())
             {
-                foreach (Component c in a.gameObject.GetComponents<MonoBehaviour>()) EngineLoop.Send(c, "OnTriggerEnter2D", b);
-                foreach (Component c in b.gameObject.GetComponents<MonoBehaviour>()) EngineLoop.Send(c, "OnTriggerEnter2D", a);
+                SendAll(a, "OnTriggerEnter2D", b);
+                SendAll(b, "OnTriggerEnter2D", a);
             }
             foreach (var (a, b) in touching.Where(p => !now.Contains(p)).ToList())
             {
-                if (a) foreach (Component c in a.gameObject.GetComponents<MonoBehaviour>()) EngineLoop.Send(c, "OnTriggerExit2D", b);
-                if (b) foreach (Component c in b.gameObject.GetComponents<MonoBehaviour>()) EngineLoop.Send(c, "OnTriggerExit2D", a);
+                if (a) SendAll(a, "OnTriggerExit2D", b);
+                if (b) SendAll(b, "OnTriggerExit2D", a);
             }
             touching.Clear();
             touching.UnionWith(now);
+        }
+
+        /// <summary>The message goes to every script on the collider's object, as the engine sends it.</summary>
+        static void SendAll(Collider2D collider, string message, params object[] args)
+        {
+            foreach (MonoBehaviour script in collider.gameObject.GetComponents<MonoBehaviour>()) EngineLoop.Send(script, message, args);
         }
 
         static bool Overlaps(Rect a, Rect b) => a.xMin < b.xMax && b.xMin < a.xMax && a.yMin < b.yMax && b.yMin < a.yMax;
