@@ -7,13 +7,13 @@ using UnityEngine;
 
 /// <summary>
 /// The board scene's client: hands each incoming board action to the part of the board that
-/// handles it (notes, reactions, sections, notifications, votes, vote results, organiser).
+/// handles it (notes, reactions, sections, the GameManager's notifications, votes, vote results,
+/// organiser).
 /// </summary>
 public class WS_ViewBrainstorm : WS_Client
 {
     public NewNoteSystemManager newNoteSystemManager;
     public SectionManager sectionManager;
-    public NotificationManager notificationManager;
     public VoteManager voteManager;
     public CommentManager commentManager;
     public Administrator administrator;
@@ -54,7 +54,7 @@ public class WS_ViewBrainstorm : WS_Client
                 newNoteSystemManager.ResetNote(true);
                 break;
             case "anonymous note":
-                notificationManager.NewNotification(data.properties);
+                gameManager.notificationManager.NewNotification(data.properties);
                 break;
             case "new reaction":
                 ReceiveNoteReaction(JObject.Parse(data.properties));

@@ -9,21 +9,24 @@ using Xunit;
 public class BoardTests
 {
     /// <summary>Ada (the player) joins a brainstorm that Bea organises; Bea joins the room too.</summary>
-    static PlayerRun OnBoard(out Peer bea, out string code, System.Action<Peer> before = null)
+    static PlayerRun OnBoard(out Peer bea, out string code, System.Action<Peer> before = null, bool adaOrganises = false)
     {
         var run = new PlayerRun();
         run.UntilScene("Login");
         bea = new Peer(run.url, "bea@example.com", "bea-pass");
-        string created = bea.Api("/v1/entity/brainstorms/create.php", ("name", "Roadmap"), ("brainstormDate", "2030-01-02 13:05"),
-            ("idBrainstormBackground", "1"), ("participant", "[{\"idMb\":1,\"idBrRl\":2}]"), ("imageID", " "));
+        using Peer organiser = adaOrganises ? new Peer(run.url, "ada@example.com", "ada-pass") : null;
+        string invited = adaOrganises ? "2" : "1";
+        string created = (organiser ?? bea).Api("/v1/entity/brainstorms/create.php", ("name", "Roadmap"), ("brainstormDate", "2030-01-02 13:05"),
+            ("idBrainstormBackground", "1"), ("participant", "[{\"idMb\":" + invited + ",\"idBrRl\":2}]"), ("imageID", " "));
         code = (string)JObject.Parse(created)["code"];
+        if (adaOrganises) bea.Api("/v1/entity/brainstorms/participants/updateInvState.php", ("idBrainstorm", (string)JObject.Parse(created)["idBrainstorm"]), ("idInvState", "2"));
         bea.Send("brainstorm joined", new JObject { ["code"] = code }.ToString());
         before?.Invoke(bea);
         run.LogIn("ada@example.com", "ada-pass");
         run.OpenLobby();
         run.Until(() => Player.Commands.Find("Canvas/Brainstorms/Brainstorm(Clone)") != null, "the widget");
         run.Do("click Canvas/Brainstorms/Brainstorm(Clone)");
-        run.Do("click Canvas/RightPanel/Details/Invitation/Answer/Accept");
+        if (!adaOrganises) run.Do("click Canvas/RightPanel/Details/Invitation/Answer/Accept");
         run.Until(() => Player.Commands.Find("Canvas/RightPanel/Details/Invitation/Join") != null, "the join button");
         run.Do("click Canvas/RightPanel/Details/Invitation/Join");
         run.UntilScene("Brainstorm-View");
@@ -189,6 +192,102 @@ public class BoardTests
             Select(run, Notes()[0]);
             run.Do("click Canvas/NotePanel/Settings/Emojis/love");
             run.Until(() => PlayerRun.Find<TextMeshPro>(count).text == "1", "Ada's reaction to go");
+        }
+    }
+
+    [Fact]
+    public void AnonymousNoteReachesTheOrganisersNotificationAndApprovalPanel()
+    {
+        using var run = OnBoard(out Peer bea, out string code, adaOrganises: true);
+        using (bea)
+        {
+            bea.Send("anonymous note", new JObject { ["id"] = "2#1", ["text"] = "Secret idea", ["color"] = "#FFEB3BFF", ["isAnonymous"] = true }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/Notification(Clone)") != null, "the notification");
+            Assert.Equal("new anonymous note", PlayerRun.Text("Canvas/Notification(Clone)/Text"));
+            run.Do("click Canvas/Notification(Clone)/Open");
+            Assert.Equal("Secret idea", PlayerRun.Text("Canvas/AnonymousPanel/Layout/Note/Text"));
+            Assert.Empty(Notes());
+        }
+    }
+
+    [Fact]
+    public void AnonymousNoteGoesToTheOrganiserOnly()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            run.Do("click Canvas/NewNote");
+            run.Do("click Canvas/Panels/CreateNote/Anonymous/Anonymous");
+            run.Do("type Canvas/Panels/CreateNote/Text Nobody knows");
+            run.Do("click Canvas/Panels/CreateNote/Confirm");
+            run.Until(() => bea.Got("anonymous note") != null, "the organiser's copy");
+            Assert.True((bool)bea.Got("anonymous note")["isAnonymous"]);
+            Assert.Empty(Notes());
+        }
+    }
+
+    [Fact]
+    public void SavedUserNameIsSentAndCarriedByNewNotes()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            run.Do("type Canvas/UserName/Name Ada R");
+            run.Do("click Canvas/UserName/Save");
+            CreateNote(run, "Named");
+            run.Until(() => bea.Got("new note") != null, "Bea's note");
+            Assert.Equal("Ada R", (string)bea.Got("new note")["creatorName"]);
+        }
+    }
+
+    [Fact]
+    public void OrganiserSavesTheWholeBoardOnTheDevice()
+    {
+        using var run = OnBoard(out Peer bea, out string code, b => BeaNote(b, "2#1", "Keep me"), adaOrganises: true);
+        using (bea)
+        {
+            run.Until(() => Player.Commands.Find("Canvas/Administrator/Save") != null, "the save button");
+            run.Do("click Canvas/Administrator/Save");
+            run.Until(() => PlayerPrefs.HasKey("brainstorm QUADARIA"), "the saved board");
+            Assert.Equal("Keep me", (string)JArray.Parse(PlayerPrefs.GetString("brainstorm QUADARIA"))[0]["text"]);
+        }
+    }
+
+    [Fact]
+    public void DarkModeRecoloursAndIsKeptForNextTime()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            Color light = Camera.main.backgroundColor;
+            run.Do("click Canvas/Theme/Toggle");
+            Assert.Equal(1, PlayerPrefs.GetInt("Mode"));
+            Assert.NotEqual(light, Camera.main.backgroundColor);
+            Assert.NotEqual(Color.white, PlayerRun.Find<Image>("Canvas/Header").color);
+        }
+    }
+
+    [Fact]
+    public void CameraPansWithTheMouseWithinTheBoard()
+    {
+        using var run = OnBoard(out Peer bea, out string code);
+        using (bea)
+        {
+            run.Do("press Camera 960 540");
+            run.Frames(2);
+            run.Do("drag 660 540");
+            run.Frames(3);
+            run.Do("release");
+            run.Frames(2);
+            Assert.Equal(300 * 16f / 1080, Camera.main.transform.position.x, 2);
+            run.Do("press Camera 960 540");
+            run.Frames(2);
+            run.Do("drag -90000 540");
+            run.Frames(3);
+            run.Do("release");
+            run.Frames(2);
+            CameraController controller = Camera.main.GetComponent<CameraController>();
+            Assert.Equal(controller.boardMax.x - 8f * 1920 / 1080, Camera.main.transform.position.x, 2);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Player
         static void Board()
         {
             Transform canvas = Canvas();
-            var camera = Ui.Add<Camera>("Main Camera", null);
+            var camera = Ui.Add<Camera>("Camera", null);
             camera.orthographicSize = 8;
             camera.transform.position = new Vector3(0, 0, -10);
             var cameraController = camera.gameObject.AddComponent<CameraController>();
@@ -76,18 +76,6 @@ namespace Player
             CreationPanels(canvas, notes, colours, cameraController);
             notes.noteViewManager = Backlog(canvas, notes, colours, camera, closeUi);
 
-            var notifications = Ui.Go("Notifications").AddComponent<NotificationManager>();
-            client.notificationManager = notifications;
-            GameObject notification = Ui.Template("Notification");
-            var notificationObject = notification.AddComponent<NotificationObject>();
-            notificationObject.notifBkgd = (RectTransform)notification.transform;
-            notificationObject.notifBkgd.sizeDelta = new Vector2(100, 60);
-            notificationObject.openCurve = new AnimationCurve();
-            notificationObject.notifText = Ui.Text("Text", notification.transform);
-            notificationObject.notifNumber = Ui.Text("Number", Ui.Go("Badge", notification.transform, false).transform);
-            Ui.Button("Open", notification.transform, "Show", notificationObject.ShowAnonymousPanel);
-            notifications.notificationPrefab = notification;
-
             var view = Ui.Go("ViewManager").AddComponent<ViewManager>();
             var anonymous = Ui.Add<AnonymousManager>("AnonymousPanel", canvas);
             Transform layout = Ui.Add<VerticalLayoutGroup>("Layout", anonymous.transform).transform;
@@ -102,6 +90,8 @@ namespace Player
             admin.saveBtn = Ui.Button("Save", admin.transform, "Save the board", admin.GetFullBrainstormInfo).gameObject;
             admin.saveBtn.SetActive(false);
 
+            Themed(camera.gameObject, LightDarkObject.Type.Camera, new Color(0.95f, 0.95f, 0.95f), new Color(0.12f, 0.12f, 0.14f));
+            Themed(Ui.Add<Image>("Header", canvas).gameObject, LightDarkObject.Type.Image, Color.white, new Color(0.2f, 0.2f, 0.24f));
             var theme = Ui.Add<LightDarkModeManager>("Theme", canvas);
             Ui.Button("Toggle", theme.transform, "Light / dark", theme.ChangeColor);
 
@@ -110,6 +100,31 @@ namespace Player
             Ui.Wire(name, "TMP_Name", nameField.textComponent);
             Button saveName = Ui.Button("Save", name.transform, "Save", name.SaveNameLocally);
             saveName.onClick.AddPersistentListener(name.SaveNameOnServer);
+        }
+
+        /// <summary>The notification template, kept with the GameManager (it shows on the board's canvas).</summary>
+        static void Notifications(GameManager gameManager)
+        {
+            gameManager.notificationManager = gameManager.gameObject.AddComponent<NotificationManager>();
+            GameObject holder = Ui.Go("Prefabs", gameManager.transform, false);
+            GameObject notification = Ui.Go("Notification", holder.transform);
+            var notificationObject = notification.AddComponent<NotificationObject>();
+            notificationObject.notifBkgd = (RectTransform)notification.transform;
+            notificationObject.notifBkgd.sizeDelta = new Vector2(100, 60);
+            notificationObject.openCurve = new AnimationCurve();
+            notificationObject.notifText = Ui.Text("Text", notification.transform);
+            notificationObject.notifNumber = Ui.Text("Number", Ui.Go("Badge", notification.transform, false).transform);
+            Ui.Button("Open", notification.transform, "Show", notificationObject.ShowAnonymousPanel);
+            gameManager.notificationManager.notificationPrefab = notification;
+        }
+
+        /// <summary>An object that takes the light or the dark colour with the theme.</summary>
+        static void Themed(GameObject target, LightDarkObject.Type type, Color light, Color dark)
+        {
+            var themed = target.AddComponent<LightDarkObject>();
+            Ui.Wire(themed, "objectType", type);
+            Ui.Wire(themed, "LightColor", light);
+            Ui.Wire(themed, "darkColor", dark);
         }
 
         /// <summary>The note template: children in the order the scripts index them.</summary>
@@ -149,7 +164,7 @@ namespace Player
             Ui.Wire(panel, "Camera", camera);
             Ui.Wire(panel, "RectTransform", panel.transform);
             Ui.Wire(panel, "ParentCanvas", canvas.GetComponent<Canvas>());
-            Ui.Wire(panel, "headerTransform", Ui.Go("Header", canvas).transform);
+            Ui.Wire(panel, "headerTransform", Ui.Go("HeaderArea", canvas).transform);
             GameObject background = Ui.Go("ReactionBackground", panel.transform, false);
             Ui.Wire(panel, "reactionBackground", background);
             var settings = Ui.Add<SettingsObject>("Settings", panel.transform);

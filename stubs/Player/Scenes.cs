@@ -32,6 +32,7 @@ namespace Player
             gameManager.keyboardManager = gameManager.gameObject.AddComponent<KeyboardManager>();
             Ui.Wire(gameManager.keyboardManager, "gameManager", gameManager);
             gameManager.cursorManager = gameManager.gameObject.AddComponent<CursorManager>();
+            Notifications(gameManager);
             Ui.Go("Client").AddComponent<WS_Connection>();
             Ui.Text("Status", Canvas(), "Connecting to the server...");
         }
