@@ -189,6 +189,13 @@ public class BoardTests
             bea.Send("new reaction", new JObject { ["id"] = "1#1", ["reactionListWrapper"] = wrapper.ToString() }.ToString());
             run.Until(() => PlayerRun.Find<TextMeshPro>(count).text == "2", "a count of two");
 
+            Vector3 held = Camera.main.WorldToScreenPoint(Player.Commands.Find("Notes/note(Clone)/Reactions/Reaction(Clone)").transform.position);
+            run.Do($"press Notes/note(Clone)/Reactions/Reaction(Clone) {held.x} {held.y}");
+            run.Frames(20);
+            run.Do("release");
+            run.Frames(2);
+            Assert.Equal(new[] { "1", "2" }, Player.Commands.Find("Canvas/NotePanel/ReactionUsers/List").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+
             Select(run, Notes()[0]);
             run.Do("click Canvas/NotePanel/Settings/Emojis/love");
             run.Until(() => PlayerRun.Find<TextMeshPro>(count).text == "1", "Ada's reaction to go");
@@ -268,7 +275,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void CameraPansWithTheMouseWithinTheBoard()
+    public void CameraPansAndPinchZoomsWithinTheBoard()
     {
         using var run = OnBoard(out Peer bea, out string code);
         using (bea)
@@ -288,6 +295,17 @@ public class BoardTests
             run.Frames(2);
             CameraController controller = Camera.main.GetComponent<CameraController>();
             Assert.Equal(controller.boardMax.x - 8f * 1920 / 1080, Camera.main.transform.position.x, 2);
+
+            run.Do("pinch 900 540 1020 540");
+            run.Frames(2);
+            for (int gap = 200; gap <= 1800; gap += 200)
+            {
+                run.Do($"pinch {960 - gap / 2} 540 {960 + gap / 2} 540");
+                run.Frames(2);
+            }
+            run.Do("release");
+            run.Frames(2);
+            Assert.Equal(controller.minZoom, Camera.main.orthographicSize);
         }
     }
 }

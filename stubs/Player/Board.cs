@@ -150,8 +150,7 @@ namespace Player
             reactions.hideMoreReaction = Ui.Add<HideMoreReaction>("HideMore", reactions.transform);
             GameObject reaction = Ui.Template("Reaction");
             reaction.AddComponent<BoxCollider2D>();
-            reaction.AddComponent<ReactionObject>();
-            Ui.Add<SpriteRenderer>("Emoji", reaction.transform);
+            Ui.Wire(reaction.AddComponent<ReactionObject>(), "reactionSpriteRenderer", Ui.Add<SpriteRenderer>("Emoji", reaction.transform));
             Ui.Add<TextMeshPro>("Count", reaction.transform);
             reactions.reactionPrefab = reaction;
             return note;
@@ -179,14 +178,23 @@ namespace Player
                 b.onClick.AddPersistentListener(() => settings.NoteSettingsInteraction(b.gameObject));
                 Ui.Wire(settings, action == "Modify" ? "modifyObject" : action == "React" ? "reactionObject" : "deleteObject", b.gameObject);
             }
-            panel.reactionPanel = Ui.Go("Emojis", settings.transform);
+            Transform emojis = Ui.Go("Emojis", settings.transform).transform;
             foreach (Sprite sprite in notes.noteReactions)
             {
-                Button emoji = Ui.Button(sprite.name, panel.reactionPanel.transform, null);
+                Button emoji = Ui.Button(sprite.name, emojis, null);
                 ((Image)emoji.targetGraphic).sprite = sprite;
                 emoji.onClick.AddPersistentListener(() => settings.NoteSettingsInteraction(emoji.gameObject));
             }
             panel.noteSettings.SetActive(false);
+
+            panel.reactionPanel = Ui.Go("ReactionUsers", panel.transform, false);
+            panel.reactionUserList = Ui.Add<ReactionUserList>("List", panel.reactionPanel.transform);
+            Ui.Wire(panel.reactionUserList, "newNoteSystemManager", notes);
+            Ui.Wire(panel.reactionUserList, "emojiSprite", Ui.Add<SpriteRenderer>("Emoji", panel.reactionPanel.transform));
+            GameObject user = Ui.Template("User");
+            Ui.Text("Name", user.transform);
+            Ui.Wire(panel.reactionUserList, "userPrefab", user);
+            Ui.Button("Close", panel.reactionPanel.transform, "X", () => panel.reactionPanel.SetActive(false));
             return panel;
         }
 

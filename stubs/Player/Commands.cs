@@ -57,6 +57,7 @@ namespace Player
                 case "press": Press(Need(words[1]), Point(words[2], words[3])); return 0;
                 case "drag": Drag(Point(words[1], words[2])); return 0;
                 case "release": Release(); return 0;
+                case "pinch": Pinch(Point(words[1], words[2]), Point(words[3], words[4])); return 0;
                 default: output.WriteLine("Unknown command: " + words[0]); return 0;
             }
         }
@@ -134,8 +135,13 @@ namespace Player
             if (pressed) Send<IDragHandler>(pressed, h => h.OnDrag(data));
         }
 
+        /// <summary>Two fingers on the screen at these points (a second pinch moves them; release lifts them).</summary>
+        static void Pinch(Vector2 first, Vector2 second)
+            => Input.SetTouches(new Touch { fingerId = 0, position = first }, new Touch { fingerId = 1, position = second });
+
         void Release()
         {
+            Input.SetTouches();
             Input.SetMouseButton(0, false);
             if (!pressed) return;
             PointerEventData data = Pointer(Input.mousePosition);
