@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A section as it is sent to the server.
+/// A section as it is sent to the server. childrenInformation stays null when a message leaves it
+/// out, so an update without it keeps the section's children.
 /// </summary>
 [Serializable]
 public class SectionProperties
@@ -12,7 +13,7 @@ public class SectionProperties
     public string color;
     public Vector3 position;
     public Vector2 size;
-    public SectionChildrenList childrenInformation = new SectionChildrenList();
+    public SectionChildrenList childrenInformation;
     public bool isPicked;
     public string parentId;
 }

@@ -63,7 +63,13 @@ public class WS_ViewBrainstorm : WS_Client
             case "update section":
             case "destroy section":
             case "section pickState update":
-                sectionManager.SectionReceived(JsonUtility.FromJson<SectionProperties>(data.properties), data.action);
+                // The children come as JSON text inside the message.
+                JObject section = JObject.Parse(data.properties);
+                if (section["childrenInformation"]?.Type == JTokenType.String)
+                {
+                    section["childrenInformation"] = JObject.Parse((string)section["childrenInformation"]);
+                }
+                sectionManager.SectionReceived(JsonUtility.FromJson<SectionProperties>(section.ToString()), data.action);
                 break;
             case "full json":
                 administrator.SaveBrainstormInfo(data.properties);

@@ -58,15 +58,15 @@ namespace Player
             Ui.Wire(sections, "cam", camera);
             Ui.Wire(sections, "cameraController", cameraController);
             var capture = sections.gameObject.AddComponent<BoxCollider2D>();
+            capture.size = new Vector2(2 * camera.orthographicSize * Screen.width / Screen.height, 2 * camera.orthographicSize);
             capture.enabled = false;
             Ui.Wire(sections, "managerCollider", capture);
             sections.sectionParent = Ui.Go("Sections");
-            sections.sectionPanel = Ui.Add<SectionPanel>("SectionPanel", canvas);
-            sections.sectionPanel.sectionSettings = Ui.Go("Settings", sections.sectionPanel.transform, false);
             Ui.Wire(sections, "sectionModeBtn", Ui.Button("SectionMode", canvas, "Section", sections.StartSectionCreation));
+            SectionParts(canvas, sections);
 
             var closeUi = Ui.Go("CloseUI").AddComponent<BoxCollider2D>();
-            closeUi.transform.position = new Vector3(0, 0, 1);
+            closeUi.transform.position = new Vector3(0, 0, 2);
             closeUi.size = new Vector2(1000, 1000);
             closeUi.enabled = false;
 
@@ -100,6 +100,47 @@ namespace Player
             Ui.Wire(name, "TMP_Name", nameField.textComponent);
             Button saveName = Ui.Button("Save", name.transform, "Save", name.SaveNameLocally);
             saveName.onClick.AddPersistentListener(name.SaveNameOnServer);
+        }
+
+        /// <summary>The section template, the section settings and the rename/recolour panel.</summary>
+        static void SectionParts(Transform canvas, SectionManager sections)
+        {
+            GameObject section = Ui.Template("Section");
+            var data = section.AddComponent<SectionObject>();
+            data.sectionCollider = section.AddComponent<BoxCollider2D>();
+            data.sectionCollider.isTrigger = true;
+            data.sectionCollider.enabled = false;
+            Ui.Add<SpriteRenderer>("Area", section.transform);
+            Ui.Add<TextMeshPro>("Name", section.transform);
+            data.notesParentInSection = Ui.Go("Children", section.transform).transform;
+            data.actualSectionParent = sections.sectionParent.transform;
+            Ui.Wire(sections, "sectionPrefab", section);
+            Ui.Wire(sections, "sectionImageBorder", Ui.Go("SectionBorder", canvas, false));
+
+            var panel = Ui.Add<SectionPanel>("SectionPanel", canvas);
+            sections.sectionPanel = panel;
+            panel.sectionManager = sections;
+            panel.sectionSettings = Ui.Go("Settings", panel.transform, false);
+            Ui.Button("Modify", panel.sectionSettings.transform, "Rename / colour", panel.ModifySection);
+            Ui.Button("Delete", panel.sectionSettings.transform, "Delete", panel.DeleteSection);
+
+            GameObject modify = Ui.Go("ModifySection", canvas, false);
+            Ui.Wire(sections, "modifySectionPanel", modify);
+            TMP_InputField name = Ui.Input("Name", modify.transform, "Section name");
+            Ui.Wire(sections, "sectionTextPanel", name);
+            name.onValueChanged.AddPersistentListener(_ => sections.newName((TextMeshProUGUI)name.textComponent));
+            Image preview = Ui.Add<Image>("Colour", modify.transform);
+            Ui.Wire(sections, "sectionImagePanel", preview);
+            for (int i = 0; i < noteColours.Length; i++)
+            {
+                Image swatch = Ui.Add<Image>("Colour" + i, modify.transform);
+                swatch.color = noteColours[i] * 0.8f;
+                Button b = swatch.gameObject.AddComponent<Button>();
+                b.onClick.AddPersistentListener(() => sections.NewColor(swatch));
+                b.onClick.AddPersistentListener(() => preview.color = swatch.color);
+            }
+            Button validate = Ui.Button("Validate", modify.transform, "Validate", sections.SetNewValue);
+            validate.onClick.AddPersistentListener(() => modify.SetActive(false));
         }
 
         /// <summary>The notification template, kept with the GameManager (it shows on the board's canvas).</summary>

@@ -155,7 +155,21 @@ namespace Server
                     if (b == null || from.member == null || !b.participants.ContainsKey(from.member.idMember)) break;
                     from.room = b;
                     if (b.organiser == from.member) outgoing.Add((from, "BeAdministrator", ""));
+                    foreach (JObject section in b.sections) outgoing.Add((from, "new section", section.ToString()));
                     foreach (JObject note in b.notes) outgoing.Add((from, "new note", note.ToString()));
+                    break;
+                }
+                case "new section":
+                case "update section":
+                case "section pickState update":
+                case "destroy section":
+                {
+                    if (from.room == null) break;
+                    JObject section = from.room.sections.FirstOrDefault(x => (string)x["id"] == (string)props["id"]);
+                    if (action == "new section") from.room.sections.Add(props);
+                    else if (action == "destroy section") from.room.sections.Remove(section);
+                    else if (section != null) foreach (JProperty field in props.Properties()) section[field.Name] = field.Value;
+                    ToAll(Others(from, c => c.room == from.room), action, properties);
                     break;
                 }
                 case "new note":

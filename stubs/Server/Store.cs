@@ -41,6 +41,7 @@ namespace Server
         /// <summary>The board: each note's properties as last sent, in creation order.</summary>
         public readonly List<JObject> notes = new List<JObject>();
         public JObject Note(string id) => notes.FirstOrDefault(n => (string)n["id"] == id);
+        public readonly List<JObject> sections = new List<JObject>();
     }
 
     public class Comment
