@@ -9,17 +9,15 @@ using Xunit;
 public class BoardTests
 {
     /// <summary>Ada (the player) joins a brainstorm that Bea organises; Bea joins the room too.</summary>
-    static PlayerRun OnBoard(out Peer bea, out string code, System.Action<Peer> before = null, bool adaOrganises = false)
+    internal static PlayerRun OnBoard(out Peer bea, out string code, System.Action<Peer> before = null, bool adaOrganises = false)
     {
         var run = new PlayerRun();
         run.UntilScene("Login");
         bea = new Peer(run.url, "bea@example.com", "bea-pass");
         using Peer organiser = adaOrganises ? new Peer(run.url, "ada@example.com", "ada-pass") : null;
-        string invited = adaOrganises ? "2" : "1";
-        string created = (organiser ?? bea).Api("/v1/entity/brainstorms/create.php", ("name", "Roadmap"), ("brainstormDate", "2030-01-02 13:05"),
-            ("idBrainstormBackground", "1"), ("participant", "[{\"idMb\":" + invited + ",\"idBrRl\":2}]"), ("imageID", " "));
-        code = (string)JObject.Parse(created)["code"];
-        if (adaOrganises) bea.Api("/v1/entity/brainstorms/participants/updateInvState.php", ("idBrainstorm", (string)JObject.Parse(created)["idBrainstorm"]), ("idInvState", "2"));
+        JObject created = (organiser ?? bea).Organise("Roadmap", adaOrganises ? 2 : 1, 2);
+        code = (string)created["code"];
+        if (adaOrganises) bea.Api("/v1/entity/brainstorms/participants/updateInvState.php", ("idBrainstorm", (string)created["idBrainstorm"]), ("idInvState", "2"));
         bea.Send("brainstorm joined", new JObject { ["code"] = code }.ToString());
         before?.Invoke(bea);
         run.LogIn("ada@example.com", "ada-pass");

@@ -13,10 +13,9 @@ public class CommentTests
         var run = new PlayerRun();
         run.UntilScene("Login");
         bea = new Peer(run.url, "bea@example.com", "bea-pass");
-        string created = bea.Api("/v1/entity/brainstorms/create.php", ("name", "Roadmap"), ("brainstormDate", "2030-01-02 13:05"),
-            ("idBrainstormBackground", "1"), ("participant", "[{\"idMb\":1,\"idBrRl\":3}]"), ("imageID", " "));
-        code = (string)JObject.Parse(created)["code"];
-        id = (int)JObject.Parse(created)["idBrainstorm"];
+        JObject created = bea.Organise("Roadmap", 1, 3);
+        code = (string)created["code"];
+        id = (int)created["idBrainstorm"];
         bea.Api("/v1/entity/brainstorms/comments/create.php", ("idBrainstorm", id.ToString()), ("comment", "Hello from Bea"));
         run.LogIn("ada@example.com", "ada-pass");
         run.OpenLobby();

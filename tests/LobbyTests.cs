@@ -10,20 +10,12 @@ public class LobbyTests
 {
     static string Tomorrow => DateTime.Now.AddDays(1).ToString("dd-MM-yyyy");
 
-    /// <summary>Bea (the peer) organises a brainstorm that invites Ada (the player).</summary>
-    static int Invite(Peer bea, string name)
-    {
-        string created = bea.Api("/v1/entity/brainstorms/create.php", ("name", name), ("brainstormDate", "2030-01-02 13:05"),
-            ("idBrainstormBackground", "2"), ("participant", "[{\"idMb\":1,\"idBrRl\":3}]"), ("imageID", " "));
-        return (int)JObject.Parse(created)["idBrainstorm"];
-    }
-
     static PlayerRun InLobby(out Peer bea, params string[] invitations)
     {
         var run = new PlayerRun();
         run.UntilScene("Login");
         bea = new Peer(run.url, "bea@example.com", "bea-pass");
-        foreach (string name in invitations) Invite(bea, name);
+        foreach (string name in invitations) bea.Organise(name, 1, 3);
         run.LogIn("ada@example.com", "ada-pass");
         run.OpenLobby();
         return run;

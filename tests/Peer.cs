@@ -54,6 +54,11 @@ sealed class Peer : IDisposable
         return (string)JObject.Parse(body)["message"];
     }
 
+    /// <summary>Organises a brainstorm on 2 January 2030 at 13:05 UTC that invites one member with a role.</summary>
+    public JObject Organise(string name, int invited, int role)
+        => JObject.Parse(Api("/v1/entity/brainstorms/create.php", ("name", name), ("brainstormDate", "2030-01-02 13:05"),
+            ("idBrainstormBackground", "2"), ("participant", "[{\"idMb\":" + invited + ",\"idBrRl\":" + role + "}]"), ("imageID", " ")));
+
     public void Send(string action, string properties)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(new JObject { ["action"] = action, ["properties"] = properties }.ToString());

@@ -11,25 +11,7 @@ public class SectionTests
 
     static string At(float x, float y) => (960 + x * Unit) + " " + (540 + y * Unit);
 
-    static PlayerRun OnBoard(out Peer bea)
-    {
-        var run = new PlayerRun();
-        run.UntilScene("Login");
-        bea = new Peer(run.url, "bea@example.com", "bea-pass");
-        string created = bea.Api("/v1/entity/brainstorms/create.php", ("name", "Roadmap"), ("brainstormDate", "2030-01-02 13:05"),
-            ("idBrainstormBackground", "1"), ("participant", "[{\"idMb\":1,\"idBrRl\":2}]"), ("imageID", " "));
-        bea.Send("brainstorm joined", new JObject { ["code"] = (string)JObject.Parse(created)["code"] }.ToString());
-        run.LogIn("ada@example.com", "ada-pass");
-        run.OpenLobby();
-        run.Until(() => Player.Commands.Find("Canvas/Brainstorms/Brainstorm(Clone)") != null, "the widget");
-        run.Do("click Canvas/Brainstorms/Brainstorm(Clone)");
-        run.Do("click Canvas/RightPanel/Details/Invitation/Answer/Accept");
-        run.Until(() => Player.Commands.Find("Canvas/RightPanel/Details/Invitation/Join") != null, "the join button");
-        run.Do("click Canvas/RightPanel/Details/Invitation/Join");
-        run.UntilScene("Brainstorm-View");
-        run.Frames(2);
-        return run;
-    }
+    static PlayerRun OnBoard(out Peer bea) => BoardTests.OnBoard(out bea, out _);
 
     static void Pointer(PlayerRun run, string path, string from, params string[] to)
     {
