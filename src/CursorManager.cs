@@ -1,12 +1,10 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Holds the pointer images and which one is shown.
+/// Keeps which pointer image is shown.
 /// </summary>
 public class CursorManager : MonoBehaviour
 {
-    public List<Texture2D> cursors = new List<Texture2D>();
     public int currentCursor;
 
     public void SetCursor(int index)

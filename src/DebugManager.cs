@@ -1,10 +1,8 @@
-using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// The board's debug text.
+/// The board's debug panel.
 /// </summary>
 public class DebugManager : MonoBehaviour
 {
-    public TextMeshProUGUI debugText;
 }

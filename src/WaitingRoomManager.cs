@@ -5,5 +5,4 @@ using UnityEngine;
 /// </summary>
 public class WaitingRoomManager : MonoBehaviour
 {
-    public GameObject panel;
 }

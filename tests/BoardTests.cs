@@ -38,7 +38,7 @@ public class BoardTests
     {
         run.Do("click Canvas/NewNote");
         run.Do("type Canvas/Panels/CreateNote/Text " + text);
-        run.Do("click Canvas/Panels/CreateNote/Colours/Picker/Colour2");
+        run.Do("click Canvas/Panels/CreateNote/Colour2");
         run.Do("click Canvas/Panels/CreateNote/Shape1");
         run.Do("click Canvas/Panels/CreateNote/Confirm");
     }

@@ -255,9 +255,9 @@ namespace Player
             creator.switchAnonym.AddComponent<SwitchManager>();
             Ui.Button("Anonymous", creator.switchAnonym.transform, "Anonymous", () => { var s = creator.switchAnonym.GetComponent<SwitchManager>(); s.isOn = !s.isOn; });
             creator.colorPicker = Ui.Add<ColorPickerExampleScript>("Colours", creator.transform);
-            creator.colorPicker.picker = Ui.Go("Picker", creator.colorPicker.transform);
-            creator.colorPicker.preview = creator.notePreview;
-            ColourButtons(creator.colorPicker.picker.transform, creator.notePreview);
+            creator.colorPicker.picker = Ui.Go("Picker", creator.colorPicker.transform, false);
+            Ui.Button("Open", creator.colorPicker.transform, "More colours", () => creator.colorPicker.ChooseColorButtonClick(false));
+            ColourButtons(creator.transform, creator.notePreview);
             ShapeButtons(creator.transform, notes, creator.notePreview);
             creator.noteEffect = NoteEffect(creator.transform);
             creator.confirmBtn = Ui.Button("Confirm", creator.transform, "Publish", creator.Confirm);
