@@ -52,6 +52,8 @@ namespace Player
             selector.selectSubjectBorder = Ui.Go("Border", selector.transform);
             selector.selectSubjectBorder.AddComponent<FlexibleAnimationController>();
 
+            VoteParts(canvas, client, cameraController, selector);
+
             var sections = Ui.Go("SectionManager").AddComponent<SectionManager>();
             notes.sectionManager = sections;
             client.sectionManager = sections;

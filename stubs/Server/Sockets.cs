@@ -194,6 +194,43 @@ namespace Server
                 case "anonymous note":
                     if (from.room != null) ToAll(Others(from, c => c.room == from.room && c.member == from.room.organiser), action, properties);
                     break;
+                case "openRoomVote":
+                    if (from.room == null) break;
+                    from.room.vote = new JObject
+                    {
+                        ["phase"] = new JObject { ["votePhase"] = 0, ["remakeVotePhase"] = 0 }, ["participants"] = new JArray(),
+                        ["voteType"] = props["voteType"], ["modelType"] = props["modelType"], ["subjects"] = props["subjects"],
+                        ["stateVote"] = "waitingRoom", ["votes"] = new JArray(), ["results"] = new JArray(),
+                        ["timerMax"] = props["timerMax"], ["timerAct"] = props["timerMax"], ["idVoteViewer"] = props["idVoteViewer"], ["title"] = props["title"]
+                    };
+                    ToAll(Others(from, c => c.room == from.room), "roomVoteData", from.room.vote.ToString());
+                    break;
+                case "addVoteParticipant":
+                {
+                    var people = (JArray)from.room?.vote?["participants"];
+                    if (people == null) break;
+                    outgoing.Add((from, "waitingRoom", ""));
+                    foreach (JToken p in people) outgoing.Add((from, action, p.ToString()));
+                    people.Add(props);
+                    ToAll(clients.Where(c => c.room == from.room), action, properties);
+                    break;
+                }
+                case "removeVoteParticipant":
+                {
+                    var people = (JArray)from.room?.vote?["participants"];
+                    if (people == null) break;
+                    people.Where(p => (int)p["id"] == (int)props["id"]).ToList().ForEach(p => p.Remove());
+                    outgoing.Add((from, "closeWaitingRoom", ""));
+                    ToAll(Others(from, c => c.room == from.room), action, properties);
+                    break;
+                }
+                case "cancelVote":
+                    if (from.room?.vote == null) break;
+                    from.room.vote["stateVote"] = "close";
+                    ToAll(clients.Where(c => c.room == from.room), "roomVoteData", from.room.vote.ToString());
+                    ToAll(clients.Where(c => c.room == from.room), "closeWaitingRoom", "");
+                    from.room.vote = null;
+                    break;
                 case "get full json":
                     if (from.room != null && from.room.organiser == from.member)
                         outgoing.Add((from, "full json", new JArray(from.room.notes).ToString()));

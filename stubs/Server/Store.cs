@@ -42,6 +42,8 @@ namespace Server
         public readonly List<JObject> notes = new List<JObject>();
         public JObject Note(string id) => notes.FirstOrDefault(n => (string)n["id"] == id);
         public readonly List<JObject> sections = new List<JObject>();
+        /// <summary>The room's vote, from "openRoomVote" until it is cancelled.</summary>
+        public JObject vote;
     }
 
     public class Comment

@@ -1,0 +1,126 @@
+// Stand-in for the engine's player: the board's vote parts (the vote tool, subject selection, the
+// model picker with its type and timer dropdowns and title, the join notice, the waiting room, the
+// vote panel and its buttons).
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static partial class Scenes
+    {
+        static readonly Color chosen = new Color(0.3f, 0.75f, 0.4f);
+
+        static FlexibleAnimationController Animated(string name, Transform parent) => Ui.Add<FlexibleAnimationController>(name, parent);
+
+        static void VoteParts(Transform canvas, WS_ViewBrainstorm client, CameraController cameraController, SubjectSelector selector)
+        {
+            var vote = Ui.Go("Vote").AddComponent<VoteManager>();
+            client.voteManager = vote;
+            vote.wsClient = client;
+            vote.cameraController = cameraController;
+            vote.voteManagerData = vote.gameObject.AddComponent<VoteManager_Data>();
+            vote.animationControllerBackground = Animated("VoteBackground", canvas);
+            vote.subjectSelector = selector;
+            selector.voteManagerData = vote.voteManagerData;
+
+            var buttons = Ui.Add<ButtonsVoteManager>("VoteButtons", canvas);
+            buttons.animationControllerVoting = Animated("Voting", buttons.transform);
+            buttons.animationControllerSendComment = Animated("SendComment", buttons.transform);
+            buttons.animationControllerAskComment = Animated("AskComment", buttons.transform);
+            buttons.animationControllerShowComment = Animated("ShowComment", buttons.transform);
+            buttons.animationControllerResult = Animated("Result", buttons.transform);
+            buttons.animationControllerEnd = Animated("End", buttons.transform);
+
+            var phase = vote.gameObject.AddComponent<VotePhase>();
+            vote.votePhase = phase;
+            phase.voteManager = vote;
+            phase.buttonManager = buttons;
+
+            var tool = Ui.Add<VoteTool>("VoteTool", canvas);
+            vote.voteTool = tool;
+            tool.voteManager = vote;
+            tool.cameraController = cameraController;
+            tool.animationController = tool.gameObject.AddComponent<FlexibleAnimationController>();
+            tool.openVoteToolBtn = Ui.Button("Open", tool.transform, "Vote", tool.ToggleVisibleVoteTool);
+            phase.openVoteToolBtn = tool.openVoteToolBtn;
+            tool.menuDesactiveButton = Ui.Go("Menu", tool.transform, false);
+            tool.startCancelBtn = Ui.Button("StartCancel", tool.transform, "Start Vote", tool.OnClick);
+            tool.titleVote = Ui.Text("Title", tool.transform);
+
+            selector.validateBtn = Ui.Button("Validate", selector.selectSubjectBorder.transform, "Vote on these", selector.SetSubjectsFromSelection);
+            selector.validateBtn.onClick.AddPersistentListener(() => selector.ToggleSelectSubject(false));
+            selector.validateBtn.onClick.AddPersistentListener(phase.ShowModelPicker);
+            selector.selectSubjectBorder.transform.SetParent(canvas, false);
+
+            var picker = Ui.Add<ModelPicker>("ModelPicker", canvas);
+            vote.modelPicker = picker;
+            phase.modelSelectionObj = picker.gameObject;
+            picker.voteManager = vote;
+            picker.subjectSelector = selector;
+            picker.animationController = picker.gameObject.AddComponent<FlexibleAnimationController>();
+            picker.greenColor = chosen;
+            picker.modelImg = Ui.Add<Image>("Model", picker.transform).gameObject;
+            foreach (VoteModelType type in new[] { VoteModelType.KANO, VoteModelType.SWOT, VoteModelType.POID_TOP, VoteModelType.YN })
+            {
+                var model = Ui.Add<Model>(type.ToString(), picker.transform);
+                model.modelType = type;
+                model.modelPicker = picker;
+                model.modelImage = Sprites(type.ToString())[0];
+                model.button = model.gameObject.AddComponent<Image>();
+                model.text = Ui.Text("Label", model.transform, type.ToString());
+                model.lightDarkObject = StateColours(model.gameObject, LightDarkObject.Type.Image);
+                model.textLightDark = StateColours(model.text.gameObject, LightDarkObject.Type.Text);
+                picker.models.Add(model.gameObject);
+            }
+            picker.TypeDd = Ui.Dropdown("Type", picker.transform, new[] { "One by one", "All at once" });
+            picker.TimerDd = Ui.Dropdown("Timer", picker.transform, new[] { "30 s", "60 s", "120 s" });
+            picker.titleInput = Ui.Input("Title", picker.transform, "Title");
+            picker.validateButton = Ui.Button("Validate", picker.transform, "Validate", picker.ValidModel);
+            picker.validateButton.interactable = false;
+            Themed(picker.validateButton.gameObject, LightDarkObject.Type.Image, Color.white, Color.gray);
+            Themed(picker.validateButton.GetComponentInChildren<TextMeshProUGUI>().gameObject, LightDarkObject.Type.Text, Color.black, Color.white);
+            picker.cancelButton = Ui.Button("Cancel", picker.transform, "Cancel", picker.CancelModel);
+
+            var notice = Ui.Add<NotificationVote>("JoinNotice", canvas, false);
+            notice.voteManager = vote;
+            phase.notifJoinObj = notice.gameObject;
+            Ui.Button("Join", notice.transform, "Join the vote", notice.JoiningVote);
+
+            var room = Ui.Add<WaitingRoom>("WaitingRoom", canvas);
+            vote.waitingRoom = room;
+            phase.waitRoomObj = room.gameObject;
+            room.voteManagerData = vote.voteManagerData;
+            room.panel = Ui.Go("Users", room.transform).transform;
+            room.animationControllerShow = Animated("Show", room.transform);
+            room.animationControllerHide = Animated("Hide", room.transform);
+            GameObject user = Ui.Template("User");
+            var prop = user.AddComponent<UserWaitingProp>();
+            prop.imgUser = user.AddComponent<Image>();
+            prop.txtUserName = Ui.Text("Name", user.transform);
+            room.prefabUserRoom = user;
+            room.btnStart = Ui.Button("Start", room.transform, "Start", () => phase.ChangeVoteState("voting")).gameObject;
+            room.btnCancel = Ui.Button("Cancel", room.transform, "Cancel", phase.CancelVote).gameObject;
+            room.btnLeave = Ui.Button("Leave", room.transform, "Leave", phase.LeaveVote).gameObject;
+
+            var panel = Ui.Add<VotePanel>("VotePanel", canvas);
+            vote.votePanel = panel;
+            phase.votePanelObj = panel.gameObject;
+            panel.voteManager = vote;
+            panel.buttonManager = buttons;
+            panel.animationController = panel.gameObject.AddComponent<FlexibleAnimationController>();
+        }
+
+        /// <summary>A themed object with a second pair of colours for its chosen state.</summary>
+        static LightDarkObjectState StateColours(GameObject target, LightDarkObject.Type type)
+        {
+            var themed = target.AddComponent<LightDarkObjectState>();
+            Ui.Wire(themed, "objectType", type);
+            Ui.Wire(themed, "LightColor", type == LightDarkObject.Type.Text ? Color.black : Color.white);
+            Ui.Wire(themed, "darkColor", type == LightDarkObject.Type.Text ? Color.white : Color.gray);
+            Ui.Wire(themed, "secondLightColor", chosen);
+            Ui.Wire(themed, "secondDarkColor", chosen);
+            return themed;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 26: votes, with the organiser (Ada) and a participant (Bea) in the same room.</summary>
+public class VoteTests
+{
+    const float Unit = 1080 / 16f;
+
+    static void Click(PlayerRun run, string path, Vector3 world)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
+        run.Do($"press {path} {screen.x} {screen.y}");
+        run.Frames(1);
+        run.Do("release");
+        run.Frames(2);
+    }
+
+    static void Note(PlayerRun run, string text)
+    {
+        run.Do("click Canvas/NewNote");
+        run.Do("type Canvas/Panels/CreateNote/Text " + text);
+        run.Do("click Canvas/Panels/CreateNote/Confirm");
+        run.Frames(25);
+    }
+
+    [Fact]
+    public void OrganiserOpensAVoteOnSelectedNotesAndTheParticipantIsNoticedAndJoins()
+    {
+        using var run = BoardTests.OnBoard(out Peer bea, out string code, adaOrganises: true);
+        using (bea)
+        {
+            Note(run, "First");
+            run.Do("press Camera 600 300");
+            run.Frames(2);
+            run.Do("drag 300 300");
+            run.Frames(3);
+            run.Do("release");
+            run.Frames(2);
+            Note(run, "Second");
+            NoteGestion[] notes = Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(n => n.name == "note(Clone)").ToArray();
+
+            run.Do("click Canvas/VoteTool/Open");
+            run.Do("click Canvas/VoteTool/StartCancel");
+            run.Frames(2);
+            foreach (NoteGestion note in notes) Click(run, "Notes/note(Clone)", note.transform.position);
+            run.Do("click Canvas/Border/Validate");
+            Assert.Equal(new[] { "First", "Second" }, Object.FindFirstObjectByType<VoteManager_Data>().subjects.Select(s => s.name));
+
+            run.Do("click Canvas/ModelPicker/YN");
+            run.Do("pick Canvas/ModelPicker/Timer 0");
+            run.Do("type Canvas/ModelPicker/Title Pick one");
+            run.Do("click Canvas/ModelPicker/Validate");
+            run.Until(() => bea.Got("roomVoteData") != null, "Bea's notice");
+            JToken room = bea.Got("roomVoteData");
+            Assert.Equal("waitingRoom", (string)room["stateVote"]);
+            Assert.Equal(3, (int)room["modelType"]);
+            Assert.Equal(30, (int)room["timerMax"]);
+            Assert.Equal("Pick one", (string)room["title"]);
+
+            bea.Send("addVoteParticipant", new JObject { ["id"] = 2, ["name"] = "Bea" }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 2, "Bea in the waiting room");
+            Assert.Equal("Cancel Vote", PlayerRun.Text("Canvas/VoteTool/StartCancel/Label"));
+        }
+    }
+}
