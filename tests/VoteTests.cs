@@ -64,4 +64,66 @@ public class VoteTests
             Assert.Equal("Cancel Vote", PlayerRun.Text("Canvas/VoteTool/StartCancel/Label"));
         }
     }
+
+    /// <summary>Ada opens a vote on two notes with the model given; Bea joins its waiting room.</summary>
+    static PlayerRun VoteWithBea(string model, out Peer bea)
+    {
+        var run = BoardTests.OnBoard(out bea, out string code, adaOrganises: true);
+        Note(run, "First");
+        run.Do("press Camera 600 300");
+        run.Frames(2);
+        run.Do("drag 300 300");
+        run.Frames(3);
+        run.Do("release");
+        run.Frames(2);
+        Note(run, "Second");
+        run.Do("click Canvas/VoteTool/StartCancel");
+        run.Frames(2);
+        foreach (NoteGestion note in Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(n => n.name == "note(Clone)").ToArray())
+            Click(run, "Notes/note(Clone)", note.transform.position);
+        run.Do("click Canvas/Border/Validate");
+        run.Do("click Canvas/ModelPicker/" + model);
+        run.Do("click Canvas/ModelPicker/Validate");
+        bea.Send("addVoteParticipant", new JObject { ["id"] = 2, ["name"] = "Bea" }.ToString());
+        run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 2, "Bea in the waiting room");
+        return run;
+    }
+
+    static string BeaVote(JToken room, JToken data) => new JObject
+    {
+        ["idUser"] = 2, ["nameUser"] = "Bea", ["comment"] = "", ["voteData"] = data,
+        ["subject"] = room["subjects"][(int)room["phase"]["votePhase"]], ["phase"] = room["phase"]
+    }.ToString();
+
+    static JToken LastRoom(Peer bea) => JObject.Parse((string)bea.received.Last(m => (string)m["action"] == "roomVoteData")["properties"]);
+
+    [Fact]
+    public void YesNoVoteShowsBothVotesThenNextSubjectAndEnd()
+    {
+        using var run = VoteWithBea("YN", out Peer bea);
+        using (bea)
+        {
+            run.Do("click Canvas/WaitingRoom/Start");
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)") != null, "the subject box");
+            Assert.Equal("First", PlayerRun.Text("Canvas/VotePanel/Subject"));
+            run.Do("click Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)/Yes");
+            run.Until(() => (string)LastRoom(bea)["stateVote"] == "voting", "Bea's voting state");
+            bea.Send("newVote", BeaVote(LastRoom(bea), false));
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Result") != null, "the result");
+            Assert.Equal("1", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/Yes"));
+            Assert.Equal("1", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/No"));
+
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Result/Next");
+            run.Until(() => PlayerRun.Text("Canvas/VotePanel/Subject") == "Second", "the second subject");
+            run.Do("click Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)/No");
+            bea.Send("newVote", BeaVote(LastRoom(bea), false));
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Result") != null, "the second result");
+            Assert.Equal("2", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/No"));
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Result/End");
+            run.Until(() => (string)LastRoom(bea)["stateVote"] == "end", "the end");
+            Assert.Equal(2, LastRoom(bea)["results"].Count());
+        }
+    }
 }

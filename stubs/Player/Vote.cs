@@ -103,12 +103,73 @@ namespace Player
             room.btnCancel = Ui.Button("Cancel", room.transform, "Cancel", phase.CancelVote).gameObject;
             room.btnLeave = Ui.Button("Leave", room.transform, "Leave", phase.LeaveVote).gameObject;
 
+            buttons.validateVoteBtn = Ui.Button("ValidateVote", buttons.animationControllerVoting.transform, "Vote");
+            buttons.addCommentBtn = Ui.Button("AddComment", buttons.animationControllerVoting.transform, "Comment");
+            buttons.validateCommentBtn = Ui.Button("ValidateComment", buttons.animationControllerSendComment.transform, "Send");
+            buttons.askCommentBtn = Ui.Button("AskComment", buttons.animationControllerAskComment.transform, "Ask a comment");
+            buttons.showCommentBtn = Ui.Button("ShowComment", buttons.animationControllerShowComment.transform, "Show the comment");
+            Ui.Button("Remake", buttons.animationControllerResult.transform, "Vote again", () => phase.ChangeVoteState("remake"));
+            Ui.Button("Next", buttons.animationControllerResult.transform, "Next subject", () => phase.ChangeVoteState("next"));
+            Ui.Button("End", buttons.animationControllerResult.transform, "End", () => phase.ChangeVoteState("end"));
+
             var panel = Ui.Add<VotePanel>("VotePanel", canvas);
             vote.votePanel = panel;
             phase.votePanelObj = panel.gameObject;
             panel.voteManager = vote;
             panel.buttonManager = buttons;
             panel.animationController = panel.gameObject.AddComponent<FlexibleAnimationController>();
+            buttons.validateVoteBtn.onClick.AddPersistentListener(panel.TryValidVote);
+            panel.subjectNameTxt = Ui.Text("Subject", panel.transform);
+            panel.timerTxt = Ui.Text("Timer", panel.transform).gameObject;
+            panel.stillVotingTxt = Ui.Text("StillVoting", panel.transform).gameObject;
+            panel.dropdownSubjectObj = Ui.Dropdown("Subjects", panel.transform, new string[0]).gameObject;
+            panel.categorieParent = Ui.Go("Models", panel.transform).transform;
+            panel.userScroll = Ui.Go("UserScroll", panel.transform);
+            panel.userBubbleManager = Ui.Add<UserBubbleManager>("Bubbles", panel.userScroll.transform);
+            GameObject bubble = Ui.Template("UserBubble");
+            var userBubble = bubble.AddComponent<UserBubble>();
+            userBubble.imgUser = bubble.AddComponent<Image>();
+            userBubble.highlightImg = Ui.Add<Image>("Highlight", bubble.transform);
+            userBubble.iconComment = Ui.Go("CommentIcon", bubble.transform, false);
+            panel.userBubbleManager.prefabUserBubble = bubble;
+            var touch = Ui.Add<TouchDetector>("TouchDetector", panel.transform, false);
+            touch.votePanel = panel;
+            touch.userBubbleManager = panel.userBubbleManager;
+            panel.touchDetector = touch.gameObject;
+
+            var comment = Ui.Add<CommentManager>("Comment", panel.transform);
+            panel.commentManager = comment;
+            client.commentManager = comment;
+            comment.votePanel = panel;
+            comment.buttonManager = buttons;
+            comment.commentInputField = Ui.Input("Input", comment.transform, "Your comment");
+            comment.userComment = Ui.Go("UserComment", comment.transform, false);
+            comment.askCommentPanel = Ui.Go("AskPanel", comment.transform, false);
+            comment.askCommentSubjectTxt = Ui.Text("Subject", comment.askCommentPanel.transform);
+            comment.askCommentInputField = Ui.Input("Input", comment.askCommentPanel.transform, "Your comment");
+
+            panel.categories.Add(new Categorie { name = "YN", prefab = YesNo() });
+        }
+
+        /// <summary>The yes/no model: a box a subject with its two answers, and the counts.</summary>
+        static GameObject YesNo()
+        {
+            GameObject model = Ui.Template("YN");
+            var yn = model.AddComponent<VoteBool>();
+            yn.parentSpawn = Ui.Go("Subjects", model.transform).transform;
+            yn.resultPanel = Ui.Go("Result", model.transform, false);
+            yn.yesTxt = Ui.Text("Yes", yn.resultPanel.transform);
+            yn.noTxt = Ui.Text("No", yn.resultPanel.transform);
+            GameObject name = Ui.Template("UsernameBubble");
+            Ui.Text("Name", name.transform);
+            yn.prefabUsernameBubble = name;
+            GameObject box = Ui.Template("SubjectBox");
+            var behavior = box.AddComponent<BoolVoteBehavior>();
+            behavior.subjectText = Ui.Text("Subject", box.transform);
+            Ui.Button("Yes", box.transform, "Yes", behavior.AnswerYes);
+            Ui.Button("No", box.transform, "No", behavior.AnswerNo);
+            yn.prefabSubjectBox = box;
+            return model;
         }
 
         /// <summary>A themed object with a second pair of colours for its chosen state.</summary>

@@ -224,6 +224,33 @@ namespace Server
                     ToAll(Others(from, c => c.room == from.room), action, properties);
                     break;
                 }
+                case "changeVoteState":
+                {
+                    JObject vote = from.room?.vote;
+                    string state = (string)props["stateVote"];
+                    if (vote == null) break;
+                    var votes = (JArray)vote["votes"];
+                    if (state != "voting" && votes.Count > 0) ((JArray)vote["results"]).Add(votes.DeepClone());
+                    if (state == "remake") vote["phase"]["remakeVotePhase"] = (int)vote["phase"]["remakeVotePhase"] + 1;
+                    if (state == "next") vote["phase"] = new JObject { ["votePhase"] = (int)vote["phase"]["votePhase"] + 1, ["remakeVotePhase"] = 0 };
+                    vote["votes"] = new JArray();
+                    vote["stateVote"] = state;
+                    vote["timerAct"] = vote["timerMax"];
+                    ToAll(clients.Where(c => c.room == from.room), "roomVoteData", vote.ToString());
+                    break;
+                }
+                case "newVote":
+                {
+                    JObject vote = from.room?.vote;
+                    if (vote == null) break;
+                    var votes = (JArray)vote["votes"];
+                    votes.Add(props);
+                    ToAll(clients.Where(c => c.room == from.room), "stillVoting", votes.Count.ToString());
+                    if (votes.Count < ((JArray)vote["participants"]).Count) break;
+                    vote["stateVote"] = "result";
+                    ToAll(clients.Where(c => c.room == from.room), "roomVoteData", vote.ToString());
+                    break;
+                }
                 case "cancelVote":
                     if (from.room?.vote == null) break;
                     from.room.vote["stateVote"] = "close";
