@@ -84,6 +84,8 @@ public class VoteTests
         run.Do("click Canvas/Border/Validate");
         run.Do("click Canvas/ModelPicker/" + model);
         run.Do("click Canvas/ModelPicker/Validate");
+        Peer participant = bea;
+        run.Until(() => participant.Got("roomVoteData") != null, "Bea's notice");
         bea.Send("addVoteParticipant", new JObject { ["id"] = 2, ["name"] = "Bea" }.ToString());
         run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 2, "Bea in the waiting room");
         return run;
