@@ -128,4 +128,27 @@ public class VoteTests
             Assert.Equal(2, LastRoom(bea)["results"].Count());
         }
     }
+
+    [Theory]
+    [InlineData("POID_TOP", "Top", "1")]
+    [InlineData("SWOT", "Threats", "[3]")]
+    public void ChoiceVotesAreCountedPerChoice(string model, string choice, string beaVote)
+    {
+        using var run = VoteWithBea(model, out Peer bea);
+        using (bea)
+        {
+            run.Do("click Canvas/WaitingRoom/Start");
+            string path = "Canvas/VotePanel/Models/" + model + "(Clone)/";
+            run.Until(() => Player.Commands.Find(path + choice) != null, "the choices");
+            run.Do("click " + path + choice);
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
+            run.Until(() => bea.received.Count(m => (string)m["action"] == "stillVoting") == 1, "Ada's vote");
+            bea.Send("newVote", BeaVote(LastRoom(bea), JToken.Parse(beaVote)));
+            run.Until(() => (string)LastRoom(bea)["stateVote"] == "result", "the result");
+            run.Frames(20);
+            Assert.Equal("2", PlayerRun.Text(path + choice + "/Count"));
+            Assert.Equal(beaVote, LastRoom(bea)["votes"][0]["voteData"].ToString(Newtonsoft.Json.Formatting.None));
+        }
+    }
 }

@@ -149,6 +149,31 @@ namespace Player
             comment.askCommentInputField = Ui.Input("Input", comment.askCommentPanel.transform, "Your comment");
 
             panel.categories.Add(new Categorie { name = "YN", prefab = YesNo() });
+            panel.categories.Add(new Categorie { name = "POID_TOP", prefab = Choices<VoteOneChoice>("POID_TOP", "Poids", "Top") });
+            panel.categories.Add(new Categorie { name = "SWOT", prefab = Choices<VoteMultipleChoice>("SWOT", "Strengths", "Weaknesses", "Opportunities", "Threats") });
+        }
+
+        /// <summary>A model whose choices are buttons that count their votes.</summary>
+        static GameObject Choices<T>(string name, params string[] labels) where T : VoteOneChoice
+        {
+            GameObject model = Ui.Template(name);
+            var choices = model.AddComponent<T>();
+            choices.choices = new System.Collections.Generic.List<GameObject>();
+            foreach (string label in labels)
+            {
+                var choice = Ui.Add<VoteChoice>(label, model.transform);
+                choice.gameObject.AddComponent<Image>();
+                Ui.Text("Label", choice.transform, label);
+                choice.nbVoteTxt = Ui.Text("Count", choice.transform, "0");
+                choice.rt = (RectTransform)choice.transform;
+                choice.rtParent = (RectTransform)model.transform;
+                choice.animationController = choice.gameObject.AddComponent<FlexibleAnimationController>();
+                choices.choices.Add(choice.gameObject);
+            }
+            GameObject bubble = Ui.Template("UsernameBubble");
+            Ui.Text("Name", bubble.transform);
+            choices.prefabUsernameBubble = bubble;
+            return model;
         }
 
         /// <summary>The yes/no model: a box a subject with its two answers, and the counts.</summary>
