@@ -151,4 +151,26 @@ public class VoteTests
             Assert.Equal(beaVote, LastRoom(bea)["votes"][0]["voteData"].ToString(Newtonsoft.Json.Formatting.None));
         }
     }
+
+    [Fact]
+    public void KanoTokensShowEachVoteAndTheirAverage()
+    {
+        using var run = VoteWithBea("KANO", out Peer bea);
+        using (bea)
+        {
+            run.Do("click Canvas/WaitingRoom/Start");
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/KANO(Clone)") != null, "the board");
+            run.Do("press Canvas/VotePanel/Models/KANO(Clone) 100 200");
+            run.Do("release");
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
+            run.Until(() => bea.received.Count(m => (string)m["action"] == "stillVoting") == 1, "Ada's vote");
+            bea.Send("newVote", BeaVote(LastRoom(bea), new JObject { ["x"] = -0.5, ["y"] = 0.5 }));
+            run.Until(() => (string)LastRoom(bea)["stateVote"] == "result", "the result");
+            run.Frames(5);
+            Transform board = Player.Commands.Find("Canvas/VotePanel/Models/KANO(Clone)").transform;
+            Assert.Equal(2, board.GetComponentsInChildren<VoteToken>().Length);
+            Assert.NotNull(board.Find("VoteResult(Clone)"));
+        }
+    }
 }

@@ -16,6 +16,7 @@ namespace Player
     {
         readonly TextWriter output;
         GameObject hovered, pressed;
+        Vector2 pressPoint;
 
         public Commands(TextWriter output) { this.output = output; }
 
@@ -121,6 +122,7 @@ namespace Player
             Input.mousePosition = position;
             Input.SetMouseButton(0, true);
             pressed = target;
+            pressPoint = position;
             PointerEventData data = Pointer(position);
             Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             Trigger(target, EventTriggerType.PointerDown, data);
@@ -148,6 +150,8 @@ namespace Player
             Send<IEndDragHandler>(pressed, h => h.OnEndDrag(data));
             Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
             Trigger(pressed, EventTriggerType.PointerUp, data);
+            // Let go where it was pressed: that is a click there.
+            if (data.position == pressPoint) Send<IPointerClickHandler>(pressed, h => h.OnPointerClick(data));
             pressed = null;
         }
 

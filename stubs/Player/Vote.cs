@@ -149,8 +149,34 @@ namespace Player
             comment.askCommentInputField = Ui.Input("Input", comment.askCommentPanel.transform, "Your comment");
 
             panel.categories.Add(new Categorie { name = "YN", prefab = YesNo() });
+            panel.categories.Add(new Categorie { name = "KANO", prefab = Kano() });
             panel.categories.Add(new Categorie { name = "POID_TOP", prefab = Choices<VoteOneChoice>("POID_TOP", "Poids", "Top") });
             panel.categories.Add(new Categorie { name = "SWOT", prefab = Choices<VoteMultipleChoice>("SWOT", "Strengths", "Weaknesses", "Opportunities", "Threats") });
+        }
+
+        /// <summary>The KANO board: a click places the token; results show every token and their average.</summary>
+        static GameObject Kano()
+        {
+            GameObject model = Ui.Template("KANO");
+            var board = model.AddComponent<VotePosition>();
+            board.image = model.AddComponent<Image>();
+            board.rectTransform = (RectTransform)model.transform;
+            board.rectTransform.sizeDelta = new Vector2(500, 500);
+            board.sprites = Sprites("token", "highlighted").ToArray();
+            GameObject token = Ui.Template("VoteToken");
+            token.AddComponent<Image>();
+            var voteToken = token.AddComponent<VoteToken>();
+            voteToken.text = Ui.Text("Count", token.transform);
+            voteToken.curveAppear = new AnimationCurve();
+            voteToken.curveDisappear = new AnimationCurve();
+            board.prefabVoteToken = token;
+            GameObject average = Ui.Template("VoteResult");
+            average.AddComponent<Image>();
+            board.prefabVoteResult = average;
+            GameObject bubble = Ui.Template("UsernameBubble");
+            Ui.Text("Name", bubble.transform);
+            board.prefabUsernameBubble = bubble;
+            return model;
         }
 
         /// <summary>A model whose choices are buttons that count their votes.</summary>
