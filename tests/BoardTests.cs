@@ -9,13 +9,13 @@ using Xunit;
 public class BoardTests
 {
     /// <summary>Ada (the player) joins a brainstorm that Bea organises; Bea joins the room too.</summary>
-    internal static PlayerRun OnBoard(out Peer bea, out string code, System.Action<Peer> before = null, bool adaOrganises = false)
+    internal static PlayerRun OnBoard(out Peer bea, out string code, System.Action<Peer> before = null, bool adaOrganises = false, int adaRole = 2)
     {
         var run = new PlayerRun();
         run.UntilScene("Login");
         bea = new Peer(run.url, "bea@example.com", "bea-pass");
         using Peer organiser = adaOrganises ? new Peer(run.url, "ada@example.com", "ada-pass") : null;
-        JObject created = (organiser ?? bea).Organise("Roadmap", adaOrganises ? 2 : 1, 2);
+        JObject created = (organiser ?? bea).Organise("Roadmap", adaOrganises ? 2 : 1, adaOrganises ? 2 : adaRole);
         code = (string)created["code"];
         if (adaOrganises) bea.Api("/v1/entity/brainstorms/participants/updateInvState.php", ("idBrainstorm", (string)created["idBrainstorm"]), ("idInvState", "2"));
         bea.Send("brainstorm joined", new JObject { ["code"] = code }.ToString());

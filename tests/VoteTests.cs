@@ -173,4 +173,37 @@ public class VoteTests
             Assert.NotNull(board.Find("VoteResult(Clone)"));
         }
     }
+
+    [Fact]
+    public void ParticipantJoinsLeavesRejoinsVotesWhenTimeRunsOutAndSendsTheAskedComment()
+    {
+        using var run = BoardTests.OnBoard(out Peer bea, out string code, adaRole: 3);
+        using (bea)
+        {
+            var subjects = new JArray(new JObject { ["id"] = 0, ["name"] = "Only" });
+            bea.Send("openRoomVote", new JObject { ["voteType"] = "OBO", ["modelType"] = 3, ["subjects"] = subjects, ["timerMax"] = 2, ["idVoteViewer"] = -1, ["title"] = "Quick" }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/JoinNotice") != null, "the join notice");
+            run.Do("click Canvas/JoinNotice/Join");
+            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 1, "Ada in the waiting room");
+            run.Do("click Canvas/WaitingRoom/Leave");
+            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 0, "Ada out of the waiting room");
+            Assert.Equal(VoteTime.CLOSE, Object.FindFirstObjectByType<VotePhase>().voteTime);
+            run.Until(() => Player.Commands.Find("Canvas/JoinNotice") != null, "the notice again");
+            run.Do("click Canvas/JoinNotice/Join");
+            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 1, "Ada back");
+
+            bea.Send("changeVoteState", new JObject { ["stateVote"] = "voting" }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)") != null, "the subject box");
+            run.Do("click Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)/Yes");
+            run.Until(() => Object.FindFirstObjectByType<VotePhase>().voteTime == VoteTime.RESULT, "the time to run out");
+            Assert.Equal("1", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/Yes"));
+
+            bea.Send("askComment", new JObject { ["idUser"] = 1, ["idSubject"] = 0, ["remakePhase"] = 0 }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Comment/AskPanel") != null, "the question");
+            run.Do("type Canvas/VotePanel/Comment/AskPanel/Input Because");
+            run.Do("click Canvas/VotePanel/Comment/AskPanel/Send");
+            run.Until(() => bea.Got("sendComment") != null, "the comment");
+            Assert.Equal("Because", (string)bea.Got("sendComment")["comment"]);
+        }
+    }
 }

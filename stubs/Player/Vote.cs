@@ -148,6 +148,14 @@ namespace Player
             comment.askCommentSubjectTxt = Ui.Text("Subject", comment.askCommentPanel.transform);
             comment.askCommentInputField = Ui.Input("Input", comment.askCommentPanel.transform, "Your comment");
 
+            buttons.addCommentBtn.onClick.AddPersistentListener(comment.ShowCommentInput);
+            buttons.validateCommentBtn.onClick.AddPersistentListener(comment.ValidateComment);
+            comment.commentInputField.onValueChanged.AddPersistentListener(_ => comment.OnCommentInputFieldChange());
+            buttons.askCommentBtn.onClick.AddPersistentListener(panel.AskComment);
+            buttons.showCommentBtn.onClick.AddPersistentListener(comment.ShowUserComment);
+            Ui.Text("Text", comment.userComment.transform);
+            Ui.Button("Send", comment.askCommentPanel.transform, "Send", comment.ValidateAskComment);
+
             panel.categories.Add(new Categorie { name = "YN", prefab = YesNo() });
             panel.categories.Add(new Categorie { name = "KANO", prefab = Kano() });
             panel.categories.Add(new Categorie { name = "POID_TOP", prefab = Choices<VoteOneChoice>("POID_TOP", "Poids", "Top") });

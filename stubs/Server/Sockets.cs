@@ -220,8 +220,10 @@ namespace Server
                     var people = (JArray)from.room?.vote?["participants"];
                     if (people == null) break;
                     people.Where(p => (int)p["id"] == (int)props["id"]).ToList().ForEach(p => p.Remove());
+                    ToAll(clients.Where(c => c.room == from.room), action, properties);
                     outgoing.Add((from, "closeWaitingRoom", ""));
-                    ToAll(Others(from, c => c.room == from.room), action, properties);
+                    // The room is still open to the one who left: the notice comes back.
+                    if ((string)from.room.vote["stateVote"] == "waitingRoom") outgoing.Add((from, "roomVoteData", from.room.vote.ToString()));
                     break;
                 }
                 case "changeVoteState":
@@ -249,6 +251,29 @@ namespace Server
                     if (votes.Count < ((JArray)vote["participants"]).Count) break;
                     vote["stateVote"] = "result";
                     ToAll(clients.Where(c => c.room == from.room), "roomVoteData", vote.ToString());
+                    break;
+                }
+                case "newTimeElapsed":
+                {
+                    JObject vote = from.room?.vote;
+                    if (vote == null || (string)vote["stateVote"] == "result" || (string)vote["stateVote"] == "end") break;
+                    vote["timerAct"] = props["time"];
+                    if ((int)props["time"] > 0) break;
+                    vote["stateVote"] = "result";
+                    ToAll(clients.Where(c => c.room == from.room), "roomVoteData", vote.ToString());
+                    break;
+                }
+                case "askComment":
+                    ToAll(Others(from, c => c.room == from.room && c.member.idMember == (int)props["idUser"]), action, properties);
+                    break;
+                case "sendComment":
+                {
+                    JObject vote = from.room?.vote;
+                    if (vote == null) break;
+                    foreach (JToken v in vote["votes"].Concat(vote["results"].SelectMany(r => r)))
+                        if ((int)v["idUser"] == (int)props["idUser"] && (int)v["subject"]["id"] == (int)props["idSubject"]
+                            && (int)v["phase"]["remakeVotePhase"] == (int)props["remakePhase"]) v["comment"] = props["comment"];
+                    ToAll(clients.Where(c => c.room == from.room), action, properties);
                     break;
                 }
                 case "cancelVote":
