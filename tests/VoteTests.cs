@@ -100,7 +100,7 @@ public class VoteTests
     static JToken LastRoom(Peer bea) => JObject.Parse((string)bea.received.Last(m => (string)m["action"] == "roomVoteData")["properties"]);
 
     [Fact]
-    public void YesNoVoteShowsBothVotesThenNextSubjectAndEnd()
+    public void YesNoVoteShowsBothVotesThenReVoteNextSubjectAndEnd()
     {
         using var run = VoteWithBea("YN", out Peer bea);
         using (bea)
@@ -116,6 +116,15 @@ public class VoteTests
             Assert.Equal("1", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/No"));
 
             run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Result/Remake");
+            run.Until(() => (string)LastRoom(bea)["stateVote"] == "remake", "the re-vote");
+            Assert.Equal(1, (int)LastRoom(bea)["phase"]["remakeVotePhase"]);
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)") != null, "the subject box again");
+            run.Do("click Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)/Yes");
+            bea.Send("newVote", BeaVote(LastRoom(bea), true));
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Result") != null, "the re-vote's result");
+            Assert.Equal("2", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/Yes"));
+            run.Frames(10);
             run.Do("click Canvas/VoteButtons/Result/Next");
             run.Until(() => PlayerRun.Text("Canvas/VotePanel/Subject") == "Second", "the second subject");
             run.Do("click Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)/No");
@@ -125,7 +134,7 @@ public class VoteTests
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Result/End");
             run.Until(() => (string)LastRoom(bea)["stateVote"] == "end", "the end");
-            Assert.Equal(2, LastRoom(bea)["results"].Count());
+            Assert.Equal(3, LastRoom(bea)["results"].Count());
         }
     }
 
