@@ -135,6 +135,18 @@ public class VoteTests
             run.Do("click Canvas/VoteButtons/Result/End");
             run.Until(() => (string)LastRoom(bea)["stateVote"] == "end", "the end");
             Assert.Equal(3, LastRoom(bea)["results"].Count());
+
+            run.Frames(10);
+            run.Do("click Canvas/VotePanel/Close");
+            run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)") != null, "the result panel");
+            Assert.Equal("Start Vote", PlayerRun.Text("Canvas/VoteTool/StartCancel/Label"));
+            JToken panel = bea.Got("newVoteViewer");
+            Assert.Equal(3, panel["results"].Count());
+            run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Icons/Icon(Clone)");
+            run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)/Viewers/VoteViewer(Clone)/VotePanel/Models/YN(Clone)/Result") != null, "the results in the panel");
+            run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Delete");
+            run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)") == null, "the panel to go");
+            run.Until(() => bea.Got("removeVoteViewer") != null, "Bea's removal");
         }
     }
 

@@ -24,13 +24,7 @@ namespace Player
             vote.subjectSelector = selector;
             selector.voteManagerData = vote.voteManagerData;
 
-            var buttons = Ui.Add<ButtonsVoteManager>("VoteButtons", canvas);
-            buttons.animationControllerVoting = Animated("Voting", buttons.transform);
-            buttons.animationControllerSendComment = Animated("SendComment", buttons.transform);
-            buttons.animationControllerAskComment = Animated("AskComment", buttons.transform);
-            buttons.animationControllerShowComment = Animated("ShowComment", buttons.transform);
-            buttons.animationControllerResult = Animated("Result", buttons.transform);
-            buttons.animationControllerEnd = Animated("End", buttons.transform);
+            ButtonsVoteManager buttons = Buttons(canvas);
 
             var phase = vote.gameObject.AddComponent<VotePhase>();
             vote.votePhase = phase;
@@ -103,22 +97,50 @@ namespace Player
             room.btnCancel = Ui.Button("Cancel", room.transform, "Cancel", phase.CancelVote).gameObject;
             room.btnLeave = Ui.Button("Leave", room.transform, "Leave", phase.LeaveVote).gameObject;
 
+            Ui.Button("Remake", buttons.animationControllerResult.transform, "Vote again", () => phase.ChangeVoteState("remake"));
+            Ui.Button("Next", buttons.animationControllerResult.transform, "Next subject", () => phase.ChangeVoteState("next"));
+            Ui.Button("End", buttons.animationControllerResult.transform, "End", () => phase.ChangeVoteState("end"));
+
+            VotePanel panel = Panel(canvas, vote, buttons);
+            vote.votePanel = panel;
+            phase.votePanelObj = panel.gameObject;
+            client.commentManager = panel.commentManager;
+            buttons.validateVoteBtn.onClick.AddPersistentListener(panel.TryValidVote);
+            buttons.askCommentBtn.onClick.AddPersistentListener(panel.AskComment);
+
+            var viewers = Ui.Add<VoteViewerCollector>("VoteViewers", canvas);
+            vote.voteViewerCollector = viewers;
+            viewers.voteManager = vote;
+            viewers.wsClient = client;
+            viewers.parentVoteViewer = viewers.transform;
+            viewers.prefabVoteViewerManager = ViewerTemplate(vote);
+            Ui.Button("Close", panel.transform, "Close the vote", panel.CloseVote);
+        }
+
+        static ButtonsVoteManager Buttons(Transform parent)
+        {
+            var buttons = Ui.Add<ButtonsVoteManager>("VoteButtons", parent);
+            buttons.animationControllerVoting = Animated("Voting", buttons.transform);
+            buttons.animationControllerSendComment = Animated("SendComment", buttons.transform);
+            buttons.animationControllerAskComment = Animated("AskComment", buttons.transform);
+            buttons.animationControllerShowComment = Animated("ShowComment", buttons.transform);
+            buttons.animationControllerResult = Animated("Result", buttons.transform);
+            buttons.animationControllerEnd = Animated("End", buttons.transform);
             buttons.validateVoteBtn = Ui.Button("ValidateVote", buttons.animationControllerVoting.transform, "Vote");
             buttons.addCommentBtn = Ui.Button("AddComment", buttons.animationControllerVoting.transform, "Comment");
             buttons.validateCommentBtn = Ui.Button("ValidateComment", buttons.animationControllerSendComment.transform, "Send");
             buttons.askCommentBtn = Ui.Button("AskComment", buttons.animationControllerAskComment.transform, "Ask a comment");
             buttons.showCommentBtn = Ui.Button("ShowComment", buttons.animationControllerShowComment.transform, "Show the comment");
-            Ui.Button("Remake", buttons.animationControllerResult.transform, "Vote again", () => phase.ChangeVoteState("remake"));
-            Ui.Button("Next", buttons.animationControllerResult.transform, "Next subject", () => phase.ChangeVoteState("next"));
-            Ui.Button("End", buttons.animationControllerResult.transform, "End", () => phase.ChangeVoteState("end"));
+            return buttons;
+        }
 
-            var panel = Ui.Add<VotePanel>("VotePanel", canvas);
-            vote.votePanel = panel;
-            phase.votePanelObj = panel.gameObject;
+        /// <summary>A vote panel with its four models, user bubbles and comment parts (the board's, and each result panel's).</summary>
+        static VotePanel Panel(Transform parent, VoteManager vote, ButtonsVoteManager buttons)
+        {
+            var panel = Ui.Add<VotePanel>("VotePanel", parent);
             panel.voteManager = vote;
             panel.buttonManager = buttons;
             panel.animationController = panel.gameObject.AddComponent<FlexibleAnimationController>();
-            buttons.validateVoteBtn.onClick.AddPersistentListener(panel.TryValidVote);
             panel.subjectNameTxt = Ui.Text("Subject", panel.transform);
             panel.timerTxt = Ui.Text("Timer", panel.transform).gameObject;
             panel.stillVotingTxt = Ui.Text("StillVoting", panel.transform).gameObject;
@@ -139,7 +161,6 @@ namespace Player
 
             var comment = Ui.Add<CommentManager>("Comment", panel.transform);
             panel.commentManager = comment;
-            client.commentManager = comment;
             comment.votePanel = panel;
             comment.buttonManager = buttons;
             comment.commentInputField = Ui.Input("Input", comment.transform, "Your comment");
@@ -151,7 +172,6 @@ namespace Player
             buttons.addCommentBtn.onClick.AddPersistentListener(comment.ShowCommentInput);
             buttons.validateCommentBtn.onClick.AddPersistentListener(comment.ValidateComment);
             comment.commentInputField.onValueChanged.AddPersistentListener(_ => comment.OnCommentInputFieldChange());
-            buttons.askCommentBtn.onClick.AddPersistentListener(panel.AskComment);
             buttons.showCommentBtn.onClick.AddPersistentListener(comment.ShowUserComment);
             Ui.Text("Text", comment.userComment.transform);
             Ui.Button("Send", comment.askCommentPanel.transform, "Send", comment.ValidateAskComment);
@@ -160,6 +180,33 @@ namespace Player
             panel.categories.Add(new Categorie { name = "KANO", prefab = Kano() });
             panel.categories.Add(new Categorie { name = "POID_TOP", prefab = Choices<VoteOneChoice>("POID_TOP", "Poids", "Top") });
             panel.categories.Add(new Categorie { name = "SWOT", prefab = Choices<VoteMultipleChoice>("SWOT", "Strengths", "Weaknesses", "Opportunities", "Threats") });
+            return panel;
+        }
+
+        /// <summary>The result panel left on the board: its icons, one per vote, open that vote's results.</summary>
+        static GameObject ViewerTemplate(VoteManager vote)
+        {
+            GameObject manager = Ui.Template("VoteViewerManager");
+            var viewerManager = manager.AddComponent<VoteViewerManager>();
+            viewerManager.textTitle = Ui.Text("Title", manager.transform);
+            viewerManager.iconParent = Ui.Go("Icons", manager.transform).transform;
+            Ui.Add<VoteViewerNewVote>("NewVote", viewerManager.iconParent);
+            viewerManager.voteViewerParent = Ui.Go("Viewers", manager.transform).transform;
+            viewerManager.deleteVoteViewer = Ui.Button("Delete", manager.transform, "Remove", viewerManager.RemoveVoteViewer);
+            viewerManager.voteViewerMovement = Ui.Add<VoteViewerMovement>("Handle", manager.transform);
+            viewerManager.voteViewerMovement.voteViewerManager = viewerManager;
+            viewerManager.margin = 0.8f;
+            GameObject icon = Ui.Template("Icon");
+            var iconViewer = icon.AddComponent<IconVoteViewer>();
+            iconViewer.voteIcon = icon.AddComponent<Image>();
+            iconViewer.listIcon = Sprites("swot", "kano", "yn");
+            viewerManager.prefabIconVoteViewer = icon;
+            GameObject viewer = Ui.Template("VoteViewer");
+            viewer.AddComponent<FlexibleAnimationController>();
+            var voteViewer = viewer.AddComponent<VoteViewer>();
+            voteViewer.votePanel = Panel(viewer.transform, vote, Buttons(viewer.transform));
+            viewerManager.prefabVoteViewer = viewer;
+            return manager;
         }
 
         /// <summary>The KANO board: a click places the token; results show every token and their average.</summary>

@@ -157,6 +157,7 @@ namespace Server
                     if (b.organiser == from.member) outgoing.Add((from, "BeAdministrator", ""));
                     foreach (JObject section in b.sections) outgoing.Add((from, "new section", section.ToString()));
                     foreach (JObject note in b.notes) outgoing.Add((from, "new note", note.ToString()));
+                    foreach (JObject viewer in b.viewers) outgoing.Add((from, "getVoteViewers", viewer.ToString()));
                     break;
                 }
                 case "new section":
@@ -276,6 +277,48 @@ namespace Server
                     ToAll(clients.Where(c => c.room == from.room), action, properties);
                     break;
                 }
+                case "closeVote":
+                {
+                    JObject vote = from.room?.vote;
+                    if (vote == null) break;
+                    var results = (JArray)vote["results"];
+                    if (((JArray)vote["votes"]).Count > 0) results.Add(vote["votes"].DeepClone());
+                    JObject viewer = from.room.viewers.FirstOrDefault(v => (int)v["id"] == (int)vote["idVoteViewer"]);
+                    if (viewer == null)
+                    {
+                        viewer = new JObject { ["id"] = from.room.nextViewer++, ["subjects"] = vote["subjects"], ["position"] = new JObject { ["x"] = props["x"], ["y"] = props["y"] }, ["title"] = vote["title"], ["votes"] = new JArray() };
+                        from.room.viewers.Add(viewer);
+                    }
+                    var shown = new JObject { ["id"] = from.room.nextViewer++, ["modelTypeSelected"] = vote["modelType"], ["participants"] = vote["participants"], ["results"] = results };
+                    ((JArray)viewer["votes"]).Add(shown);
+                    var emit = new JObject
+                    {
+                        ["idVoteViewerManager"] = viewer["id"], ["position"] = viewer["position"], ["subjects"] = viewer["subjects"], ["title"] = viewer["title"],
+                        ["idVoteViewer"] = shown["id"], ["results"] = results, ["participants"] = vote["participants"], ["modelTypeSelected"] = vote["modelType"]
+                    };
+                    vote["stateVote"] = "close";
+                    foreach (Client c in clients.Where(c => c.room == from.room))
+                    {
+                        outgoing.Add((c, "newVoteViewer", emit.ToString()));
+                        outgoing.Add((c, "closeWaitingRoom", ""));
+                        outgoing.Add((c, "roomVoteData", vote.ToString()));
+                    }
+                    from.room.vote = null;
+                    break;
+                }
+                case "moveVoteViewer":
+                {
+                    JObject viewer = from.room?.viewers.FirstOrDefault(v => (int)v["id"] == (int)props["id"]);
+                    if (viewer == null) break;
+                    viewer["position"] = props["position"];
+                    ToAll(Others(from, c => c.room == from.room), action, properties);
+                    break;
+                }
+                case "removeVoteViewer":
+                    if (from.room == null) break;
+                    from.room.viewers.RemoveAll(v => (int)v["id"] == (int)props["id"]);
+                    ToAll(clients.Where(c => c.room == from.room), action, properties);
+                    break;
                 case "cancelVote":
                     if (from.room?.vote == null) break;
                     from.room.vote["stateVote"] = "close";

@@ -44,6 +44,9 @@ namespace Server
         public readonly List<JObject> sections = new List<JObject>();
         /// <summary>The room's vote, from "openRoomVote" until it is cancelled.</summary>
         public JObject vote;
+        /// <summary>The result panels left on the board, each with its votes.</summary>
+        public readonly List<JObject> viewers = new List<JObject>();
+        public int nextViewer = 1;
     }
 
     public class Comment
