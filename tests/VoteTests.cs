@@ -66,7 +66,7 @@ public class VoteTests
     }
 
     /// <summary>Ada opens a vote on two notes with the model given; Bea joins its waiting room.</summary>
-    static PlayerRun VoteWithBea(string model, out Peer bea)
+    static PlayerRun VoteWithBea(string model, out Peer bea, bool allAtOnce = false)
     {
         var run = BoardTests.OnBoard(out bea, out string code, adaOrganises: true);
         Note(run, "First");
@@ -83,6 +83,7 @@ public class VoteTests
             Click(run, "Notes/note(Clone)", note.transform.position);
         run.Do("click Canvas/Border/Validate");
         run.Do("click Canvas/ModelPicker/" + model);
+        if (allAtOnce) run.Do("pick Canvas/ModelPicker/Type 1");
         run.Do("click Canvas/ModelPicker/Validate");
         Peer participant = bea;
         run.Until(() => participant.Got("roomVoteData") != null, "Bea's notice");
@@ -225,6 +226,49 @@ public class VoteTests
             run.Do("click Canvas/VotePanel/Comment/AskPanel/Send");
             run.Until(() => bea.Got("sendComment") != null, "the comment");
             Assert.Equal("Because", (string)bea.Got("sendComment")["comment"]);
+        }
+    }
+
+    [Fact]
+    public void AllAtOnceVotesEverySubjectAndTheResultPanelMovesAndStartsANewVote()
+    {
+        using var run = VoteWithBea("POID_TOP", out Peer bea, allAtOnce: true);
+        using (bea)
+        {
+            Assert.Equal(60, (int)bea.Got("roomVoteData")["timerMax"]);
+            run.Do("click Canvas/WaitingRoom/Start");
+            string path = "Canvas/VotePanel/Models/POID_TOP(Clone)/";
+            run.Until(() => Player.Commands.Find(path + "Top") != null, "the choices");
+            run.Do("click " + path + "Top");
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
+            run.Until(() => PlayerRun.Text("Canvas/VotePanel/Subject") == "Second", "the second subject");
+            run.Do("click " + path + "Poids");
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
+            JToken room = LastRoom(bea);
+            bea.Send("newVote", BeaVote(room, 1));
+            room["phase"]["votePhase"] = 1;
+            bea.Send("newVote", BeaVote(room, 0));
+            run.Until(() => (string)LastRoom(bea)["stateVote"] == "result", "the result");
+            Assert.Equal(4, LastRoom(bea)["votes"].Count());
+
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Result/End");
+            run.Frames(10);
+            run.Do("click Canvas/VotePanel/Close");
+            run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)") != null, "the result panel");
+            run.Frames(10);
+            run.Do("press Canvas/VoteViewers/VoteViewerManager(Clone)/Handle 100 100");
+            run.Do("drag 300 150");
+            run.Do("release");
+            run.Until(() => bea.Got("moveVoteViewer") != null, "Bea's move");
+            int id = (int)bea.Got("newVoteViewer")["idVoteViewerManager"];
+            run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Icons/NewVote");
+            run.Do("click Canvas/ModelPicker/YN");
+            run.Do("click Canvas/ModelPicker/Validate");
+            run.Until(() => bea.received.Count(m => (string)m["action"] == "roomVoteData" && (string)JObject.Parse((string)m["properties"])["stateVote"] == "waitingRoom") == 2, "the new vote");
+            Assert.Equal(id, (int)LastRoom(bea)["idVoteViewer"]);
         }
     }
 }

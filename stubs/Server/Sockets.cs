@@ -249,7 +249,9 @@ namespace Server
                     var votes = (JArray)vote["votes"];
                     votes.Add(props);
                     ToAll(clients.Where(c => c.room == from.room), "stillVoting", votes.Count.ToString());
-                    if (votes.Count < ((JArray)vote["participants"]).Count) break;
+                    // All at once: every participant votes on every subject before the results.
+                    int perParticipant = (string)vote["voteType"] == "ALL" ? ((JArray)vote["subjects"]).Count : 1;
+                    if (votes.Count < ((JArray)vote["participants"]).Count * perParticipant) break;
                     vote["stateVote"] = "result";
                     ToAll(clients.Where(c => c.room == from.room), "roomVoteData", vote.ToString());
                     break;
@@ -297,6 +299,8 @@ namespace Server
                         ["idVoteViewer"] = shown["id"], ["results"] = results, ["participants"] = vote["participants"], ["modelTypeSelected"] = vote["modelType"]
                     };
                     vote["stateVote"] = "close";
+                    // A closed vote has nobody in it any more: only the vote tool changes.
+                    vote["participants"] = new JArray();
                     foreach (Client c in clients.Where(c => c.room == from.room))
                     {
                         outgoing.Add((c, "newVoteViewer", emit.ToString()));
@@ -322,6 +326,7 @@ namespace Server
                 case "cancelVote":
                     if (from.room?.vote == null) break;
                     from.room.vote["stateVote"] = "close";
+                    from.room.vote["participants"] = new JArray();
                     ToAll(clients.Where(c => c.room == from.room), "roomVoteData", from.room.vote.ToString());
                     ToAll(clients.Where(c => c.room == from.room), "closeWaitingRoom", "");
                     from.room.vote = null;
