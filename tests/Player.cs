@@ -39,18 +39,27 @@ sealed class PlayerRun : IDisposable
         Program.Start(url, false);
     }
 
-    /// <summary>Carries out a command inside a frame, where the player does.</summary>
+    /// <summary>
+    /// Carries out a command inside a frame, where the player does; like a person, it waits (up to
+    /// a few seconds) for the object it names to show.
+    /// </summary>
     public void Do(string line)
     {
-        Exception failure = null;
-        EngineLoop.input = () =>
+        for (int attempt = 0; ; attempt++)
         {
-            EngineLoop.input = null;
-            try { commands.Execute(line); }
-            catch (Exception e) { failure = e; }
-        };
-        EngineLoop.Frame(0.05f);
-        if (failure != null) throw new InvalidOperationException(failure.Message + "; the log ends with: " + LogTail(), failure);
+            Exception failure = null;
+            EngineLoop.input = () =>
+            {
+                EngineLoop.input = null;
+                try { commands.Execute(line); }
+                catch (Exception e) { failure = e; }
+            };
+            EngineLoop.Frame(0.05f);
+            if (failure == null) return;
+            if (!(failure is ArgumentException) || attempt == 100)
+                throw new InvalidOperationException(failure.Message + "; the log ends with: " + LogTail(), failure);
+            Thread.Sleep(10);
+        }
     }
 
     public string Scene => SceneManager.GetActiveScene().name;

@@ -115,6 +115,8 @@ public class VoteTests
             run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Result") != null, "the result");
             Assert.Equal("1", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/Yes"));
             Assert.Equal("1", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/No"));
+            bea.Send("sendComment", new JObject { ["idUser"] = 2, ["idSubject"] = 0, ["remakePhase"] = 0, ["comment"] = "Why not" }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/UserScroll/Bubbles/UserBubble(Clone)[1]/CommentIcon") != null, "Bea's comment icon");
 
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Result/Remake");
