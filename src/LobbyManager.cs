@@ -516,9 +516,7 @@ public class LobbyManager : MonoBehaviour
     {
         actualBrainstormProperties = brainstorm.properties;
         brainstormParticipantsManager.participantsParent = brainstorm.participantParent;
-        // Uses lobbyBrainstormCode, which holds the code of the last widget created on mobile, not
-        // necessarily this widget's code.
-        brainstormCommentsManager.actualBrainstormCode = lobbyBrainstormCode;
+        brainstormCommentsManager.actualBrainstormCode = brainstorm.properties.code;
         brainstormCommentsManager.commentParent = brainstorm.commentParent.gameObject;
         brainstormCommentsManager.actualBrainstorm = brainstorm.gameObject;
         brainstormCommentsManager.scrollRect = brainstorm.commentParent.GetComponent<ScrollRectEx>();

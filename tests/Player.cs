@@ -21,8 +21,11 @@ sealed class PlayerRun : IDisposable
     readonly Commands commands = new Commands(synced);
     public readonly string url;
 
-    public PlayerRun(int tokenLifeSeconds = 3600)
+    readonly bool mobile;
+
+    public PlayerRun(int tokenLifeSeconds = 3600, bool mobile = false)
     {
+        this.mobile = mobile;
         Console.SetOut(synced);
         lock (synced) console.GetStringBuilder().Clear();
         // Off the loop's thread: the loop's context only runs during frames.
@@ -36,7 +39,7 @@ sealed class PlayerRun : IDisposable
     public void Restart()
     {
         EngineLoop.Reset();
-        Program.Start(url, false);
+        Program.Start(url, mobile);
     }
 
     /// <summary>
@@ -99,21 +102,21 @@ sealed class PlayerRun : IDisposable
 
     public void LogIn(string email, string password)
     {
-        UntilScene("Login");
+        UntilScene(mobile ? "Login - Mobile" : "Login");
         Do("type Canvas/Login/Email " + email);
         Do("type Canvas/Login/Password " + password);
         Do("click Canvas/Login/SendPassword");
         Until(() => Commands.Find("Canvas/Login/CodePanel") != null, "the code panel");
         Do("type Canvas/Login/CodePanel/Code " + MailedCode(email));
         Do("click Canvas/Login/CodePanel/SendCode");
-        UntilScene("Dashboard");
+        UntilScene(mobile ? "Dashboard - Mobile" : "Dashboard");
     }
 
     /// <summary>Opens the lobby and waits, as a person would, until the entity's members have arrived.</summary>
     public void OpenLobby()
     {
         Do("click Canvas/Dashboard/Entity");
-        UntilScene("BrainstormLobby");
+        UntilScene(mobile ? "BrainstormLobby - Mobile" : "BrainstormLobby");
         var members = typeof(CreateBrainstormPanel).GetField("jsonMembers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         Until(() => members.GetValue(Commands.Find("Canvas").transform.Find("CreatePanel").GetComponent<CreateBrainstormPanel>()) != null, "the members");
     }

@@ -37,6 +37,7 @@ namespace Player
 
             CreateBrainstormPanel panel = CreatePanel(canvas, lobby);
             lobby.brainstormPrefab = Widget();
+            if (Screen.width < Screen.height) MobileWidget(lobby.brainstormPrefab, lobby, comments);
             RightPanel(canvas, lobby, comments);
 
             var confirm = Ui.Add<DeleteManager>("Confirm", canvas);
@@ -135,6 +136,29 @@ namespace Player
             info.tool = Ui.Button("Tool", widget.transform, "...", info.ShowOptions).gameObject;
             info.pin = Ui.Go("Pin", info.tool.transform).transform;
             return widget;
+        }
+
+        /// <summary>On a portrait screen each widget carries its participants, comments and invitation buttons.</summary>
+        static void MobileWidget(GameObject widget, LobbyManager lobby, BrainstormCommentsManager comments)
+        {
+            var info = widget.GetComponent<BrainstormInfo>();
+            Button select = widget.GetComponent<Button>();
+            select.onClick.AddPersistentListener(() => lobby.UpdateManagerOnLobbyMobile(info));
+            select.onClick.AddPersistentListener(() => comments.ClickOnBrainstorm(info.properties.code, info.gameObject));
+            info.ongletParticipant = Ui.Button("ParticipantsButton", widget.transform, "Participants", lobby.GetParticipant);
+            info.participantParent = Ui.Go("Participants", widget.transform).transform;
+            info.ongletCommentBtn = Ui.Button("CommentsButton", widget.transform, "Comments", lobby.GetComment);
+            var list = Ui.Add<ScrollRectEx>("Comments", widget.transform);
+            list.content = (RectTransform)list.transform;
+            info.commentParent = list.transform;
+            info.commentInputField = Ui.Input("Input", widget.transform, "Write a comment");
+            info.commentInputField.gameObject.AddComponent<InputFieldPreviewTextColor>();
+            info.sendCommentBtn = Ui.Button("Send", widget.transform, "Send", comments.CommentInteraction);
+            info.btnsObject = Ui.Go("Answer", widget.transform);
+            Ui.Button("Accept", info.btnsObject.transform, "Accept", info.AcceptInvMobile);
+            Ui.Button("Decline", info.btnsObject.transform, "Decline", info.RefuseInvMobile);
+            info.btnJoin = Ui.Button("Join", widget.transform, "Join", lobby.JoinBrainstorm).gameObject;
+            info.joinBrainstormMobile = info.btnJoin.GetComponent<Button>();
         }
 
         static void RightPanel(Transform canvas, LobbyManager lobby, BrainstormCommentsManager comments)

@@ -1,6 +1,8 @@
 // Stand-in for the engine's player: the scenes in build order, each built with the objects that
 // its scripts look up, reference or show.
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 namespace Player
@@ -17,6 +19,10 @@ namespace Player
             SceneManager.scenes.Add(("Dashboard", Dashboard));
             SceneManager.scenes.Add(("BrainstormLobby", Lobby));
             SceneManager.scenes.Add(("Brainstorm-View", Board));
+            SceneManager.scenes.Add(("Login - Mobile", Login));
+            SceneManager.scenes.Add(("Dashboard - Mobile", Dashboard));
+            SceneManager.scenes.Add(("BrainstormLobby - Mobile", Lobby));
+            SceneManager.scenes.Add(("Brainstorm-View - Mobile", Board));
         }
 
         static Transform Canvas()
@@ -33,8 +39,42 @@ namespace Player
             Ui.Wire(gameManager.keyboardManager, "gameManager", gameManager);
             gameManager.cursorManager = gameManager.gameObject.AddComponent<CursorManager>();
             Notifications(gameManager);
+            Keyboard(gameManager);
             Ui.Go("Client").AddComponent<WS_Connection>();
             Ui.Text("Status", Canvas(), "Connecting to the server...");
+        }
+
+        /// <summary>The on-screen keyboard (shown on a portrait screen) and the emoji data, kept with the GameManager.</summary>
+        static void Keyboard(GameManager gameManager)
+        {
+            var emojiData = new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Data", "emoji.json")));
+            gameManager.emojiDetector = gameManager.gameObject.AddComponent<EmojiDetector>();
+            gameManager.emojiDetector.emojiData = emojiData;
+            KeyboardManager keyboard = gameManager.keyboardManager;
+            keyboard.keyboardPanel = Ui.Go("Keyboard", gameManager.transform, false);
+            Transform keys = Ui.Go("Keys", keyboard.keyboardPanel.transform).transform;
+            foreach (string letter in "abcdefghijklmnopqrstuvwxyz".Select(c => c.ToString()).Append(" ").Append("!"))
+            {
+                Button key = Ui.Button(letter == " " ? "Space" : letter, keys, letter);
+                var controller = key.gameObject.AddComponent<KeyboardButtonController>();
+                controller.containerText = key.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
+                key.onClick.AddPersistentListener(controller.TypeKey);
+            }
+            Ui.Button("Delete", keyboard.keyboardPanel.transform, "<-", keyboard.DeleteLetter);
+            Ui.Button("Submit", keyboard.keyboardPanel.transform, "OK", keyboard.SubmitWord);
+            Ui.Button("Close", keyboard.keyboardPanel.transform, "X", keyboard.CloseKeyboard);
+
+            var loader = Ui.Add<EmojiKeyboardLoader>("Emojis", keyboard.keyboardPanel.transform);
+            loader.jsonData = emojiData;
+            loader.containerListMobile = Enumerable.Range(0, 9).Select(i => Ui.Go("Category" + i, loader.transform).transform).ToList();
+            loader.containerListDesktop = loader.containerListMobile;
+            GameObject emoji = Ui.Go("Emoji", Ui.Go("Prefabs", keyboard.keyboardPanel.transform, false).transform);
+            var emojiText = emoji.AddComponent<TMPro.TextMeshProUGUI>();
+            var emojiKey = emoji.AddComponent<KeyboardButtonController>();
+            emojiKey.containerText = emojiText;
+            emoji.AddComponent<Button>().onClick.AddPersistentListener(emojiKey.TypeKey);
+            loader.buttonPrefab = emoji;
+            Ui.Button("ShowEmojis", keyboard.keyboardPanel.transform, ":)", loader.LoadEmoji);
         }
 
         static void Login()

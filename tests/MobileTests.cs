@@ -1,0 +1,63 @@
+using TMPro;
+using Xunit;
+
+/// <summary>Jobs 31 and 32: the lobby on a portrait screen and its on-screen keyboard with emoji keys.</summary>
+public class MobileTests
+{
+    const string Widget = "Canvas/Brainstorms/Brainstorm(Clone)";
+
+    /// <summary>Ada, on a portrait screen, selects the brainstorm Bea invited her to (with Bea's comment).</summary>
+    static PlayerRun Selected(out Peer bea)
+    {
+        var run = new PlayerRun(mobile: true);
+        run.UntilScene("Login - Mobile");
+        bea = new Peer(run.url, "bea@example.com", "bea-pass");
+        int id = (int)bea.Organise("Roadmap", 1, 3)["idBrainstorm"];
+        bea.Api("/v1/entity/brainstorms/comments/create.php", ("idBrainstorm", id.ToString()), ("comment", "Hello from Bea"));
+        run.LogIn("ada@example.com", "ada-pass");
+        run.OpenLobby();
+        run.Do("click " + Widget);
+        return run;
+    }
+
+    [Fact]
+    public void EachWidgetCarriesItsParticipantsCommentsAndInvitation()
+    {
+        using var run = Selected(out Peer bea);
+        using (bea)
+        {
+            run.Do("click " + Widget + "/ParticipantsButton");
+            run.Until(() => Player.Commands.Find(Widget + "/Participants/Participant(Clone)[1]") != null, "the participants");
+            run.Do("click " + Widget + "/CommentsButton");
+            run.Until(() => Player.Commands.Find(Widget + "/Comments/Comment(Clone)") != null, "the comments");
+            Assert.Null(Player.Commands.Find(Widget + "/Join"));
+            run.Do("click " + Widget + "/Answer/Accept");
+            run.Until(() => Player.Commands.Find(Widget + "/Join") != null, "the join button");
+        }
+    }
+
+    [Fact]
+    public void KeyboardTypesDeletesAWholeEmojiAndSends()
+    {
+        using var run = Selected(out Peer bea);
+        using (bea)
+        {
+            run.Do("click " + Widget + "/Input");
+            run.Do("click GameManager/Keyboard/Keys/h");
+            run.Do("click GameManager/Keyboard/Keys/i");
+            run.Do("click GameManager/Keyboard/ShowEmojis");
+            run.Do("click GameManager/Keyboard/Emojis/Category0/Emoji(Clone)");
+            var input = PlayerRun.Find<TMP_InputField>(Widget + "/Input");
+            Assert.Equal("hi<sprite name=\"1f600\">", input.text);
+            run.Do("click GameManager/Keyboard/Delete");
+            Assert.Equal("hi", input.text);
+            run.Do("click GameManager/Keyboard/Emojis/Category0/Emoji(Clone)");
+            run.Do("click GameManager/Keyboard/Keys/!");
+            run.Do("click GameManager/Keyboard/Submit");
+            Assert.Null(Player.Commands.Find("GameManager/Keyboard"));
+            run.Do("click " + Widget + "/Send");
+            run.Until(() => bea.Got("new brainstorm comment") != null, "Bea's copy");
+            Assert.Equal("hi<sprite name=\"1f600\">!", (string)bea.Got("new brainstorm comment")["comment"]);
+        }
+    }
+}
