@@ -1,5 +1,3 @@
-using System.Net.Http;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -96,9 +94,7 @@ public class AccountTests
         Assert.NotEqual(token, PlayerPrefs.GetString("accessToken"));
 
         // Logging out on another device revokes this one's tokens: the refresh is refused.
-        using var http = new HttpClient();
-        string other = PlayerPrefs.GetString("accessToken");
-        System.Threading.Tasks.Task.Run(() => http.PostAsync(run.url + "/disconnect.php", new FormUrlEncodedContent(new Dictionary<string, string> { ["accessToken"] = other }))).Wait();
+        using (var otherDevice = new Peer(run.url, "ada@example.com", "ada-pass")) otherDevice.LogOut();
         System.Threading.Thread.Sleep(2100);
         ApiManager.Instance.SendRequest("/v1/entity/members.php", m => { });
         run.UntilScene("Login");

@@ -47,6 +47,9 @@ sealed class Peer : IDisposable
     public string Api(string path, params (string, string)[] fields)
         => Post("/api" + path, fields.Append(("accessToken", token)).ToArray());
 
+    /// <summary>Logs this member out, which revokes all of the member's tokens.</summary>
+    public void LogOut() => Post("/disconnect.php", ("accessToken", token));
+
     string Post(string path, params (string, string)[] fields)
     {
         var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
