@@ -34,7 +34,7 @@ public class BoardTests
 
     static NoteGestion[] Notes() => Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(n => n.name == "note(Clone)").ToArray();
 
-    static void CreateNote(PlayerRun run, string text)
+    internal static void CreateNote(PlayerRun run, string text)
     {
         run.Do("click Canvas/NewNote");
         run.Do("type Canvas/Panels/CreateNote/Text " + text);
@@ -90,7 +90,7 @@ public class BoardTests
     }
 
     /// <summary>Presses the note at its place on screen and lets go, which opens its settings.</summary>
-    static void Select(PlayerRun run, NoteGestion note)
+    internal static void Select(PlayerRun run, NoteGestion note)
     {
         Vector3 screen = Camera.main.WorldToScreenPoint(note.transform.position);
         run.Do($"press Notes/note(Clone) {screen.x} {screen.y}");

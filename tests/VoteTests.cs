@@ -6,23 +6,31 @@ using Xunit;
 /// <summary>Job 26: votes, with the organiser (Ada) and a participant (Bea) in the same room.</summary>
 public class VoteTests
 {
-    const float Unit = 1080 / 16f;
-
-    static void Click(PlayerRun run, string path, Vector3 world)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(world);
-        run.Do($"press {path} {screen.x} {screen.y}");
-        run.Frames(1);
-        run.Do("release");
-        run.Frames(2);
-    }
-
     static void Note(PlayerRun run, string text)
     {
-        run.Do("click Canvas/NewNote");
-        run.Do("type Canvas/Panels/CreateNote/Text " + text);
-        run.Do("click Canvas/Panels/CreateNote/Confirm");
+        BoardTests.CreateNote(run, text);
         run.Frames(25);
+    }
+
+    /// <summary>
+    /// Ada writes "First", pans, writes "Second", starts a vote and picks both notes as its
+    /// subjects.
+    /// </summary>
+    static void SelectTwoNotes(PlayerRun run)
+    {
+        Note(run, "First");
+        run.Do("press Camera 600 300");
+        run.Frames(2);
+        run.Do("drag 300 300");
+        run.Frames(3);
+        run.Do("release");
+        run.Frames(2);
+        Note(run, "Second");
+        run.Do("click Canvas/VoteTool/StartCancel");
+        run.Frames(2);
+        foreach (NoteGestion note in Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(n => n.name == "note(Clone)").ToArray())
+            BoardTests.Select(run, note);
+        run.Do("click Canvas/Border/Validate");
     }
 
     [Fact]
@@ -31,21 +39,8 @@ public class VoteTests
         using var run = BoardTests.OnBoard(out Peer bea, out string code, adaOrganises: true);
         using (bea)
         {
-            Note(run, "First");
-            run.Do("press Camera 600 300");
-            run.Frames(2);
-            run.Do("drag 300 300");
-            run.Frames(3);
-            run.Do("release");
-            run.Frames(2);
-            Note(run, "Second");
-            NoteGestion[] notes = Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(n => n.name == "note(Clone)").ToArray();
-
             run.Do("click Canvas/VoteTool/Open");
-            run.Do("click Canvas/VoteTool/StartCancel");
-            run.Frames(2);
-            foreach (NoteGestion note in notes) Click(run, "Notes/note(Clone)", note.transform.position);
-            run.Do("click Canvas/Border/Validate");
+            SelectTwoNotes(run);
             Assert.Equal(new[] { "First", "Second" }, Object.FindFirstObjectByType<VoteManager_Data>().subjects.Select(s => s.name));
 
             run.Do("click Canvas/ModelPicker/YN");
@@ -69,19 +64,7 @@ public class VoteTests
     static PlayerRun VoteWithBea(string model, out Peer bea, bool allAtOnce = false)
     {
         var run = BoardTests.OnBoard(out bea, out string code, adaOrganises: true);
-        Note(run, "First");
-        run.Do("press Camera 600 300");
-        run.Frames(2);
-        run.Do("drag 300 300");
-        run.Frames(3);
-        run.Do("release");
-        run.Frames(2);
-        Note(run, "Second");
-        run.Do("click Canvas/VoteTool/StartCancel");
-        run.Frames(2);
-        foreach (NoteGestion note in Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Where(n => n.name == "note(Clone)").ToArray())
-            Click(run, "Notes/note(Clone)", note.transform.position);
-        run.Do("click Canvas/Border/Validate");
+        SelectTwoNotes(run);
         run.Do("click Canvas/ModelPicker/" + model);
         if (allAtOnce) run.Do("pick Canvas/ModelPicker/Type 1");
         run.Do("click Canvas/ModelPicker/Validate");
