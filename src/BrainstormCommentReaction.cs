@@ -76,8 +76,15 @@ public class BrainstormCommentReaction : MonoBehaviour
                 commentObject.properties.reactionListWrapper.reactionList.Add(reactionReceived.reactionList[i]);
                 GameObject instantiate = Instantiate(reactionPrefab, transform);
                 // The new button shows the count of users from the received entry, e.g. three ids
-                // give "3"; its sprite and click listener are not set here.
+                // give "3", with its data, sprite and click listener as a local reaction has them.
                 instantiate.GetComponentInChildren<TextMeshProUGUI>().text = reactionReceived.reactionList[i].usersId.Count.ToString();
+                CommentReactionUIObject reactionUI = instantiate.GetComponent<CommentReactionUIObject>();
+                reactionUI.reactionProperties = reactionReceived.reactionList[i];
+                reactionUI.reactionImage.sprite = brainstormCommentsManager.commentReactionSprites[reactionReceived.reactionList[i].reactionIndex];
+                instantiate.GetComponent<Button>().onClick.AddListener(() =>
+                {
+                    brainstormCommentsManager.commentAction.CommentMenuReactionInteraction(reactionUI.reactionImage.gameObject);
+                });
                 break;
             }
         }

@@ -207,6 +207,12 @@ public class BrainstormCommentsManager : MonoBehaviour
                 ResetInputField();
             }
         }
+        else
+        {
+            // An empty send leaves edit and reply mode.
+            modifyAComment = false;
+            answerToComment = false;
+        }
     }
 
     /// <summary>
@@ -536,15 +542,17 @@ public class BrainstormCommentsManager : MonoBehaviour
                         if (comment.idComment == newCommentReaction.idComment)
                         {
                             // Finds the comment's UI by its place in commentsList, which relies on
-                            // the same order as commentParent's children.
-                            BrainstormCommentReaction cmtReact = commentParent.transform
-                                .GetChild(actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.IndexOf(comment))
-                                .GetComponentInChildren<BrainstormCommentReaction>();
-                            if (comment.reactionListWrapper.reactionList.Count > reactionWrapper.reactionList.Count)
+                            // the same order as commentParent's children; the counts are compared
+                            // with what the shown comment holds.
+                            Transform shownComment = commentParent.transform
+                                .GetChild(actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.IndexOf(comment));
+                            BrainstormCommentReaction cmtReact = shownComment.GetComponentInChildren<BrainstormCommentReaction>();
+                            List<ReactionProperties> shownReactions = shownComment.GetComponent<BrainstormCommentObject>().properties.reactionListWrapper.reactionList;
+                            if (shownReactions.Count > reactionWrapper.reactionList.Count)
                             {
                                 cmtReact.NewServerReaction(-1, reactionWrapper);
                             }
-                            else if (comment.reactionListWrapper.reactionList.Count < reactionWrapper.reactionList.Count)
+                            else if (shownReactions.Count < reactionWrapper.reactionList.Count)
                             {
                                 cmtReact.NewServerReaction(1, reactionWrapper);
                             }

@@ -86,6 +86,14 @@ public class CreateBrainstormPanel : MonoBehaviour
     public void SetData(BrainstormProperties properties)
     {
         brainstormTheme.text = properties.name;
+        galleryExampleScript.actualPhotoID = string.Empty;
+        preview.SetActive(false);
+        // Unticks the members of the brainstorm edited before; ReceiveParticipant ticks this one's.
+        foreach (var selector in memberSelectorManager.memberSelectors)
+        {
+            selector.toggle.isOn = false;
+            selector.dropdown.value = 0;
+        }
         // Expects the stored format "yyyy-MM-dd HH:mm..."; a value without a space or with fewer
         // parts throws IndexOutOfRangeException, and non-numeric parts make int.Parse throw.
         var parceDate = properties.brainstormDate.Split(' ');
@@ -180,6 +188,7 @@ public class CreateBrainstormPanel : MonoBehaviour
             return;
         }
         brainstormTheme.text = "";
+        galleryExampleScript.actualPhotoID = string.Empty;
         if (preview.activeSelf)
         {
             preview.SetActive(false);

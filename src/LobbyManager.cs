@@ -52,8 +52,7 @@ public class LobbyManager : MonoBehaviour
 
 
     /// <summary>
-    /// This dictionary is shared by every request method, and each one clears it first. A request
-    /// still in flight may therefore see it refilled by a later call.
+    /// Each request method starts a new dictionary, so a request still in flight keeps its own.
     /// </summary>
     private SerializableDictionary<string, string> argument = new SerializableDictionary<string, string>();
     [Header("Roles")]
@@ -101,7 +100,7 @@ public class LobbyManager : MonoBehaviour
     /// Send a request to the backend to create a brainstorm.
     /// </summary>
     public void CreateBrainstormOnBDD(){
-        argument.Clear();
+        argument = new SerializableDictionary<string, string>();
         // The date field must be exactly dd-MM-yyyy, or ParseExact throws. The hour and minute
         // come from the dropdown option text and are taken as local time.
         DateTime date = DateTime.ParseExact(createBrainstormPanel.brainstormDate.text, "dd-MM-yyyy", null);
@@ -132,7 +131,7 @@ public class LobbyManager : MonoBehaviour
     public void UpdateBrainstormOnBDD()
     {
         
-        argument.Clear();
+        argument = new SerializableDictionary<string, string>();
         argument.Add("idBrainstorm", actualBrainstormProperties.idBrainstorm.ToString());
         if (actualBrainstormProperties.name != createBrainstormPanel.brainstormTheme.text)
         {
@@ -190,7 +189,7 @@ public class LobbyManager : MonoBehaviour
     /// Send a request to the backend to delete a brainstorm.
     /// </summary>
     public void DeleteBrainstormOnBDD(int idBrainstorm){
-        argument.Clear();
+        argument = new SerializableDictionary<string, string>();
         argument.Add("idBrainstorm", idBrainstorm.ToString());
         ApiManager.Instance.SendRequest2("/v1/entity/brainstorms/delete.php", BrainstormDeleted, argument);
     }
@@ -292,14 +291,14 @@ public class LobbyManager : MonoBehaviour
 
     public void GetParticipant()
     {
-        argument.Clear();
+        argument = new SerializableDictionary<string, string>();
         argument.Add("idBrainstorm", actualBrainstormProperties.idBrainstorm.ToString());
         ApiManager.Instance.SendRequest("/v1/entity/brainstorms/participants.php", brainstormParticipantsManager.ParticipantReceived, argument);
     }
 
     public void GetComment()
     {
-        argument.Clear();
+        argument = new SerializableDictionary<string, string>();
         // The key contains a trailing space.
         argument["idBrainstorm "] = actualBrainstormProperties.idBrainstorm.ToString();
         argument["code"] = actualBrainstormProperties.code;
@@ -386,7 +385,7 @@ public class LobbyManager : MonoBehaviour
                 }
             }
         }else{
-            argument.Clear();
+            argument = new SerializableDictionary<string, string>();
             argument.Add("idBrainstorm", roomInfo["idBrainstorm"].ToString());
             ApiManager.Instance.SendRequest("/v1/entity/brainstorms/brainstormById.php", GetBrainstorm, argument);
         }

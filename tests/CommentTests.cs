@@ -64,11 +64,17 @@ public class CommentTests
             Send(run, "Second, edited");
             run.Until(() => bea.Got("update brainstorm comment") != null, "Bea's edit");
             Assert.Equal("Second, edited", (string)bea.Got("update brainstorm comment")["comment"]);
+            run.Do("hover " + List + "/Comment(Clone)[2]");
+            run.Do("click Canvas/RightPanel/Details/CommentsTab/CommentMenu/Modify");
+            Send(run, "");
+            Send(run, "Third");
+            run.Until(() => Shown().Length == 5, "a new comment");
+            Assert.Equal("Ada Roy: Second, edited", Shown()[2]);
 
             run.Do("hover " + List + "/Comment(Clone)[2]");
             run.Do("click Canvas/RightPanel/Details/CommentsTab/CommentMenu/More/Delete");
             run.Until(() => bea.Got("delete brainstorm comment") != null, "Bea's delete");
-            run.Until(() => Shown().Length == 3, "the comment to go");
+            run.Until(() => Shown().Length == 4, "the comment to go");
             Assert.DoesNotContain("Ada Roy: Second, edited", Shown());
         }
     }
@@ -108,6 +114,8 @@ public class CommentTests
             Assert.Equal(new JArray(new JObject { ["id_react"] = 1, ["id_mb"] = "1" }).ToString(), bea.Got("new comment reaction")["reaction"].ToString());
             Assert.Equal("1", Count(0));
 
+            bea.Send("update brainstorm comment", bea.Api("/v1/entity/brainstorms/comments/update.php", ("idComment", "1"), ("comment", "Bea again")));
+            run.Until(() => Shown()[0] == "Bea Martin: Bea again", "Bea's edit");
             bea.Api("/v1/entity/brainstorms/comments/reaction/update.php", ("idReact", "1"), ("idComment", "1"));
             bea.Send("new comment reaction", new JObject
             {
@@ -122,8 +130,18 @@ public class CommentTests
             run.Until(() => bea.received.Count(m => (string)m["action"] == "new comment reaction") == 2, "Bea's second message");
             JObject last = JObject.Parse((string)bea.received.Last(m => (string)m["action"] == "new comment reaction")["properties"]);
             Assert.Equal("2", (string)last["reaction"].Single()["id_mb"]);
+
+            bea.Api("/v1/entity/brainstorms/comments/reaction/update.php", ("idReact", "3"), ("idComment", "1"));
+            bea.Send("new comment reaction", new JObject
+            {
+                ["idComment"] = "1", ["brainstormCode"] = code,
+                ["reaction"] = new JArray(new JObject { ["id_react"] = 1, ["id_mb"] = "2" }, new JObject { ["id_react"] = 3, ["id_mb"] = "2" })
+            }.ToString());
+            run.Until(() => Player.Commands.Find(List + "/Comment(Clone)/Reactions/Reaction(Clone)[1]") != null, "Bea's laugh");
+            run.Do("click " + List + "/Comment(Clone)/Reactions/Reaction(Clone)[1]");
+            run.Until(() => Count(1) == "2", "Ada's laugh beside Bea's");
             run.Do("click Canvas/RightPanel/Details/CommentsTab/CommentMenu/Emojis/idea");
-            run.Until(() => Player.Commands.Find(List + "/Comment(Clone)/Reactions/Reaction(Clone)[1]") != null, "a second emoji");
+            run.Until(() => Player.Commands.Find(List + "/Comment(Clone)/Reactions/Reaction(Clone)[2]") != null, "a third emoji");
         }
     }
 }

@@ -23,8 +23,8 @@ public class LobbyTests
 
     static BrainstormInfo[] Widgets() => Player.Commands.Find("Canvas/Brainstorms").GetComponentsInChildren<BrainstormInfo>();
 
-    /// <summary>Creates a brainstorm from the panel: theme, tomorrow 14:35, the second background, Bea invited.</summary>
-    static void Create(PlayerRun run, string theme)
+    /// <summary>Creates a brainstorm from the panel: theme, tomorrow 14:35, the second background, Bea invited (or not).</summary>
+    static void Create(PlayerRun run, string theme, bool inviteBea = true)
     {
         run.Do("click Canvas/Create");
         run.Until(() => Player.Commands.Find("Canvas/CreatePanel/Members/Member(Clone)") != null, "the members");
@@ -33,7 +33,7 @@ public class LobbyTests
         run.Do("pick Canvas/CreatePanel/Hour 14");
         run.Do("pick Canvas/CreatePanel/Minute 7");
         run.Do("click Canvas/CreatePanel/BackgroundChooser/Next");
-        run.Do("toggle Canvas/CreatePanel/Members/Member(Clone)[0]/Invite on");
+        if (inviteBea) run.Do("toggle Canvas/CreatePanel/Members/Member(Clone)[0]/Invite on");
         run.Do("click Canvas/CreatePanel/Validate");
         run.Until(() => Widgets().Any(w => w.properties.name == theme), "the new widget");
     }
@@ -110,21 +110,33 @@ public class LobbyTests
             JObject sent = (JObject)bea.Got("update brainstorm");
             Assert.Equal(new[] { "participant", "idBrainstorm", "name", "brainstormDate" }, sent.Properties().Select(p => p.Name));
             Assert.Equal("Retreat", Widgets().Single().brainstormName.text);
+
+            Create(run, "Team retro", inviteBea: false);
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[0]/Tool");
+            run.Do("click Canvas/Brainstorms/Menu/Edit");
+            run.Until(() => PlayerRun.Find<Toggle>("Canvas/CreatePanel/Members/Member(Clone)[0]/Invite").isOn, "Bea ticked on Retreat");
+            run.Do("click Canvas/CreatePanel/Close");
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[1]/Tool");
+            run.Do("click Canvas/Brainstorms/Menu/Edit");
+            run.Until(() => Object.FindFirstObjectByType<CreateBrainstormPanel>().participants.Count == 1, "Team retro's participants");
+            Assert.False(PlayerRun.Find<Toggle>("Canvas/CreatePanel/Members/Member(Clone)[0]/Invite").isOn);
         }
     }
 
     [Fact]
     public void DeleteAfterConfirmationRemovesTheWidgetHereAndForTheOthers()
     {
-        using var run = InLobby(out Peer bea);
+        using var run = InLobby(out Peer bea, "Roadmap");
         using (bea)
         {
             Create(run, "Offsite");
-            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)/Tool");
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[1]/Tool");
             run.Do("click Canvas/Brainstorms/Menu/Delete");
             run.Do("click Canvas/Confirm/Yes");
-            run.Until(() => Widgets().Length == 0, "the widget to go");
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[0]");
+            run.Until(() => Widgets().Length == 1, "the widget to go");
             run.Until(() => bea.Got("delete brainstorm") != null, "Bea's delete");
+            Assert.Equal("Roadmap", Widgets().Single().properties.name);
         }
     }
 
@@ -159,6 +171,9 @@ public class LobbyTests
             run.Do("click Canvas/Confirm/Yes");
             run.Until(() => Widgets().Length == 1, "the declined widget to go");
             Assert.Equal("Roadmap", Widgets()[0].properties.name);
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)");
+            Assert.NotNull(Player.Commands.Find("Canvas/RightPanel/Details/Invitation/Join"));
+            Assert.Null(Player.Commands.Find("Canvas/RightPanel/Details/Invitation/Answer"));
         }
     }
 
@@ -178,6 +193,14 @@ public class LobbyTests
             run.Do("click Canvas/CreatePanel/Validate");
             run.Until(() => Widgets().Length == 1 && Widgets()[0].brainstormImage.texture, "the widget's photo");
             Assert.Equal("photo-hill", Widgets()[0].properties.imageID);
+
+            run.Do("click Canvas/Create");
+            Assert.Null(Player.Commands.Find("Canvas/CreatePanel/Preview"));
+            run.Do("type Canvas/CreatePanel/Theme Retreat");
+            run.Do("type Canvas/CreatePanel/Date " + Tomorrow);
+            run.Do("click Canvas/CreatePanel/Validate");
+            run.Until(() => Widgets().Length == 2, "the second widget");
+            Assert.NotEqual("photo-hill", Widgets()[1].properties.imageID);
         }
     }
 
