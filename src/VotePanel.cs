@@ -89,6 +89,8 @@ public class VotePanel : MonoBehaviour
             Destroy(voteMultipleChoice.gameObject);
         if (voteBool)
             Destroy(voteBool.gameObject);
+        // A new vote starts with this user's vote not yet sent.
+        hasVoted = false;
 
         // Votes and results are cleared only when a VotePhase is assigned; without one, data from
         // the previous vote stays in place.

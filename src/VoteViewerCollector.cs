@@ -88,8 +88,6 @@ public class VoteViewerCollector : MonoBehaviour
             // Results are wrapped under "results" so ProcessVotes can read them as the results
             // field of VoteViewerDataEmit.
             string json = "{\"results\":" + itemVote["results"]+ "}";
-            // Any model type other than KANO, SWOT or YN is stored with empty results but still
-            // gets an icon.
             switch (modelType)
             {
                 case VoteModelType.KANO:
@@ -97,6 +95,9 @@ public class VoteViewerCollector : MonoBehaviour
                     break;
                 case VoteModelType.SWOT:
                     ProcessVotes<MultipleVote>(voteViewerData, json);
+                    break;
+                case VoteModelType.POID_TOP:
+                    ProcessVotes<SingleVote>(voteViewerData, json);
                     break;
                 case VoteModelType.YN:
                     ProcessVotes<BoolVote>(voteViewerData, json);
@@ -172,6 +173,9 @@ public class VoteViewerCollector : MonoBehaviour
                 break;
             case VoteModelType.SWOT:
                 ProcessVotes<MultipleVote>(voteViewerData, jsonData);
+                break;
+            case VoteModelType.POID_TOP:
+                ProcessVotes<SingleVote>(voteViewerData, jsonData);
                 break;
             case VoteModelType.YN:
                 ProcessVotes<BoolVote>(voteViewerData, jsonData);

@@ -81,6 +81,8 @@ public class VoteTests
         ["subject"] = room["subjects"][(int)room["phase"]["votePhase"]], ["phase"] = room["phase"]
     }.ToString();
 
+    static int Rows() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount;
+
     static JToken LastRoom(Peer bea) => JObject.Parse((string)bea.received.Last(m => (string)m["action"] == "roomVoteData")["properties"]);
 
     [Fact]
@@ -129,7 +131,10 @@ public class VoteTests
             JToken panel = bea.Got("newVoteViewer");
             Assert.Equal(3, panel["results"].Count());
             run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Icons/Icon(Clone)");
-            run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)/Viewers/VoteViewer(Clone)/VotePanel/Models/YN(Clone)/Result") != null, "the results in the panel");
+            string viewer = "Canvas/VoteViewers/VoteViewerManager(Clone)/Viewers/VoteViewer(Clone)/VotePanel/";
+            run.Until(() => Player.Commands.Find(viewer + "Models/YN(Clone)/Result") != null, "the results in the panel");
+            run.Do("click " + viewer + "UserScroll/Bubbles/UserBubble(Clone)[1]");
+            Assert.Equal("Bea", PlayerRun.Text(viewer + "Models/YN(Clone)/UsernameBubble(Clone)/Name"));
             run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Delete");
             run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)") == null, "the panel to go");
             run.Until(() => bea.Got("removeVoteViewer") != null, "Bea's removal");
@@ -178,6 +183,15 @@ public class VoteTests
             Transform board = Player.Commands.Find("Canvas/VotePanel/Models/KANO(Clone)").transform;
             Assert.Equal(2, board.GetComponentsInChildren<VoteToken>().Length);
             Assert.NotNull(board.Find("VoteResult(Clone)"));
+
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Result/Next");
+            run.Until(() => PlayerRun.Text("Canvas/VotePanel/Subject") == "Second", "the second subject");
+            run.Do("press Canvas/VotePanel/Models/KANO(Clone) 100 200");
+            run.Do("release");
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
+            run.Until(() => PlayerRun.Text("Canvas/VotePanel/StillVoting") == "1/2", "Ada's vote on the second subject");
         }
     }
 
@@ -189,15 +203,18 @@ public class VoteTests
         {
             var subjects = new JArray(new JObject { ["id"] = 0, ["name"] = "Only" });
             bea.Send("openRoomVote", new JObject { ["voteType"] = "OBO", ["modelType"] = 3, ["subjects"] = subjects, ["timerMax"] = 2, ["idVoteViewer"] = -1, ["title"] = "Quick" }.ToString());
+            bea.Send("addVoteParticipant", new JObject { ["id"] = 2, ["name"] = "Bea" }.ToString());
             run.Until(() => Player.Commands.Find("Canvas/JoinNotice") != null, "the join notice");
             run.Do("click Canvas/JoinNotice/Join");
-            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 1, "Ada in the waiting room");
+            run.Until(() => Rows() == 2, "Bea and Ada in the waiting room");
             run.Do("click Canvas/WaitingRoom/Leave");
-            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 0, "Ada out of the waiting room");
+            run.Until(() => Rows() == 0, "Ada out of the waiting room");
             Assert.Equal(VoteTime.CLOSE, Object.FindFirstObjectByType<VotePhase>().voteTime);
             run.Until(() => Player.Commands.Find("Canvas/JoinNotice") != null, "the notice again");
             run.Do("click Canvas/JoinNotice/Join");
-            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 1, "Ada back");
+            run.Until(() => Rows() == 2, "Ada back");
+            run.Frames(10);
+            Assert.Equal(2, Rows());
 
             bea.Send("changeVoteState", new JObject { ["stateVote"] = "voting" }.ToString());
             run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)") != null, "the subject box");
@@ -235,14 +252,22 @@ public class VoteTests
             bea.Send("newVote", BeaVote(room, 1));
             room["phase"]["votePhase"] = 1;
             bea.Send("newVote", BeaVote(room, 0));
-            run.Until(() => (string)LastRoom(bea)["stateVote"] == "result", "the result");
-            Assert.Equal(4, LastRoom(bea)["votes"].Count());
+            run.Until(() => PlayerRun.Text(path + "Poids/Count") == "2", "the second subject's result");
+            Assert.Equal("0", PlayerRun.Text(path + "Top/Count"));
 
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Result/End");
+            run.Until(() => PlayerRun.Text(path + "Top/Count") == "2", "the first subject's result");
+            Assert.Equal("0", PlayerRun.Text(path + "Poids/Count"));
+            run.Do("pick Canvas/VotePanel/Subjects 1");
+            run.Until(() => PlayerRun.Text(path + "Poids/Count") == "2", "the second subject's result again");
+            Assert.Equal("0", PlayerRun.Text(path + "Top/Count"));
             run.Frames(10);
             run.Do("click Canvas/VotePanel/Close");
             run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)") != null, "the result panel");
+            run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Icons/Icon(Clone)");
+            string viewer = "Canvas/VoteViewers/VoteViewerManager(Clone)/Viewers/VoteViewer(Clone)/VotePanel/Models/POID_TOP(Clone)/";
+            run.Until(() => Player.Commands.Find(viewer) != null && PlayerRun.Text(viewer + "Top/Count") == "2", "the POID/TOP results");
             run.Frames(10);
             run.Do("press Canvas/VoteViewers/VoteViewerManager(Clone)/Handle 100 100");
             run.Do("drag 300 150");
@@ -254,6 +279,9 @@ public class VoteTests
             run.Do("click Canvas/ModelPicker/Validate");
             run.Until(() => bea.received.Count(m => (string)m["action"] == "roomVoteData" && (string)JObject.Parse((string)m["properties"])["stateVote"] == "waitingRoom") == 2, "the new vote");
             Assert.Equal(id, (int)LastRoom(bea)["idVoteViewer"]);
+            run.Until(() => Rows() == 1, "Ada alone in the new waiting room");
+            run.Frames(10);
+            Assert.Equal(1, Rows());
         }
     }
 }

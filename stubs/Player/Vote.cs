@@ -144,7 +144,9 @@ namespace Player
             panel.subjectNameTxt = Ui.Text("Subject", panel.transform);
             panel.timerTxt = Ui.Text("Timer", panel.transform).gameObject;
             panel.stillVotingTxt = Ui.Text("StillVoting", panel.transform).gameObject;
-            panel.dropdownSubjectObj = Ui.Dropdown("Subjects", panel.transform, new string[0]).gameObject;
+            TMP_Dropdown subjects = Ui.Dropdown("Subjects", panel.transform, new string[0]);
+            panel.dropdownSubjectObj = subjects.gameObject;
+            subjects.onValueChanged.AddPersistentListener(_ => panel.ChangeResult());
             panel.categorieParent = Ui.Go("Models", panel.transform).transform;
             panel.userScroll = Ui.Go("UserScroll", panel.transform);
             panel.userBubbleManager = Ui.Add<UserBubbleManager>("Bubbles", panel.userScroll.transform);
@@ -152,6 +154,7 @@ namespace Player
             var userBubble = bubble.AddComponent<UserBubble>();
             userBubble.imgUser = bubble.AddComponent<Image>();
             userBubble.highlightImg = Ui.Add<Image>("Highlight", bubble.transform);
+            userBubble.highlightImg.enabled = false;
             userBubble.iconComment = Ui.Go("CommentIcon", bubble.transform, false);
             panel.userBubbleManager.prefabUserBubble = bubble;
             var touch = Ui.Add<TouchDetector>("TouchDetector", panel.transform, false);
@@ -204,7 +207,11 @@ namespace Player
             GameObject viewer = Ui.Template("VoteViewer");
             viewer.AddComponent<FlexibleAnimationController>();
             var voteViewer = viewer.AddComponent<VoteViewer>();
-            voteViewer.votePanel = Panel(viewer.transform, vote, Buttons(viewer.transform));
+            // A result panel reads its own data, the viewer's, and has no live vote phase.
+            var own = viewer.AddComponent<VoteManager>();
+            own.voteManagerData = voteViewer;
+            own.wsClient = vote.wsClient;
+            voteViewer.votePanel = Panel(viewer.transform, own, Buttons(viewer.transform));
             viewerManager.prefabVoteViewer = viewer;
             return manager;
         }

@@ -85,6 +85,33 @@ namespace Server
         IEnumerable<Client> Participants(Client from, Brainstorm b)
             => Others(from, c => b != null && b.participants.ContainsKey(c.member.idMember));
 
+        /// <summary>The members in the room's vote: each of them has a row for every one of the others.</summary>
+        IEnumerable<Client> Voters(Brainstorm room)
+            => clients.Where(c => c.room == room && c.member != null && room.vote["participants"].Any(p => (int)p["id"] == c.member.idMember));
+
+        /// <summary>Moves the votes into the results, a group for each subject in the order they were voted on.</summary>
+        static void FileVotes(JObject vote)
+        {
+            foreach (var subject in vote["votes"].GroupBy(v => (int)v["subject"]["id"]).OrderBy(g => (int)g.First()["phase"]["votePhase"]))
+                ((JArray)vote["results"]).Add(new JArray(subject));
+            vote["votes"] = new JArray();
+        }
+
+        /// <summary>
+        /// The votes are in. All at once, each subject's votes are a result of their own, and the last
+        /// subject's, the one each panel shows when its voting ends, are the result on show.
+        /// </summary>
+        static void ShowResult(JObject vote)
+        {
+            vote["stateVote"] = "result";
+            if ((string)vote["voteType"] != "ALL" || !vote["votes"].Any()) return;
+            FileVotes(vote);
+            JToken last = vote["results"].Last;
+            last.Remove();
+            vote["votes"] = last;
+            vote["phase"] = last[0]["phase"].DeepClone();
+        }
+
         /// <summary>What a message sends on: (to whom, action, properties).</summary>
         List<(Client, string, string)> Receive(Client from, JObject data)
         {
@@ -211,17 +238,19 @@ namespace Server
                     var people = (JArray)from.room?.vote?["participants"];
                     if (people == null) break;
                     outgoing.Add((from, "waitingRoom", ""));
-                    foreach (JToken p in people) outgoing.Add((from, action, p.ToString()));
+                    ToAll(Voters(from.room).Where(c => c != from), action, properties);
                     people.Add(props);
-                    ToAll(clients.Where(c => c.room == from.room), action, properties);
+                    foreach (JToken p in people) outgoing.Add((from, action, p.ToString()));
                     break;
                 }
                 case "removeVoteParticipant":
                 {
                     var people = (JArray)from.room?.vote?["participants"];
                     if (people == null) break;
+                    ToAll(Voters(from.room), action, properties);
                     people.Where(p => (int)p["id"] == (int)props["id"]).ToList().ForEach(p => p.Remove());
-                    ToAll(clients.Where(c => c.room == from.room), action, properties);
+                    // The one who left has no rows left: its waiting room is empty.
+                    foreach (JToken p in people) outgoing.Add((from, action, p.ToString()));
                     outgoing.Add((from, "closeWaitingRoom", ""));
                     // The room is still open to the one who left: the notice comes back.
                     if ((string)from.room.vote["stateVote"] == "waitingRoom") outgoing.Add((from, "roomVoteData", from.room.vote.ToString()));
@@ -232,8 +261,7 @@ namespace Server
                     JObject vote = from.room?.vote;
                     string state = (string)props["stateVote"];
                     if (vote == null) break;
-                    var votes = (JArray)vote["votes"];
-                    if (state != "voting" && votes.Count > 0) ((JArray)vote["results"]).Add(votes.DeepClone());
+                    if (state != "voting") FileVotes(vote);
                     if (state == "remake") vote["phase"]["remakeVotePhase"] = (int)vote["phase"]["remakeVotePhase"] + 1;
                     if (state == "next") vote["phase"] = new JObject { ["votePhase"] = (int)vote["phase"]["votePhase"] + 1, ["remakeVotePhase"] = 0 };
                     vote["votes"] = new JArray();
@@ -252,7 +280,7 @@ namespace Server
                     // All at once: every participant votes on every subject before the results.
                     int perParticipant = (string)vote["voteType"] == "ALL" ? ((JArray)vote["subjects"]).Count : 1;
                     if (votes.Count < ((JArray)vote["participants"]).Count * perParticipant) break;
-                    vote["stateVote"] = "result";
+                    ShowResult(vote);
                     ToAll(clients.Where(c => c.room == from.room), "roomVoteData", vote.ToString());
                     break;
                 }
@@ -262,7 +290,7 @@ namespace Server
                     if (vote == null || (string)vote["stateVote"] == "result" || (string)vote["stateVote"] == "end") break;
                     vote["timerAct"] = props["time"];
                     if ((int)props["time"] > 0) break;
-                    vote["stateVote"] = "result";
+                    ShowResult(vote);
                     ToAll(clients.Where(c => c.room == from.room), "roomVoteData", vote.ToString());
                     break;
                 }
@@ -283,8 +311,8 @@ namespace Server
                 {
                     JObject vote = from.room?.vote;
                     if (vote == null) break;
+                    FileVotes(vote);
                     var results = (JArray)vote["results"];
-                    if (((JArray)vote["votes"]).Count > 0) results.Add(vote["votes"].DeepClone());
                     JObject viewer = from.room.viewers.FirstOrDefault(v => (int)v["id"] == (int)vote["idVoteViewer"]);
                     if (viewer == null)
                     {
@@ -299,6 +327,8 @@ namespace Server
                         ["idVoteViewer"] = shown["id"], ["results"] = results, ["participants"] = vote["participants"], ["modelTypeSelected"] = vote["modelType"]
                     };
                     vote["stateVote"] = "close";
+                    var voters = Voters(from.room).ToList();
+                    var people = vote["participants"];
                     // A closed vote has nobody in it any more: only the vote tool changes.
                     vote["participants"] = new JArray();
                     foreach (Client c in clients.Where(c => c.room == from.room))
@@ -307,6 +337,7 @@ namespace Server
                         outgoing.Add((c, "closeWaitingRoom", ""));
                         outgoing.Add((c, "roomVoteData", vote.ToString()));
                     }
+                    foreach (Client c in voters) outgoing.AddRange(people.Select(p => (c, "removeVoteParticipant", p.ToString())));
                     from.room.vote = null;
                     break;
                 }
@@ -325,6 +356,7 @@ namespace Server
                     break;
                 case "cancelVote":
                     if (from.room?.vote == null) break;
+                    foreach (Client c in Voters(from.room).ToList()) outgoing.AddRange(from.room.vote["participants"].Select(p => (c, "removeVoteParticipant", p.ToString())));
                     from.room.vote["stateVote"] = "close";
                     from.room.vote["participants"] = new JArray();
                     ToAll(clients.Where(c => c.room == from.room), "roomVoteData", from.room.vote.ToString());
