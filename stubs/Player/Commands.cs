@@ -15,7 +15,7 @@ namespace Player
     public class Commands
     {
         readonly TextWriter output;
-        GameObject hovered, pressed;
+        GameObject hovered, pressed, selected;
         Vector2 pressPoint;
 
         public Commands(TextWriter output) { this.output = output; }
@@ -88,6 +88,9 @@ namespace Player
             Trigger(target, EventTriggerType.PointerDown, data);
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
             Trigger(target, EventTriggerType.PointerUp, data);
+            // The press takes the selection, as the event system does: a field selected before loses it.
+            if (selected && selected != target) selected.GetComponent<TMP_InputField>()?.DeactivateInputField();
+            selected = target;
             TMP_InputField field = target.GetComponent<TMP_InputField>();
             if (field && field.interactable) field.ActivateInputField();
             Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));

@@ -27,7 +27,10 @@ namespace Player
             lobby.brainstormGrid = grid.gameObject;
             Ui.Wire(lobby, "searchBrainstorm", grid.gameObject.AddComponent<SearchBrainstorm>());
             lobby.widgetSelectFeedBack = grid.gameObject.AddComponent<WidgetSelectFeedBack>();
-            lobby.widgetSelectFeedBack.frame = Ui.Go("SelectFrame", grid.transform, false);
+            // On a portrait screen nothing puts the frame into a widget: it stays out of the grid,
+            // which holds only widgets.
+            bool portrait = Screen.width < Screen.height;
+            lobby.widgetSelectFeedBack.frame = Ui.Go("SelectFrame", portrait ? canvas : grid.transform, false);
 
             var comments = Ui.Add<BrainstormCommentsManager>("Comments", canvas);
             comments.ws = client;
@@ -37,8 +40,8 @@ namespace Player
 
             CreateBrainstormPanel panel = CreatePanel(canvas, lobby);
             lobby.brainstormPrefab = Widget();
-            if (Screen.width < Screen.height) MobileWidget(lobby.brainstormPrefab, lobby, comments);
             RightPanel(canvas, lobby, comments);
+            if (portrait) MobileWidget(lobby.brainstormPrefab, lobby, comments);
 
             var confirm = Ui.Add<DeleteManager>("Confirm", canvas);
             confirm.panel = confirm.gameObject;
@@ -145,19 +148,28 @@ namespace Player
             Button select = widget.GetComponent<Button>();
             select.onClick.AddPersistentListener(() => lobby.UpdateManagerOnLobbyMobile(info));
             select.onClick.AddPersistentListener(() => comments.ClickOnBrainstorm(info.properties.code, info.gameObject));
-            info.ongletParticipant = Ui.Button("ParticipantsButton", widget.transform, "Participants", lobby.GetParticipant);
+            // A press on one of the widget's parts hands that widget's parts to the managers first,
+            // so it acts on the widget's own brainstorm.
+            Button Part(string name, Transform parent, string label, UnityEngine.Events.UnityAction action)
+            {
+                Button part = Ui.Button(name, parent, label, () => lobby.UpdateManagerOnLobbyMobile(info));
+                part.onClick.AddPersistentListener(action);
+                return part;
+            }
+            info.ongletParticipant = Part("ParticipantsButton", widget.transform, "Participants", lobby.GetParticipant);
             info.participantParent = Ui.Go("Participants", widget.transform).transform;
-            info.ongletCommentBtn = Ui.Button("CommentsButton", widget.transform, "Comments", lobby.GetComment);
+            info.ongletCommentBtn = Part("CommentsButton", widget.transform, "Comments", lobby.GetComment);
             var list = Ui.Add<ScrollRectEx>("Comments", widget.transform);
             list.content = (RectTransform)list.transform;
             info.commentParent = list.transform;
+            info.commentAction = CommentMenu(widget.transform, comments);
             info.commentInputField = Ui.Input("Input", widget.transform, "Write a comment");
             info.commentInputField.gameObject.AddComponent<InputFieldPreviewTextColor>();
-            info.sendCommentBtn = Ui.Button("Send", widget.transform, "Send", comments.CommentInteraction);
+            info.sendCommentBtn = Part("Send", widget.transform, "Send", comments.CommentInteraction);
             info.btnsObject = Ui.Go("Answer", widget.transform);
-            Ui.Button("Accept", info.btnsObject.transform, "Accept", info.AcceptInvMobile);
-            Ui.Button("Decline", info.btnsObject.transform, "Decline", info.RefuseInvMobile);
-            info.btnJoin = Ui.Button("Join", widget.transform, "Join", lobby.JoinBrainstorm).gameObject;
+            Part("Accept", info.btnsObject.transform, "Accept", info.AcceptInvMobile);
+            Part("Decline", info.btnsObject.transform, "Decline", info.RefuseInvMobile);
+            info.btnJoin = Part("Join", widget.transform, "Join", lobby.JoinBrainstorm).gameObject;
             info.joinBrainstormMobile = info.btnJoin.GetComponent<Button>();
         }
 
@@ -250,9 +262,13 @@ namespace Player
             Ui.Text("Count", reaction.transform);
             data.commentReaction.reactionPrefab = reaction;
             comments.commentPrefab = comment;
+            comments.commentAction = CommentMenu(parent, comments);
+        }
 
+        /// <summary>The comment menu: reactions, edit, reply, copy and delete (the right panel's, and each portrait widget's).</summary>
+        static SetCommentMenu CommentMenu(Transform parent, BrainstormCommentsManager comments)
+        {
             var menu = Ui.Add<SetCommentMenu>("CommentMenu", parent);
-            comments.commentAction = menu;
             menu.commentManager = comments;
             Ui.Button("React", menu.transform, "React", menu.ChangeReactionPanelState);
             menu.reactPanel = Ui.Go("Emojis", menu.transform, false);
@@ -270,6 +286,7 @@ namespace Player
             menu.copyOption = Ui.Button("Copy", more, "Copy").gameObject;
             menu.copyOption.AddComponent<UnityEngine.EventSystems.EventTrigger>();
             menu.deleteOption = Ui.Button("Delete", more, "Delete", comments.TryDeleteCommentOnBdd).gameObject;
+            return menu;
         }
 
         /// <summary>The board actions allowed to a role: 1 organiser, 2 animator, 3 participant.</summary>

@@ -74,7 +74,13 @@ namespace Player
             emojiKey.containerText = emojiText;
             emoji.AddComponent<Button>().onClick.AddPersistentListener(emojiKey.TypeKey);
             loader.buttonPrefab = emoji;
-            Ui.Button("ShowEmojis", keyboard.keyboardPanel.transform, ":)", loader.LoadEmoji);
+            // The emoji keys load once, the first time they are shown.
+            bool loaded = false;
+            Ui.Button("ShowEmojis", keyboard.keyboardPanel.transform, ":)", () =>
+            {
+                if (!loaded) loader.LoadEmoji();
+                loaded = true;
+            });
         }
 
         static void Login()
