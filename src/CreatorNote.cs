@@ -26,6 +26,7 @@ public class CreatorNote : MonoBehaviour
     public void ClosePanel()
     {
         gameObject.SetActive(false);
+        cameraController.SetCanInteract(true);
     }
 
     /// <summary>

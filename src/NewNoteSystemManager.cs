@@ -114,11 +114,12 @@ public class NewNoteSystemManager : MonoBehaviour
         switch (state)
         {
             case "create":
-                // Only a named note is built locally before sending. An anonymous note is only
-                // sent as "anonymous note" and no local object is created here.
+                // Only a named note is built locally before sending. An anonymous note only gets its
+                // id and a camera-centred position, and is sent as "anonymous note" for the
+                // organiser to approve; no local object is created here.
+                CreateNote(false);
                 if (!localNoteProperties.isAnonymous)
                 {
-                    CreateNote(false);
                     SendNote("new note", JsonUtility.ToJson(localNoteProperties));
                 }
                 else
@@ -625,6 +626,13 @@ public class NewNoteSystemManager : MonoBehaviour
                 receivedNoteProperties.isAnonymous = valueIsAnonymous.ToObject<bool>();
                 note.note.isAnonymous = receivedNoteProperties.isAnonymous;
             }
+
+            if (noteJObject.TryGetValue("shapeIndex", out JToken valueShapeIndex))
+            {
+                receivedNoteProperties.shapeIndex = valueShapeIndex.ToObject<int>();
+                ChangeNoteShape(receivedNoteToUpdate, receivedNoteProperties.shapeIndex);
+                note.note.shapeIndex = receivedNoteProperties.shapeIndex;
+            }
             
             // After a received update, the backlog entry and any open view of the note are
             // refreshed from NoteGestion.note.
@@ -841,6 +849,11 @@ public class NewNoteSystemManager : MonoBehaviour
             children.transform.localPosition = (children.name == "Section(Clone)"
                 ? children.GetComponent<SectionObject>().sectionProperties.position
                 : children.GetComponent<NoteGestion>().note.position);
+            // The section lists what it holds, as when a child is added while the board is open.
+            section.sectionProperties.childrenInformation.iDList.Add(children.name == "Section(Clone)"
+                ? children.GetComponent<SectionObject>().sectionProperties.id
+                : children.GetComponent<NoteGestion>().note.id);
+            section.sectionProperties.childrenInformation.positionList.Add(children.transform.localPosition);
         }
     }
 }

@@ -377,7 +377,8 @@ public class SectionManager : MonoBehaviour
                 }
                 // This clears only the incoming properties object that sectionObject now
                 // references. Children arrive through later "update section" messages and are
-                // diffed against this empty list.
+                // diffed against this empty list; on arrival, the notes that name it as their
+                // parent list themselves in it (NewNoteSystemManager.CheckIfParentExists).
                 properties.childrenInformation = new SectionChildrenList();
                 break;
             case "section pickState update":
@@ -563,7 +564,15 @@ public class SectionManager : MonoBehaviour
                 {
                     instance = selectedsectionsObjects.gameObject;
                     // A remote destroy does not touch the children's parentId. The owner sends
-                    // those updates through UpdateChildrenWhenSectionDestroy.
+                    // those updates through UpdateChildrenWhenSectionDestroy. The children stay
+                    // on the board, out of the section, as they do for the owner.
+                    foreach (Transform child in selectedsectionsObjects.notesParentInSection.Cast<Transform>().ToList())
+                    {
+                        SectionObject childSection = child.GetComponent<SectionObject>();
+                        if (childSection) childSection.actualSectionParent = sectionParent.transform;
+                        else child.GetComponent<NoteMovement>().noteInSection = false;
+                        child.SetParent(childSection ? sectionParent.transform : newNoteSystemManager.notesParent.transform);
+                    }
                     Destroy(instance);
                 }
                 break;
@@ -646,6 +655,7 @@ public class SectionManager : MonoBehaviour
             else
             {
                 sectionObject.notesParentInSection.GetChild(i).GetComponent<NoteGestion>().note.parentId = string.Empty;
+                sectionObject.notesParentInSection.GetChild(i).GetComponent<NoteMovement>().noteInSection = false;
             }
 
             var updateNote = new JObject

@@ -18,7 +18,8 @@ public class SectionObject : MonoBehaviour
     /// <summary>
     /// Moves the queued children in and out of the section. For a change made here (false) the
     /// notes over the section come in and the leaving ones go out, their ids, positions and
-    /// parent ids are recorded and sent; for a received change (true) the caller did that.
+    /// parent ids are recorded and sent; for a received change (true) the caller recorded the
+    /// children that came in, and those that left are taken out of the lists here.
     /// </summary>
     public void CheckAddOrRemoveObject(bool received)
     {
@@ -49,13 +50,13 @@ public class SectionObject : MonoBehaviour
             if (!child) continue;
             SectionObject childSection = child.GetComponent<SectionObject>();
             child.transform.SetParent(childSection ? childSection.actualSectionParent : notes.notesParent.transform);
-            if (received) continue;
             int index = sectionProperties.childrenInformation.iDList.IndexOf(ChildId(child));
             if (index >= 0)
             {
                 sectionProperties.childrenInformation.iDList.RemoveAt(index);
                 sectionProperties.childrenInformation.positionList.RemoveAt(index);
             }
+            if (received) continue;
             SetParentId(child, string.Empty, notes);
             changed = true;
         }

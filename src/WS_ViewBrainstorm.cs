@@ -34,6 +34,7 @@ public class WS_ViewBrainstorm : WS_Client
         switch (data.action)
         {
             case "new note":
+            case "show note":
                 newNoteSystemManager.SetNewNoteProperties(JsonUtility.FromJson<NewNoteProperties>(data.properties), true);
                 newNoteSystemManager.CheckIfMyNote(true);
                 newNoteSystemManager.CreateNote(true);

@@ -66,10 +66,10 @@ public class BoardTests
 
     static string Label(NoteGestion note, string name) => note.GetComponentsInChildren<TextMeshPro>().First(t => t.name == name).text;
 
-    /// <summary>Bea's note, as her player sends it.</summary>
-    static void BeaNote(Peer bea, string id, string text) => bea.Send("new note", new JObject
+    /// <summary>Bea's note, as her player sends it (new, or shown again).</summary>
+    internal static void BeaNote(Peer bea, string id, string text, string action = "new note") => bea.Send(action, new JObject
     {
-        ["id"] = id, ["position"] = new JObject { ["x"] = 3, ["y"] = 2, ["z"] = 0 }, ["isVisible"] = true, ["text"] = text,
+        ["id"] = id, ["position"] = new JObject { ["x"] = 3, ["y"] = 2, ["z"] = 0 }, ["isVisible"] = true, ["isAnonymous"] = action == "anonymous note", ["text"] = text,
         ["textColor"] = "#1A1A1AFF", ["color"] = "#FFEB3BFF", ["shapeIndex"] = 2, ["creatorName"] = "Bea", ["creatorNameColor"] = "#1A1A1AB3",
         ["parentId"] = "", ["reactionListWrapper"] = new JObject { ["reactionList"] = new JArray() }
     }.ToString());
@@ -118,6 +118,9 @@ public class BoardTests
             Assert.Equal("#F28099FF", (string)sent["color"]);
             Assert.Null(sent["position"]);
             Assert.Equal("Ship it now", Label(Notes()[0], "NoteTMP"));
+
+            bea.Send("update note", new JObject { ["id"] = "1#1", ["shapeIndex"] = 3 }.ToString());
+            run.Until(() => Notes()[0].GetComponent<SpriteRenderer>().sprite.name == "heart", "Bea's shape");
         }
     }
 
@@ -129,6 +132,8 @@ public class BoardTests
         {
             CreateNote(run, "Move me");
             run.Until(() => Notes().Length == 1, "the note");
+            run.Do("click Canvas/NewNote");
+            run.Do("click Canvas/Panels/CreateNote/Close");
             run.Frames(25);
             run.Do("press Notes/note(Clone) 960 540");
             run.Frames(2);
@@ -164,6 +169,13 @@ public class BoardTests
             run.Do("click Canvas/Backlog/Options/ShowHide");
             run.Until(() => bea.Got("show note") != null, "Bea's show");
             run.Until(() => Notes().Length == 1, "the note again");
+
+            BeaNote(bea, "2#1", "Bea's");
+            run.Until(() => Notes().Length == 2, "Bea's note");
+            bea.Send("hide note", new JObject { ["id"] = "2#1", ["isVisible"] = false, ["parentId"] = "" }.ToString());
+            run.Until(() => Notes().Length == 1, "Bea's note to go");
+            BeaNote(bea, "2#1", "Bea's", "show note");
+            run.Until(() => Notes().Length == 2, "Bea's note again");
         }
     }
 
@@ -206,12 +218,22 @@ public class BoardTests
         using var run = OnBoard(out Peer bea, out string code, adaOrganises: true);
         using (bea)
         {
-            bea.Send("anonymous note", new JObject { ["id"] = "2#1", ["text"] = "Secret idea", ["color"] = "#FFEB3BFF", ["isAnonymous"] = true }.ToString());
+            BeaNote(bea, "2#1", "Secret idea", "anonymous note");
             run.Until(() => Player.Commands.Find("Canvas/Notification(Clone)") != null, "the notification");
             Assert.Equal("new anonymous note", PlayerRun.Text("Canvas/Notification(Clone)/Text"));
             run.Do("click Canvas/Notification(Clone)/Open");
             Assert.Equal("Secret idea", PlayerRun.Text("Canvas/AnonymousPanel/Layout/Note/Text"));
             Assert.Empty(Notes());
+
+            BeaNote(bea, "2#2", "Second secret", "anonymous note");
+            run.Until(() => PlayerRun.Text("Canvas/Notification(Clone)/Badge/Number") == "2", "the second notification");
+            run.Do("click Canvas/AnonymousPanel/Confirm");
+            run.Until(() => Notes().Length == 1, "the confirmed note");
+            Assert.Equal("Anonymous", Label(Notes()[0], "NameTMP"));
+            run.Until(() => bea.Got("new note") != null, "Bea's copy");
+            Assert.Equal("2#1", (string)bea.Got("new note")["id"]);
+            Assert.True((bool)bea.Got("new note")["isAnonymous"]);
+            Assert.Equal("Second secret", PlayerRun.Text("Canvas/AnonymousPanel/Layout/Note/Text"));
         }
     }
 
@@ -221,12 +243,19 @@ public class BoardTests
         using var run = OnBoard(out Peer bea, out string code);
         using (bea)
         {
+            run.Do("press Camera 960 540");
+            run.Frames(2);
+            run.Do("drag 660 540");
+            run.Frames(3);
+            run.Do("release");
             run.Do("click Canvas/NewNote");
             run.Do("click Canvas/Panels/CreateNote/Anonymous/Anonymous");
             run.Do("type Canvas/Panels/CreateNote/Text Nobody knows");
             run.Do("click Canvas/Panels/CreateNote/Confirm");
             run.Until(() => bea.Got("anonymous note") != null, "the organiser's copy");
             Assert.True((bool)bea.Got("anonymous note")["isAnonymous"]);
+            Assert.Equal("1#1", (string)bea.Got("anonymous note")["id"]);
+            Assert.Equal(Camera.main.transform.position.x, (float)bea.Got("anonymous note")["position"]["x"], 2);
             Assert.Empty(Notes());
         }
     }

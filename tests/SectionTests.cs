@@ -24,6 +24,13 @@ public class SectionTests
 
     static SectionObject[] Sections() => Object.FindObjectsByType<SectionObject>(FindObjectsSortMode.None);
 
+    /// <summary>A section's children as a player sends them: the ids, and each one's place in the section.</summary>
+    static string Children(params (string id, Vector3 at)[] children) => new JObject
+    {
+        ["iDList"] = new JArray(children.Select(c => c.id)),
+        ["positionList"] = new JArray(children.Select(c => new JObject { ["x"] = c.at.x, ["y"] = c.at.y, ["z"] = c.at.z }))
+    }.ToString();
+
     static JObject Last(Peer bea, string action)
     {
         JObject message = bea.received.LastOrDefault(m => (string)m["action"] == action);
@@ -60,11 +67,20 @@ public class SectionTests
             Pointer(run, "Notes/note(Clone)", At(0, 0), At(2, 1), At(4.5f, 3));
             run.Until(() => Last(bea, "update section")?["childrenInformation"] != null, "the section's children");
             Assert.Equal("1#1", (string)JObject.Parse((string)Last(bea, "update section")["childrenInformation"])["iDList"][0]);
-            Assert.Equal(section.notesParentInSection, Object.FindFirstObjectByType<NoteGestion>().transform.parent);
+            NoteGestion note = Object.FindFirstObjectByType<NoteGestion>();
+            Assert.Equal(section.notesParentInSection, note.transform.parent);
+
 
             Pointer(run, "Camera", At(4.5f, 3), At(2, 1), At(-2, -2));
             run.Until(() => JObject.Parse((string)Last(bea, "update section")["childrenInformation"])["iDList"].Count() == 0, "the note to leave");
             Assert.Equal("", (string)Last(bea, "update note")["parentId"]);
+
+            // Bea puts the note in, takes it out and puts it back.
+            foreach (string[] ids in new[] { new[] { "1#1" }, new string[0], new[] { "1#1" } })
+            {
+                bea.Send("update section", new JObject { ["id"] = "1#Section1", ["childrenInformation"] = Children(ids.Select(id => (id, Vector3.zero)).ToArray()) }.ToString());
+                run.Until(() => (note.transform.parent == section.notesParentInSection) == (ids.Length == 1), "Bea's move of the note");
+            }
 
             Pointer(run, "Camera", At(6.5f, 2.5f));
             run.Do("click Canvas/SectionPanel/Settings/Delete");
@@ -74,24 +90,45 @@ public class SectionTests
         }
     }
 
-    [Fact]
-    public void AClickMakesATwoByTwoSectionAndALateJoinerGetsTheSections()
+    /// <summary>Bea's section, 6 by 4 around the board's centre, holding her notes "2#1" and "2#2".</summary>
+    static void BeaSectionWithTwoNotes(Peer bea)
     {
-        using var run = OnBoard(out Peer bea);
+        bea.Send("new section", new JObject
+        {
+            ["id"] = "2#Section1", ["name"] = "Bea's", ["color"] = "#FFFFFFFF", ["position"] = new JObject { ["x"] = 0, ["y"] = 0, ["z"] = 1 },
+            ["size"] = new JObject { ["x"] = 6, ["y"] = 4 }, ["childrenInformation"] = Children()
+        }.ToString());
+        var inside = new[] { ("2#1", new Vector3(1.5f, 1, -1)), ("2#2", new Vector3(-1.5f, -1, -1)) };
+        foreach (var (id, at) in inside)
+        {
+            BoardTests.BeaNote(bea, id, "Idea " + id);
+            bea.Send("release note", new JObject { ["id"] = id, ["position"] = new JObject { ["x"] = at.x, ["y"] = at.y, ["z"] = at.z } }.ToString());
+            bea.Send("update note", new JObject { ["id"] = id, ["parentId"] = "2#Section1" }.ToString());
+        }
+        bea.Send("update section", new JObject { ["id"] = "2#Section1", ["childrenInformation"] = Children(inside) }.ToString());
+    }
+
+    [Fact]
+    public void ALateJoinerGetsTheSectionsWithTheirNotesAndAClickMakesATwoByTwoSection()
+    {
+        using var run = BoardTests.OnBoard(out Peer bea, out _, BeaSectionWithTwoNotes);
         using (bea)
         {
-            run.Do("click Canvas/SectionMode");
-            Pointer(run, "Camera", At(-3, -3));
-            run.Until(() => bea.Got("new section") != null, "Bea's section");
-            Assert.Equal(new Vector2(2, 2), Sections().Single().sectionProperties.size);
+            run.Until(() => Sections().Length == 1 && Sections()[0].notesParentInSection.childCount == 2, "Bea's section with its notes");
+            SectionObject beas = Sections().Single();
+            run.Frames(25);
+            Pointer(run, "Camera", At(1.5f, 1), At(3, 1), At(6, 1));
+            run.Until(() => Last(bea, "update section")?["childrenInformation"] != null, "the section's children");
+            Assert.Equal(new[] { "2#2" }, JObject.Parse((string)Last(bea, "update section")["childrenInformation"])["iDList"].Select(i => (string)i));
 
-            using var cid = new Peer(run.url, "cid@example.com", "cid-pass");
-            string code = Object.FindFirstObjectByType<GameManager>().room.code;
-            string id = Object.FindFirstObjectByType<GameManager>().room.idBrainstorm.ToString();
-            bea.Api("/v1/entity/brainstorms/update.php", ("idBrainstorm", id), ("participantAdded", "[{\"idMb\":3,\"idBrRl\":3}]"));
-            cid.Send("brainstorm joined", new JObject { ["code"] = code }.ToString());
-            run.Until(() => cid.Got("new section") != null, "Cid's copy");
-            Assert.Equal("1#Section1", (string)cid.Got("new section")["id"]);
+            bea.Send("destroy section", new JObject { ["id"] = "2#Section1" }.ToString());
+            run.Until(() => !beas, "Bea's section to go");
+            Assert.Equal(2, Object.FindObjectsByType<NoteGestion>(FindObjectsSortMode.None).Count(n => n.name == "note(Clone)"));
+
+            run.Do("click Canvas/SectionMode");
+            Pointer(run, "Camera", At(-5, -5));
+            run.Until(() => bea.Got("new section") != null, "Ada's section");
+            Assert.Equal(new Vector2(2, 2), Sections().Single().sectionProperties.size);
         }
     }
 }

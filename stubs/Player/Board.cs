@@ -43,6 +43,8 @@ namespace Player
             Ui.Wire(notes, "colorConverter", colours);
             notes.noteShapes = Sprites("square", "bubble", "cloud", "heart", "star");
             notes.noteReactions = Sprites("like", "love", "laugh", "idea");
+            // The scene file holds the received note's properties as an object, as it holds every serialized field.
+            notes.receivedNoteProperties = new NewNoteProperties();
             GameObject multiple = Ui.Go("MultipleNotes");
             Ui.Wire(notes, "multipleNoteSelectionManager", multiple.AddComponent<MultipleNoteSelectionManager>());
             multiple.AddComponent<MultipleNoteMovementManager>();
@@ -82,6 +84,9 @@ namespace Player
             var anonymous = Ui.Add<AnonymousManager>("AnonymousPanel", canvas);
             Transform layout = Ui.Add<VerticalLayoutGroup>("Layout", anonymous.transform).transform;
             Ui.Text("Text", Ui.Add<Image>("Note", layout).transform);
+            anonymous.newNoteSystemManager = notes;
+            Ui.Button("Confirm", anonymous.transform, "Put it on the board", anonymous.ConfirmNote);
+            Ui.Button("Refuse", anonymous.transform, "Refuse", anonymous.RefuseNote);
             Ui.Button("Close", anonymous.transform, "Close", anonymous.ClosePanel);
             view.anonymousCanvas = anonymous.gameObject;
             EngineLoop.executionOrder[typeof(AnonymousManager)] = 10;
