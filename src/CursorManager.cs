@@ -1,14 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps which pointer image is shown.
+/// Shows a pointer image by its index; the images are art this project does not hold, so none is
+/// shown.
 /// </summary>
 public class CursorManager : MonoBehaviour
 {
-    public int currentCursor;
-
     public void SetCursor(int index)
     {
-        currentCursor = index;
     }
 }

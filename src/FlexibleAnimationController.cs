@@ -1,23 +1,13 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// Slides, resizes and fades a UI element between a start state (false) and an end state (true).
-/// SetAnimationState starts the move; the optional callback gets the state's text ("True" or
-/// "False") when it ends.
+/// Resizes a UI element between a start state (false) and an end state (true). SetAnimationState
+/// starts the move; the optional callback gets the state's text ("True" or "False") when it ends.
 /// </summary>
 public class FlexibleAnimationController : MonoBehaviour
 {
     public float duration = 0.25f;
-
-    public bool animateOnPosX;
-    public float startPosX;
-    public float endPosX;
-
-    public bool animateOnPosY;
-    public float startPosY;
-    public float endPosY;
 
     public bool animateOnWidth;
     public float startWidth;
@@ -26,10 +16,6 @@ public class FlexibleAnimationController : MonoBehaviour
     public bool animateOnHeight;
     public float startHeight;
     public float endHeight;
-
-    public bool animateOnAlpha;
-    public float startAlpha;
-    public float endAlpha = 1f;
 
     private bool state;
     private bool playing;
@@ -75,12 +61,13 @@ public class FlexibleAnimationController : MonoBehaviour
         Apply();
     }
 
-    public void SetStartPosX(float value) { startPosX = value; }
-    public void SetEndPosX(float value) { endPosX = value; }
-    public void SetStartPosY(float value) { startPosY = value; }
-    public void SetEndPosY(float value) { endPosY = value; }
-    public void SetStartAlpha(float value) { startAlpha = value; }
-    public void SetEndAlpha(float value) { endAlpha = value; }
+    // No element here slides or fades: the positions and alphas its callers give are not used.
+    public void SetStartPosX(float value) { }
+    public void SetEndPosX(float value) { }
+    public void SetStartPosY(float value) { }
+    public void SetEndPosY(float value) { }
+    public void SetStartAlpha(float value) { }
+    public void SetEndAlpha(float value) { }
     public void SetReversing(bool value) { reversing = value; }
 
     public void SetProgress(float value)
@@ -110,22 +97,9 @@ public class FlexibleAnimationController : MonoBehaviour
     private void Apply()
     {
         RectTransform rectTransform = GetComponent<RectTransform>();
-        Vector2 position = rectTransform.anchoredPosition;
-        if (animateOnPosX) position.x = Mathf.Lerp(startPosX, endPosX, progress);
-        if (animateOnPosY) position.y = Mathf.Lerp(startPosY, endPosY, progress);
-        rectTransform.anchoredPosition = position;
-
         Vector2 size = rectTransform.sizeDelta;
         if (animateOnWidth) size.x = Mathf.Lerp(startWidth, endWidth, progress);
         if (animateOnHeight) size.y = Mathf.Lerp(startHeight, endHeight, progress);
         rectTransform.sizeDelta = size;
-
-        Graphic graphic = GetComponent<Graphic>();
-        if (animateOnAlpha && graphic)
-        {
-            Color color = graphic.color;
-            color.a = Mathf.Lerp(startAlpha, endAlpha, progress);
-            graphic.color = color;
-        }
     }
 }

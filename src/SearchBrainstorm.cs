@@ -2,20 +2,20 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the lobby's widgets by brainstorm id, with their names.
+/// Keeps the lobby's widgets by brainstorm id.
 /// </summary>
 public class SearchBrainstorm : MonoBehaviour
 {
-    private readonly Dictionary<int, (GameObject widget, string name)> brainstorms = new Dictionary<int, (GameObject, string)>();
+    private readonly Dictionary<int, GameObject> brainstorms = new Dictionary<int, GameObject>();
 
     public void AddBrainstormToList(GameObject widget, string name, int idBrainstorm)
     {
-        brainstorms[idBrainstorm] = (widget, name);
+        brainstorms[idBrainstorm] = widget;
     }
 
     public GameObject GetBrainstormObject(int idBrainstorm)
     {
-        return brainstorms.TryGetValue(idBrainstorm, out var entry) ? entry.widget : null;
+        return brainstorms.TryGetValue(idBrainstorm, out var widget) ? widget : null;
     }
 
     public void RemoveBrainstormFromList(int idBrainstorm)

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -159,16 +158,20 @@ public class WS_ViewBrainstorm : WS_Client
     /// </summary>
     private void ReceiveRoomVoteData(string json)
     {
-        VoteModelType model = (VoteModelType)(int)JObject.Parse(json)["modelType"];
-        Type voteType = model switch
+        switch ((VoteModelType)(int)JObject.Parse(json)["modelType"])
         {
-            VoteModelType.KANO => typeof(PositionVote),
-            VoteModelType.SWOT => typeof(MultipleVote),
-            VoteModelType.POID_TOP => typeof(SingleVote),
-            _ => typeof(BoolVote)
-        };
-        object data = JsonConvert.DeserializeObject(json, typeof(RoomVoteData<>).MakeGenericType(voteType));
-        MethodInfo manage = typeof(VotePhase).GetMethod(nameof(VotePhase.ManageRoomVoteData)).MakeGenericMethod(voteType);
-        manage.Invoke(voteManager.votePhase, new[] { data });
+            case VoteModelType.KANO:
+                voteManager.votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<PositionVote>>(json));
+                break;
+            case VoteModelType.SWOT:
+                voteManager.votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<MultipleVote>>(json));
+                break;
+            case VoteModelType.POID_TOP:
+                voteManager.votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<SingleVote>>(json));
+                break;
+            default:
+                voteManager.votePhase.ManageRoomVoteData(JsonConvert.DeserializeObject<RoomVoteData<BoolVote>>(json));
+                break;
+        }
     }
 }

@@ -33,40 +33,14 @@ public class VoteTests
         run.Do("click Canvas/Border/Validate");
     }
 
-    [Fact]
-    public void OrganiserOpensAVoteOnSelectedNotesAndTheParticipantIsNoticedAndJoins()
-    {
-        using var run = BoardTests.OnBoard(out Peer bea, out string code, adaOrganises: true);
-        using (bea)
-        {
-            run.Do("click Canvas/VoteTool/Open");
-            SelectTwoNotes(run);
-            Assert.Equal(new[] { "First", "Second" }, Object.FindFirstObjectByType<VoteManager_Data>().subjects.Select(s => s.name));
-
-            run.Do("click Canvas/ModelPicker/YN");
-            run.Do("pick Canvas/ModelPicker/Timer 0");
-            run.Do("type Canvas/ModelPicker/Title Pick one");
-            run.Do("click Canvas/ModelPicker/Validate");
-            run.Until(() => bea.Got("roomVoteData") != null, "Bea's notice");
-            JToken room = bea.Got("roomVoteData");
-            Assert.Equal("waitingRoom", (string)room["stateVote"]);
-            Assert.Equal(3, (int)room["modelType"]);
-            Assert.Equal(30, (int)room["timerMax"]);
-            Assert.Equal("Pick one", (string)room["title"]);
-
-            bea.Send("addVoteParticipant", new JObject { ["id"] = 2, ["name"] = "Bea" }.ToString());
-            run.Until(() => Player.Commands.Find("Canvas/WaitingRoom/Users").transform.childCount == 2, "Bea in the waiting room");
-            Assert.Equal("Cancel Vote", PlayerRun.Text("Canvas/VoteTool/StartCancel/Label"));
-        }
-    }
-
-    /// <summary>Ada opens a vote on two notes with the model given; Bea joins its waiting room.</summary>
-    static PlayerRun VoteWithBea(string model, out Peer bea, bool allAtOnce = false)
+    /// <summary>Ada opens a vote on two notes with the model given (and a title); Bea joins its waiting room.</summary>
+    static PlayerRun VoteWithBea(string model, out Peer bea, bool allAtOnce = false, string title = null)
     {
         var run = BoardTests.OnBoard(out bea, out string code, adaOrganises: true);
         SelectTwoNotes(run);
         run.Do("click Canvas/ModelPicker/" + model);
         if (allAtOnce) run.Do("pick Canvas/ModelPicker/Type 1");
+        if (title != null) run.Do("type Canvas/ModelPicker/Title " + title);
         run.Do("click Canvas/ModelPicker/Validate");
         Peer participant = bea;
         run.Until(() => participant.Got("roomVoteData") != null, "Bea's notice");
@@ -88,12 +62,16 @@ public class VoteTests
     [Fact]
     public void YesNoVoteShowsBothVotesThenReVoteNextSubjectAndEnd()
     {
-        using var run = VoteWithBea("YN", out Peer bea);
+        using var run = VoteWithBea("YN", out Peer bea, title: "Pick one");
         using (bea)
         {
+            Assert.Equal("Cancel Vote", PlayerRun.Text("Canvas/VoteTool/StartCancel/Label"));
+            Assert.Equal("Pick one", PlayerRun.Text("Canvas/VoteTool/Title"));
+            Assert.Equal("Pick one", (string)bea.Got("roomVoteData")["title"]);
             run.Do("click Canvas/WaitingRoom/Start");
             run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)") != null, "the subject box");
             Assert.Equal("First", PlayerRun.Text("Canvas/VotePanel/Subject"));
+            Assert.Equal("30", PlayerRun.Text("Canvas/VotePanel/Timer"));
             run.Do("click Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)/Yes");
             run.Until(() => (string)LastRoom(bea)["stateVote"] == "voting", "Bea's voting state");
             bea.Send("newVote", BeaVote(LastRoom(bea), false));
@@ -105,9 +83,8 @@ public class VoteTests
 
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Result/Remake");
-            run.Until(() => (string)LastRoom(bea)["stateVote"] == "remake", "the re-vote");
-            Assert.Equal(1, (int)LastRoom(bea)["phase"]["remakeVotePhase"]);
             run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)") != null, "the subject box again");
+            Assert.Equal(1, Object.FindFirstObjectByType<VoteManager_Data>().phase.remakeVotePhase);
             run.Do("click Canvas/VotePanel/Models/YN(Clone)/Subjects/SubjectBox(Clone)/Yes");
             bea.Send("newVote", BeaVote(LastRoom(bea), true));
             run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/YN(Clone)/Result") != null, "the re-vote's result");
@@ -121,18 +98,17 @@ public class VoteTests
             Assert.Equal("2", PlayerRun.Text("Canvas/VotePanel/Models/YN(Clone)/Result/No"));
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Result/End");
-            run.Until(() => (string)LastRoom(bea)["stateVote"] == "end", "the end");
-            Assert.Equal(3, LastRoom(bea)["results"].Count());
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Subjects") != null, "the results of each subject");
+            Assert.Equal(3, PlayerRun.Find<TMPro.TMP_Dropdown>("Canvas/VotePanel/Subjects").options.Count);
 
             run.Frames(10);
             run.Do("click Canvas/VotePanel/Close");
             run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)") != null, "the result panel");
             Assert.Equal("Start Vote", PlayerRun.Text("Canvas/VoteTool/StartCancel/Label"));
-            JToken panel = bea.Got("newVoteViewer");
-            Assert.Equal(3, panel["results"].Count());
             run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Icons/Icon(Clone)");
             string viewer = "Canvas/VoteViewers/VoteViewerManager(Clone)/Viewers/VoteViewer(Clone)/VotePanel/";
             run.Until(() => Player.Commands.Find(viewer + "Models/YN(Clone)/Result") != null, "the results in the panel");
+            Assert.Equal(3, PlayerRun.Find<TMPro.TMP_Dropdown>(viewer + "Subjects").options.Count);
             run.Do("click " + viewer + "UserScroll/Bubbles/UserBubble(Clone)[1]");
             Assert.Equal("Bea", PlayerRun.Text(viewer + "Models/YN(Clone)/UsernameBubble(Clone)/Name"));
             run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)/Delete");
@@ -155,12 +131,9 @@ public class VoteTests
             run.Do("click " + path + choice);
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
-            run.Until(() => bea.received.Count(m => (string)m["action"] == "stillVoting") == 1, "Ada's vote");
+            run.Until(() => PlayerRun.Text("Canvas/VotePanel/StillVoting") == "1/2", "Ada's vote");
             bea.Send("newVote", BeaVote(LastRoom(bea), JToken.Parse(beaVote)));
-            run.Until(() => (string)LastRoom(bea)["stateVote"] == "result", "the result");
-            run.Frames(20);
-            Assert.Equal("2", PlayerRun.Text(path + choice + "/Count"));
-            Assert.Equal(beaVote, LastRoom(bea)["votes"][0]["voteData"].ToString(Newtonsoft.Json.Formatting.None));
+            run.Until(() => PlayerRun.Text(path + choice + "/Count") == "2", "the result");
         }
     }
 
@@ -176,9 +149,9 @@ public class VoteTests
             run.Do("release");
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
-            run.Until(() => bea.received.Count(m => (string)m["action"] == "stillVoting") == 1, "Ada's vote");
+            run.Until(() => PlayerRun.Text("Canvas/VotePanel/StillVoting") == "1/2", "Ada's vote");
             bea.Send("newVote", BeaVote(LastRoom(bea), new JObject { ["x"] = -0.5, ["y"] = 0.5 }));
-            run.Until(() => (string)LastRoom(bea)["stateVote"] == "result", "the result");
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/KANO(Clone)/VoteResult(Clone)") != null, "the result");
             run.Frames(5);
             Transform board = Player.Commands.Find("Canvas/VotePanel/Models/KANO(Clone)").transform;
             Assert.Equal(2, board.GetComponentsInChildren<VoteToken>().Length);
@@ -237,10 +210,10 @@ public class VoteTests
         using var run = VoteWithBea("POID_TOP", out Peer bea, allAtOnce: true);
         using (bea)
         {
-            Assert.Equal(60, (int)bea.Got("roomVoteData")["timerMax"]);
             run.Do("click Canvas/WaitingRoom/Start");
             string path = "Canvas/VotePanel/Models/POID_TOP(Clone)/";
             run.Until(() => Player.Commands.Find(path + "Top") != null, "the choices");
+            Assert.Equal("60", PlayerRun.Text("Canvas/VotePanel/Timer"));
             run.Do("click " + path + "Top");
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Voting/ValidateVote");

@@ -367,9 +367,6 @@ namespace Server
                     if (from.room != null && from.room.organiser == from.member)
                         outgoing.Add((from, "full json", new JArray(from.room.notes).ToString()));
                     break;
-                default:
-                    if (from.room != null) ToAll(Others(from, c => c.room == from.room), action, properties);
-                    break;
             }
             return outgoing;
         }

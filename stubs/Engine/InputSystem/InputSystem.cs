@@ -16,21 +16,10 @@ namespace UnityEngine.InputSystem
         public Vector2 ReadValue() => read();
     }
 
-    public class ButtonControl
-    {
-        readonly int button;
-        internal ButtonControl(int button) { this.button = button; }
-        public bool isPressed => UnityEngine.Input.GetMouseButton(button);
-        public bool wasPressedThisFrame => UnityEngine.Input.GetMouseButtonDown(button);
-        public bool wasReleasedThisFrame => UnityEngine.Input.GetMouseButtonUp(button);
-    }
-
     public class Mouse
     {
         public static Mouse current { get; } = new Mouse();
         public Vector2Control position { get; } = new Vector2Control(() => UnityEngine.Input.mousePosition);
-        public ButtonControl leftButton { get; } = new ButtonControl(0);
-        public ButtonControl rightButton { get; } = new ButtonControl(1);
     }
 
     public class InputAction
@@ -38,7 +27,6 @@ namespace UnityEngine.InputSystem
         public struct CallbackContext
         {
             internal InputAction action;
-            public T ReadValue<T>() where T : struct => action.ReadValue<T>();
         }
 
         static readonly List<InputAction> enabledActions = new List<InputAction>();
@@ -103,14 +91,6 @@ namespace UnityEngine.InputSystem.EnhancedTouch
 {
     public class Touch
     {
-        public static IReadOnlyList<Touch> activeTouches => new List<Touch>();
-        public Vector2 screenPosition { get; set; }
-    }
-
-    public static class EnhancedTouchSupport
-    {
-        public static bool enabled { get; private set; }
-        public static void Enable() => enabled = true;
     }
 }
 
@@ -118,6 +98,5 @@ namespace UnityEngine.InputSystem.LowLevel
 {
     public struct TouchState
     {
-        public Vector2 position;
     }
 }

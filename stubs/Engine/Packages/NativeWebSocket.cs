@@ -85,7 +85,6 @@ namespace NativeWebSocket
         }
 
         public Task SendText(string message) => Send(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text);
-        public Task Send(byte[] bytes) => Send(bytes, WebSocketMessageType.Binary);
 
         async Task Send(byte[] bytes, WebSocketMessageType type)
         {

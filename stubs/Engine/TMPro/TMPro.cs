@@ -8,24 +8,17 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { Left, Center, Right, TopLeft, Top, TopRight }
-    public enum FontStyles { Normal, Bold, Italic, Underline }
 
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] string m_text = "";
         public float fontSize = 36;
-        public FontStyles fontStyle;
-        public TextAlignmentOptions alignment;
         public Vector4 margin;
         Material fontMat;
         public Material fontMaterial { get => fontMat ??= new Material(Shader.Find("TextMeshPro/Distance Field")); set => fontMat = value; }
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         /// <summary>About one line of 1.2 em a line of text (lines counted by breaks).</summary>
         public float preferredHeight => fontSize * 1.2f * (m_text.Split('\n').Length);
-        public float preferredWidth => fontSize * 0.5f * m_text.Length;
-        public void SetText(string value) => text = value;
-        public void ForceMeshUpdate() { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
@@ -42,7 +35,6 @@ namespace TMPro
         public TMP_Text textComponent;
         public Graphic placeholder;
         public int characterLimit;
-        public bool readOnly;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SelectionEvent onSelect = new SelectionEvent();
         public SelectionEvent onDeselect = new SelectionEvent();
@@ -54,7 +46,6 @@ namespace TMPro
         public int caretPosition { get => caret; set => caret = Mathf.Clamp(value, 0, m_Text.Length); }
         public int selectionAnchorPosition { get; set; }
         public int selectionFocusPosition { get; set; }
-        public int stringPosition { get => caret; set => caretPosition = value; }
 
         /// <summary>The text component shows the text with a trailing zero-width space, as the package does.</summary>
         public string text
@@ -71,8 +62,6 @@ namespace TMPro
                 onValueChanged.Invoke(value);
             }
         }
-        public void SetTextWithoutNotify(string value) { m_Text = value ?? ""; if (textComponent) textComponent.text = m_Text + "\u200B"; }
-        public override void Select() => ActivateInputField();
         public void ActivateInputField()
         {
             if (isFocused) return;
@@ -87,7 +76,6 @@ namespace TMPro
             onEndEdit.Invoke(m_Text);
             onDeselect.Invoke(m_Text);
         }
-        public void MoveTextEnd(bool shift) => caret = m_Text.Length;
     }
 
     public class TMP_Dropdown : Selectable
@@ -96,7 +84,6 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
@@ -119,10 +106,8 @@ namespace TMPro
                 onValueChanged.Invoke(value);
             }
         }
-        public void SetValueWithoutNotify(int input) { m_Value = input; RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
         public void AddOptions(List<string> texts) { foreach (string t in texts) options.Add(new OptionData(t)); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> data) { options.AddRange(data); RefreshShownValue(); }
         public void RefreshShownValue()
         {
             if (captionText) captionText.text = m_Value < options.Count ? options[m_Value].text : "";

@@ -8,13 +8,7 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
     public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines = 3, int maxLines = 3) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
@@ -39,11 +33,8 @@ namespace UnityEngine
         static void Write(LogType type, string prefix, object message)
             => sink(type, prefix + (message?.ToString() ?? "Null").Replace("\r", "").Replace("\n", " "));
         public static void Log(object message) => Write(LogType.Log, "", message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(LogType.Warning, "Warning: ", message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, "Error: ", message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Write(LogType.Exception, "Exception: ", exception);
     }
 
@@ -66,10 +57,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
         public static void SetInt(string key, int value) { Values[key] = (long)value; Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = (double)value; Save(); }
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
@@ -82,15 +71,8 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
     }
 
-    public enum RuntimePlatform { WindowsPlayer, LinuxPlayer, Android, IPhonePlayer, WebGLPlayer }
-
     public static class Application
     {
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isMobilePlatform => false;
-        public static string persistentDataPath => Path.GetDirectoryName(PlayerPrefs.path);
-        public static int targetFrameRate { get; set; } = 60;
-        public static void OpenURL(string url) => Debug.Log("Open URL: " + url);
         public static void Quit() => quitRequested = true;
         public static bool quitRequested;
     }

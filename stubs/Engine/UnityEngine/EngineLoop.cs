@@ -15,11 +15,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float realtimeSinceStartup => (float)(DateTime.UtcNow - Process.start).TotalSeconds;
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1;
-        static class Process { internal static readonly DateTime start = DateTime.UtcNow; }
     }
 
     public class YieldInstruction { }
@@ -29,8 +25,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-
-    public class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {

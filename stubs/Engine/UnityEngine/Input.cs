@@ -6,14 +6,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -28,7 +24,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => !buttons[button] && upFrame[button] == Time.frameCount;
         public static int touchCount => touchList.Length;
         public static Touch GetTouch(int index) => touchList[index];
-        public static Touch[] touches => touchList;
 
         /// <summary>Set by the player: the change counts from the next frame.</summary>
         public static void SetMouseButton(int button, bool pressed)
@@ -40,12 +35,9 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] current) => touchList = current;
     }
 
-    public enum CameraClearFlags { Skybox, SolidColor, Depth, Nothing }
-
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public bool orthographic = true;
         public Color backgroundColor = Color.black;
 
         public static Camera main => FindObjectsByType<Camera>(FindObjectsSortMode.None).FirstOrDefault(c => c.enabled);
@@ -67,8 +59,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
-        public int sortingOrder;
         Material shared;
         public Material material { get => shared ??= new Material(Shader.Find("Sprites/Default")); set => shared = value; }
     }
@@ -168,19 +158,11 @@ namespace UnityEngine
 
     public class TouchScreenKeyboard
     {
-        public static bool isSupported => false;
-        public string text { get; set; } = "";
-        public bool active { get; set; }
-        public static TouchScreenKeyboard Open(string text) => new TouchScreenKeyboard { text = text, active = true };
     }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode;
-        public int sortingOrder;
     }
 
     public static class RectTransformUtility

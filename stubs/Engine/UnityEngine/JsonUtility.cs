@@ -31,11 +31,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (!string.IsNullOrEmpty(json) && Parse(json) is JObject o) Read(o, objectToOverwrite, 0);
-        }
-
         static JToken Parse(string json)
         {
             using var reader = new JsonTextReader(new System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None };

@@ -16,7 +16,6 @@ namespace UnityEngine.Android
 {
     public static class Permission
     {
-        public static bool HasUserAuthorizedPermission(string permission) => true;
     }
 }
 

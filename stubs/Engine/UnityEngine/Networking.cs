@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
     }
 }
 
@@ -46,7 +45,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
-        public bool isDone => result != Result.InProgress;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

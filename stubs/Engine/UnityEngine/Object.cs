@@ -9,8 +9,6 @@ using System.Reflection;
 namespace UnityEngine
 {
     public enum FindObjectsSortMode { None, InstanceID }
-    public enum HideFlags { None }
-
     public class Object
     {
         static int nextId;
@@ -19,7 +17,6 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => instanceId;
 
         public static bool operator ==(Object a, Object b)
@@ -36,8 +33,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => Cloner.Instantiate(original, parent, worldPositionStays);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => Instantiate(original, position, rotation, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
@@ -54,7 +49,6 @@ namespace UnityEngine
         {
             if (obj) EngineLoop.ScheduleDestroy(obj, Time.time + t);
         }
-        public static void DestroyImmediate(Object obj) { if (obj) EngineLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target is GameObject g ? g : (target as Component)?.gameObject;
@@ -63,8 +57,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault();
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None);
         public static T[] FindObjectsByType<T>(FindObjectsSortMode mode) where T : Object
         {
             var found = new List<T>();
@@ -102,8 +94,6 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public void SetActive(bool value)
         {
@@ -124,7 +114,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -148,7 +137,6 @@ namespace UnityEngine
             }
             return default;
         }
-        public bool CompareTag(string value) => tag == value;
 
         /// <summary>Finds an active object by name, or by a path of names separated by '/'.</summary>
         public static GameObject Find(string name)
@@ -177,15 +165,11 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get => owner.tag; set => owner.tag = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
-        public bool CompareTag(string value) => owner.CompareTag(value);
     }
 
     public class Behaviour : Component
@@ -202,19 +186,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
-        public Coroutine StartCoroutine(string methodName)
-            => StartCoroutine((IEnumerator)EngineLoop.FindMessage(GetType(), methodName).Invoke(this, null));
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(this, routine, null);
-        public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutine(this, null, routine);
         public void StopAllCoroutines() => EngineLoop.StopCoroutine(this, null, null);
-        public void Invoke(string methodName, float time)
-            => StartCoroutine(InvokeLater(methodName, time));
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            EngineLoop.FindMessage(GetType(), methodName)?.Invoke(this, null);
-        }
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

@@ -23,7 +23,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
         public Vector3 lossyScale => parentTransform == null ? m_LocalScale : Vector3.Scale(parentTransform.lossyScale, m_LocalScale);
 
@@ -38,10 +37,6 @@ namespace UnityEngine
             set => m_LocalRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
         public Vector3 InverseTransformPoint(Vector3 point)
@@ -51,7 +46,6 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : p.x / s.x, s.y == 0 ? 0 : p.y / s.y, s.z == 0 ? 0 : p.z / s.z);
         }
         public void Translate(Vector3 translation) => position += translation;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
@@ -87,7 +81,6 @@ namespace UnityEngine
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public bool IsChildOf(Transform other)
         {
             for (Transform t = this; t != null; t = t.parent) if (t == other) return true;
@@ -110,44 +103,15 @@ namespace UnityEngine
     {
         [SerializeField] Vector2 m_SizeDelta = new Vector2(100, 100);
         [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-        [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 
         internal RectTransform() { }
 
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
-        public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
-        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         public Vector2 anchoredPosition
         {
             get => localPosition;
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
         public Rect rect => new Rect(-m_SizeDelta.x * m_Pivot.x, -m_SizeDelta.y * m_Pivot.y, m_SizeDelta.x, m_SizeDelta.y);
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-            set { Vector2 max = offsetMax; m_SizeDelta = max - value; anchoredPosition = value + Vector2.Scale(m_SizeDelta, m_Pivot); }
-        }
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-            set { Vector2 min = offsetMin; m_SizeDelta = value - min; anchoredPosition = min + Vector2.Scale(m_SizeDelta, m_Pivot); }
-        }
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) m_SizeDelta.x = size; else m_SizeDelta.y = size;
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-        public enum Axis { Horizontal, Vertical }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -23,15 +22,12 @@ namespace UnityEngine.Events
             all.AddRange(runtime);
             foreach (Delegate d in all) d.DynamicInvoke(args);
         }
-        public void RemoveAllListeners() => runtime.Clear();
-        public int GetPersistentEventCount() => persistent.Count;
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         public void AddPersistentListener(UnityAction call) => persistent.Add(call);
         public void Invoke() => Fire();
     }
@@ -40,17 +36,8 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
         public void AddPersistentListener(UnityAction<T0> call) => persistent.Add(call);
         public void Invoke(T0 arg0) => Fire(arg0);
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => runtime.Add(call);
-        public void AddPersistentListener(UnityAction<T0, T1> call) => persistent.Add(call);
-        public void Invoke(T0 arg0, T1 arg1) => Fire(arg0, arg1);
     }
 }
 
@@ -62,7 +49,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         public bool raycastTarget = true;
-        public Material material;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public RectTransform rectTransform => (RectTransform)transform;
     }
@@ -71,12 +57,8 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Type type;
-        public float fillAmount = 1;
         public float pixelsPerUnitMultiplier = 1;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
@@ -84,20 +66,12 @@ namespace UnityEngine.UI
         public Texture texture;
     }
 
-    [Serializable]
-    public struct ColorBlock
-    {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-    }
-
     public class Selectable : Behaviour
     {
         [SerializeField] bool m_Interactable = true;
         public Graphic targetGraphic;
-        public ColorBlock colors;
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool IsInteractable() => m_Interactable && isActiveAndEnabled;
-        public virtual void Select() { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -112,28 +86,18 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public ToggleGroup group;
         public Graphic graphic;
         public bool isOn
         {
             get => m_IsOn;
             set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
         }
-        public void SetIsOnWithoutNotify(bool value) => m_IsOn = value;
         public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
-    }
-
-    public class ToggleGroup : Behaviour
-    {
-        public bool allowSwitchOff;
     }
 
     public class ScrollRect : Behaviour
     {
         public RectTransform content;
-        public float verticalNormalizedPosition;
-        public float horizontalNormalizedPosition;
-        public Vector2 normalizedPosition;
     }
 
     public class Outline : Behaviour
@@ -146,16 +110,8 @@ namespace UnityEngine.UI
         public float aspectRatio = 1;
     }
 
-    public class ContentSizeFitter : Behaviour { }
-    public class VerticalLayoutGroup : Behaviour { public float spacing; }
-    public class HorizontalLayoutGroup : Behaviour { public float spacing; }
-    public class LayoutElement : Behaviour { public float preferredHeight = -1, preferredWidth = -1; }
-    public class Mask : Behaviour { }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-    }
+    public class VerticalLayoutGroup : Behaviour { }
+    public class HorizontalLayoutGroup : Behaviour { }
 }
 
 namespace UnityEngine.EventSystems
@@ -174,29 +130,19 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public InputButton button { get; set; }
         public Camera pressEventCamera { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public int clickCount { get; set; } = 1;
     }
 
     public class EventSystem : Behaviour
     {
-        public static EventSystem current => FindObjectOfType<EventSystem>();
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        public bool IsPointerOverGameObject() => false;
     }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, Select, Deselect, Move, BeginDrag, EndDrag, Submit, Cancel }
