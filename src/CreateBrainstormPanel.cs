@@ -86,14 +86,8 @@ public class CreateBrainstormPanel : MonoBehaviour
     public void SetData(BrainstormProperties properties)
     {
         brainstormTheme.text = properties.name;
-        galleryExampleScript.actualPhotoID = string.Empty;
-        preview.SetActive(false);
-        // Unticks the members of the brainstorm edited before; ReceiveParticipant ticks this one's.
-        foreach (var selector in memberSelectorManager.memberSelectors)
-        {
-            selector.toggle.isOn = false;
-            selector.dropdown.value = 0;
-        }
+        // Clears what the brainstorm edited before chose; ReceiveParticipant ticks this one's members.
+        ClearChoices();
         // Expects the stored format "yyyy-MM-dd HH:mm..."; a value without a space or with fewer
         // parts throws IndexOutOfRangeException, and non-numeric parts make int.Parse throw.
         var parceDate = properties.brainstormDate.Split(' ');
@@ -188,11 +182,7 @@ public class CreateBrainstormPanel : MonoBehaviour
             return;
         }
         brainstormTheme.text = "";
-        galleryExampleScript.actualPhotoID = string.Empty;
-        if (preview.activeSelf)
-        {
-            preview.SetActive(false);
-        }
+        ClearChoices();
 
         // Walks backwards because Destroy takes effect at end of frame and the loop keeps using
         // indices. The loading indicator is kept for reuse.
@@ -203,13 +193,7 @@ public class CreateBrainstormPanel : MonoBehaviour
                 Destroy(viewportContent.transform.GetChild(i).gameObject);
             }
         }
-        
-        foreach (var selector in memberSelectorManager.memberSelectors)
-        {
-            selector.toggle.isOn = false;
-            selector.dropdown.value = 0;
-        }
-            
+
         //Date
         var dateNow = DateTime.Now.ToString("dd-MM-yyyy"); 
         var heuresNow = DateTime.Now.Hour.ToString();
@@ -259,6 +243,20 @@ public class CreateBrainstormPanel : MonoBehaviour
         if (fondPanel.animateOnHeight)
         {
             fondRect.height = fondPanel.startHeight;
+        }
+    }
+
+    /// <summary>
+    /// No photo chosen and its preview hidden; every member unticked, with the first role.
+    /// </summary>
+    private void ClearChoices()
+    {
+        galleryExampleScript.actualPhotoID = string.Empty;
+        preview.SetActive(false);
+        foreach (var selector in memberSelectorManager.memberSelectors)
+        {
+            selector.toggle.isOn = false;
+            selector.dropdown.value = 0;
         }
     }
 

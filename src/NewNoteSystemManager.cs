@@ -850,9 +850,7 @@ public class NewNoteSystemManager : MonoBehaviour
                 ? children.GetComponent<SectionObject>().sectionProperties.position
                 : children.GetComponent<NoteGestion>().note.position);
             // The section lists what it holds, as when a child is added while the board is open.
-            section.sectionProperties.childrenInformation.iDList.Add(children.name == "Section(Clone)"
-                ? children.GetComponent<SectionObject>().sectionProperties.id
-                : children.GetComponent<NoteGestion>().note.id);
+            section.sectionProperties.childrenInformation.iDList.Add(SectionObject.ChildId(children));
             section.sectionProperties.childrenInformation.positionList.Add(children.transform.localPosition);
         }
     }

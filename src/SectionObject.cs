@@ -76,7 +76,7 @@ public class SectionObject : MonoBehaviour
         FindFirstObjectByType<SectionPanel>().ShowSettings(gameObject);
     }
 
-    private static string ChildId(GameObject child)
+    public static string ChildId(GameObject child)
     {
         SectionObject section = child.GetComponent<SectionObject>();
         return section ? section.sectionProperties.id : child.GetComponent<NoteGestion>().note.id;

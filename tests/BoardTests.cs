@@ -243,11 +243,7 @@ public class BoardTests
         using var run = OnBoard(out Peer bea, out string code);
         using (bea)
         {
-            run.Do("press Camera 960 540");
-            run.Frames(2);
-            run.Do("drag 660 540");
-            run.Frames(3);
-            run.Do("release");
+            SectionTests.Pointer(run, "Camera", "960 540", "660 540");
             run.Do("click Canvas/NewNote");
             run.Do("click Canvas/Panels/CreateNote/Anonymous/Anonymous");
             run.Do("type Canvas/Panels/CreateNote/Text Nobody knows");

@@ -13,7 +13,7 @@ public class SectionTests
 
     static PlayerRun OnBoard(out Peer bea) => BoardTests.OnBoard(out bea, out _);
 
-    static void Pointer(PlayerRun run, string path, string from, params string[] to)
+    internal static void Pointer(PlayerRun run, string path, string from, params string[] to)
     {
         run.Do("press " + path + " " + from);
         run.Frames(2);

@@ -89,6 +89,10 @@ namespace Server
         IEnumerable<Client> Voters(Brainstorm room)
             => clients.Where(c => c.room == room && c.member != null && room.vote["participants"].Any(p => (int)p["id"] == c.member.idMember));
 
+        /// <summary>The vote is over: each member in it loses the rows of all of them.</summary>
+        IEnumerable<(Client, string, string)> Unlisted(Brainstorm room)
+            => Voters(room).ToList().SelectMany(c => room.vote["participants"].Select(p => (c, "removeVoteParticipant", p.ToString())));
+
         /// <summary>Moves the votes into the results, a group for each subject in the order they were voted on.</summary>
         static void FileVotes(JObject vote)
         {
@@ -327,8 +331,7 @@ namespace Server
                         ["idVoteViewer"] = shown["id"], ["results"] = results, ["participants"] = vote["participants"], ["modelTypeSelected"] = vote["modelType"]
                     };
                     vote["stateVote"] = "close";
-                    var voters = Voters(from.room).ToList();
-                    var people = vote["participants"];
+                    var unlisted = Unlisted(from.room).ToList();
                     // A closed vote has nobody in it any more: only the vote tool changes.
                     vote["participants"] = new JArray();
                     foreach (Client c in clients.Where(c => c.room == from.room))
@@ -337,7 +340,7 @@ namespace Server
                         outgoing.Add((c, "closeWaitingRoom", ""));
                         outgoing.Add((c, "roomVoteData", vote.ToString()));
                     }
-                    foreach (Client c in voters) outgoing.AddRange(people.Select(p => (c, "removeVoteParticipant", p.ToString())));
+                    outgoing.AddRange(unlisted);
                     from.room.vote = null;
                     break;
                 }
@@ -356,7 +359,7 @@ namespace Server
                     break;
                 case "cancelVote":
                     if (from.room?.vote == null) break;
-                    foreach (Client c in Voters(from.room).ToList()) outgoing.AddRange(from.room.vote["participants"].Select(p => (c, "removeVoteParticipant", p.ToString())));
+                    outgoing.AddRange(Unlisted(from.room));
                     from.room.vote["stateVote"] = "close";
                     from.room.vote["participants"] = new JArray();
                     ToAll(clients.Where(c => c.room == from.room), "roomVoteData", from.room.vote.ToString());
