@@ -10,10 +10,15 @@ public class BrainstormOptionsManager : MonoBehaviour
     public CreateBrainstormPanel createBrainstormPanel;
     public DeleteManager deleteManager;
     public LobbyManager lobbyManager;
+    Transform home;
 
+    /// <summary>
+    /// Hidden, the menu goes back to its own place: the widget grid holds only widgets.
+    /// </summary>
     public void SetActiveOptions(bool value)
     {
         brainstormOptions.SetActive(value);
+        if (!value && home != null) brainstormOptions.transform.SetParent(home);
     }
 
     public void SetBrainstormInfoRef(BrainstormInfo info)
@@ -23,6 +28,7 @@ public class BrainstormOptionsManager : MonoBehaviour
 
     public void SetParent(Transform parent)
     {
+        if (home == null) home = brainstormOptions.transform.parent;
         brainstormOptions.transform.SetParent(parent);
     }
 

@@ -120,15 +120,30 @@ public class LobbyTests
             run.Do("click Canvas/Brainstorms/Menu/Edit");
             run.Until(() => Object.FindFirstObjectByType<CreateBrainstormPanel>().participants.Count == 1, "Team retro's participants");
             Assert.False(PlayerRun.Find<Toggle>("Canvas/CreatePanel/Members/Member(Clone)[0]/Invite").isOn);
+
+            run.Do("click Canvas/CreatePanel/Close");
+            Create(run, "Beta");
+            int beta = Array.FindIndex(Widgets(), w => w.properties.name == "Beta");
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[" + beta + "]");
+            run.Do("click Canvas/RightPanel/Details/CommentsButton");
+            string id = Widgets()[beta].properties.idBrainstorm.ToString();
+            bea.Send("new brainstorm comment", bea.Api("/v1/entity/brainstorms/comments/create.php", ("idBrainstorm", id), ("comment", "Hello Beta")));
+            run.Until(() => Player.Commands.Find("Canvas/RightPanel/Details/CommentsTab/List/Comment(Clone)") != null, "Bea's comment on Beta");
+            Assert.Equal("Hello Beta", PlayerRun.Find<BrainstormCommentObject>("Canvas/RightPanel/Details/CommentsTab/List/Comment(Clone)").classicCommentText.text);
         }
     }
 
     [Fact]
     public void DeleteAfterConfirmationRemovesTheWidgetHereAndForTheOthers()
     {
-        using var run = InLobby(out Peer bea, "Roadmap");
+        using var run = InLobby(out Peer bea, "Roadmap", "Design review");
         using (bea)
         {
+            run.Until(() => Widgets().Length == 2, "the widgets");
+            string id = Widgets()[1].properties.idBrainstorm.ToString();
+            string participant = bea.Api("/v1/entity/brainstorms/delete.php", ("idBrainstorm", id));
+            bea.Send("delete brainstorm", new JObject { ["idBrainstorm"] = id, ["participant"] = participant }.ToString());
+            run.Until(() => Widgets().Length == 1, "Bea's deleted widget to go, nothing selected here");
             Create(run, "Offsite");
             run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[1]/Tool");
             run.Do("click Canvas/Brainstorms/Menu/Delete");

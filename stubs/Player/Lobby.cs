@@ -21,6 +21,8 @@ namespace Player
             client.lobbyManager = lobby;
             lobby.wsClient = client;
             lobby.brainstormRoles = Enumerable.Range(1, 3).Select(Role).ToList();
+            // The scene file holds the selected brainstorm's properties as an object before any selection.
+            lobby.actualBrainstormProperties = new BrainstormProperties();
 
             var grid = Ui.Add<ScrollRectEx>("Brainstorms", canvas);
             grid.content = (RectTransform)grid.transform;
