@@ -94,9 +94,8 @@ public class NewNoteSystemManager : MonoBehaviour
     {
         SwitchManager anonymeSwitch = anonymeToggle.GetComponent<SwitchManager>();
         localNoteProperties.isAnonymous = anonymeSwitch.isOn;
-        // The flag follows the switch state, so only a switch turned on marks the anonymous state
-        // as changed and gets it into the update JSON.
-        isAnonymeChanged = anonymeSwitch.isOn;
+        // Marked as changed either way, so a switch turned off also gets into the update JSON.
+        isAnonymeChanged = true;
     }
 
     public void NewShape(int shapeIndex)
@@ -454,6 +453,7 @@ public class NewNoteSystemManager : MonoBehaviour
         else
         {
             noteViewManager.RemoveNoteInList(receivedNoteToUpdate.GetComponent<NoteGestion>().note);
+            notesDictionary.Remove(receivedNoteToUpdate.GetComponent<NoteGestion>().note.id);
             Destroy(receivedNoteToUpdate);
         }
     }
@@ -659,7 +659,7 @@ public class NewNoteSystemManager : MonoBehaviour
         }
         else
         {
-            localNoteProperties.reactionListWrapper = new ReactionWrapper
+            noteProperties.reactionListWrapper = new ReactionWrapper
             {
                 reactionList = new List<ReactionProperties>()
             };

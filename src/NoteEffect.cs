@@ -103,6 +103,7 @@ public class NoteEffect : MonoBehaviour
     }
 
     public void StopVisualSign(){
+        StopAllCoroutines();
         isInEffect = false;
         foreach (Image point in points)
         {
@@ -115,8 +116,8 @@ public class NoteEffect : MonoBehaviour
     }
 
     /// <summary>
-    /// Loops C to signPoint and back to EB, pausing 0.3 s at each end, until StopVisualSign clears
-    /// signIsPlay.
+    /// Loops C to signPoint and back to EB, pausing 0.3 s at each end, until StopVisualSign stops
+    /// it.
     /// </summary>
     IEnumerator VisualSign(){
         while(signIsPlay){
@@ -145,9 +146,8 @@ public class NoteEffect : MonoBehaviour
                 isInEffect = false;
                 isInSend = true;
                 direction = C.position - EB.position;
-                // Reduced to signs, e.g. (-300, 420) gives (-1, 1); a zero axis divides 0 by 0 and
-                // gives NaN.
-                direction = new Vector3(direction.x / Mathf.Abs(direction.x),direction.y / Mathf.Abs(direction.y),0);
+                // Reduced to signs, e.g. (-300, 420) gives (-1, 1); a zero axis stays 0.
+                direction = new Vector3(System.Math.Sign(direction.x), System.Math.Sign(direction.y), 0);
             }
         }
         else if (isInSend)

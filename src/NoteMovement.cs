@@ -79,6 +79,7 @@ public class NoteMovement : MonoBehaviour
     /// </summary>
     private void CheckIfNoteIsMine()
     {
+        canUpdate = canMove = canDelete = canVote = false;
         if (noteGestion.note.isPicked)
         {
             noteIsMine = false;
@@ -91,11 +92,13 @@ public class NoteMovement : MonoBehaviour
         if (gameManager.idMember == splitted[0] && cameraController.GetCanInteract())
         {
             noteIsMine = true;
+            // The creator may modify, move and delete the note whatever the role.
+            canUpdate = canMove = canDelete = true;
         }
         // project role ?
-        else if (gameManager.userRole.modification
+        else if (gameManager.userRole != null && (gameManager.userRole.modification
                 || gameManager.userRole.move
-                || gameManager.userRole.delete)
+                || gameManager.userRole.delete))
         {
             noteIsMine = true;
         }
@@ -158,11 +161,11 @@ public class NoteMovement : MonoBehaviour
             }
             notePanel.UpdatePositionPanel();
             newNoteSystemManager.noteReaction = GetComponentInChildren<NoteReaction>();
-            // Other users' notes only get the settings panel with their role rights and return
-            // before any drag setup.
-            if (noteIsMine)
+            // A note the user may not move only gets the settings panel with the user's rights and
+            // returns before any drag setup.
+            if (noteIsMine && canMove)
             {
-                notePanel.noteSettings.GetComponent<SettingsObject>().UpdateObjectState(true, true);
+                notePanel.noteSettings.GetComponent<SettingsObject>().UpdateObjectState(canUpdate, canDelete);
             }
             else
             {
@@ -192,7 +195,7 @@ public class NoteMovement : MonoBehaviour
 
         if (!noteMultiSelected)
         {
-            if (!noteIsMine || !cameraController.GetCanInteract())
+            if (!noteIsMine || !canMove || !cameraController.GetCanInteract())
             {
                 return;
             }
@@ -257,7 +260,7 @@ public class NoteMovement : MonoBehaviour
                 return;
             }
 
-            if (!noteIsMine || !cameraController.GetCanInteract())
+            if (!noteIsMine || !canMove || !cameraController.GetCanInteract())
             {
                 return;
             }

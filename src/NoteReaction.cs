@@ -140,11 +140,16 @@ public class NoteReaction : MonoBehaviour
                 
                 Destroy(transform.GetChild(i).gameObject);
 
-                // With three or fewer reactions left, there is nothing to hide behind "show more".
+                // With three or fewer reactions left, there is nothing to hide behind "show more",
+                // so both controls are reset and the hidden reactions are shown again.
                 if (noteGestion.note.reactionListWrapper.reactionList.Count < 4)
                 {
                     showMoreReaction.gameObject.SetActive(false);
+                    showMoreReaction.reactionsToShow.Clear();
+                    hideMoreReaction.gameObject.SetActive(false);
+                    hideMoreReaction.reactionsToHide.Clear();
                 }
+                CheckRemainingReactions();
                 
                 break;
             }

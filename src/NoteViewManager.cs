@@ -104,8 +104,7 @@ public class NoteViewManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Removal from the list compares the object, not the id, so a different instance with the same
-    /// id is left in.
+    /// Removes the note from the list by id, whichever instance of its properties is passed.
     /// </summary>
     public void RemoveNoteInList(NewNoteProperties noteView)
     {
@@ -115,7 +114,7 @@ public class NoteViewManager : MonoBehaviour
             Destroy(noteTransform.gameObject);
         }
 
-        noteViewNotesList.Remove(noteView);
+        noteViewNotesList.RemoveAll(note => note.id == noteView.id);
     }
 
     public void ShowOptions(UiNotesObject noteObject)

@@ -35,6 +35,10 @@ public class NoteViewOptions : MonoBehaviour
                 showHideSprites[0].SetActive(uiNote.isVisible);
                 showHideSprites[1].SetActive(!uiNote.isVisible);
             }
+            else
+            {
+                showHideOption.SetActive(false);
+            }
             goToOption.SetActive(true);
 
             // Brought to the front so the options draw above the list entries.

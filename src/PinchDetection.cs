@@ -118,7 +118,10 @@ public class PinchDetection : MonoBehaviour
 
     private void ZoomEnd()
     {
-        StopCoroutine(zoomCoroutine);
+        if (zoomCoroutine != null)
+        {
+            StopCoroutine(zoomCoroutine);
+        }
     }
 
     private IEnumerator ZoomDetection()

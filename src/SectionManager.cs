@@ -479,7 +479,9 @@ public class SectionManager : MonoBehaviour
                         }
                         else if (properties.childrenInformation.iDList.Count < sectionObject.sectionProperties.childrenInformation.iDList.Count)
                         {
-                            for (int i = 0; i < sectionObject.sectionProperties.childrenInformation.iDList.Count; i++)
+                            // Runs backwards, so an entry dropped below does not shift the
+                            // next one out of the loop's reach.
+                            for (int i = sectionObject.sectionProperties.childrenInformation.iDList.Count - 1; i >= 0; i--)
                             {
                                 if (!properties.childrenInformation.iDList.Contains(sectionObject.sectionProperties.childrenInformation.iDList[i]))
                                 {

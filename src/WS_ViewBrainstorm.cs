@@ -42,7 +42,10 @@ public class WS_ViewBrainstorm : WS_Client
             case "update note":
             case "release note":
                 newNoteSystemManager.CheckIfNoteExists(data.properties);
-                newNoteSystemManager.SetNotePropertiesFromUpdate(data.properties, true);
+                if (newNoteSystemManager.receivedNoteToUpdate)
+                {
+                    newNoteSystemManager.SetNotePropertiesFromUpdate(data.properties, true);
+                }
                 newNoteSystemManager.ResetNote(true);
                 break;
             case "hide note":

@@ -61,6 +61,12 @@ public class BoardTests
             Assert.Equal(1, (int)sent["shapeIndex"]);
             Assert.Equal("1#1", (string)sent["id"]);
             Assert.Equal("#8CD966FF", (string)sent["color"]);
+
+            // A corner peeled straight to the side publishes the note too.
+            run.Do("click Canvas/NewNote");
+            run.Do("type Canvas/Panels/CreateNote/Text Peeled");
+            SectionTests.Pointer(run, "Canvas/Panels/CreateNote/Effect/Handles/TopLeft", "0 0", "600 0");
+            run.Until(() => Notes().Length == 2, "the peeled note");
         }
     }
 
@@ -146,6 +152,13 @@ public class BoardTests
             Assert.Equal(2, (double)moving["position"]["x"], 1);
             Assert.Equal(1, (double)moving["position"]["y"], 1);
             Assert.False((bool)bea.Got("release note")["isPicked"]);
+
+            // Bea hides the moved note: it leaves Ada's board and backlog.
+            bea.Send("hide note", new JObject { ["id"] = "1#1", ["isVisible"] = false, ["parentId"] = "" }.ToString());
+            run.Until(() => Notes().Length == 0, "the note to go");
+            run.Do("click Canvas/Open");
+            run.Frames(5);
+            Assert.Null(Player.Commands.Find("Canvas/Backlog/List/NoteView(Clone)"));
         }
     }
 
@@ -176,6 +189,8 @@ public class BoardTests
             run.Until(() => Notes().Length == 1, "Bea's note to go");
             BeaNote(bea, "2#1", "Bea's", "show note");
             run.Until(() => Notes().Length == 2, "Bea's note again");
+            run.Do("click Canvas/Backlog/List/NoteView(Clone)[1]");
+            Assert.Null(Player.Commands.Find("Canvas/Backlog/Options/ShowHide"));
         }
     }
 
@@ -209,6 +224,50 @@ public class BoardTests
             Select(run, Notes()[0]);
             run.Do("click Canvas/NotePanel/Settings/Emojis/love");
             run.Until(() => PlayerRun.Find<TextMeshPro>(count).text == "1", "Ada's reaction to go");
+
+            // Bea adds three more (the fourth hides behind "show more"), then the first goes.
+            var shown = new JArray(wrapper["reactionList"][0]);
+            shown[0]["usersId"] = new JArray("2");
+            foreach (int index in new[] { 0, 2, 3, -1 })
+            {
+                if (index < 0) shown.RemoveAt(0);
+                else shown.Add(new JObject { ["reactionIndex"] = index, ["usersId"] = new JArray("2") });
+                bea.Send("new reaction", new JObject { ["id"] = "1#1", ["reactionListWrapper"] = new JObject { ["reactionList"] = shown }.ToString() }.ToString());
+                run.Until(() => Notes()[0].GetComponentsInChildren<ReactionObject>(true).Count(r => r) == shown.Count, "Bea's reactions");
+            }
+            run.Frames(2);
+            Assert.Equal(3, Notes()[0].GetComponentsInChildren<ReactionObject>().Length);
+        }
+    }
+
+    [Fact]
+    public void OthersNotesGiveOnlyTheRightsOfTheRole()
+    {
+        using var run = OnBoard(out Peer bea, out string code, b => BeaNote(b, "2#1", "Bea's"));
+        using (bea)
+        {
+            run.Until(() => Notes().Length == 1, "Bea's note");
+            NoteGestion note = Notes()[0];
+            // Ada's role loses the rights to modify and to move.
+            BrainstormActions role = Object.FindFirstObjectByType<GameManager>().userRole;
+            role.modification = role.move = false;
+            void Drag()
+            {
+                Vector3 screen = Camera.main.WorldToScreenPoint(note.transform.position);
+                SectionTests.Pointer(run, "Notes/note(Clone)", $"{screen.x} {screen.y}", $"{screen.x + 135} {screen.y}");
+            }
+            Drag();
+            Assert.Equal(new Vector3(3, 2, 0), note.transform.localPosition);
+            Assert.Null(Player.Commands.Find("Canvas/NotePanel/Settings/Modify"));
+            Assert.NotNull(Player.Commands.Find("Canvas/NotePanel/Settings/Delete"));
+
+            role.delete = false;
+            role.move = true;
+            Select(run, note);
+            Assert.Null(Player.Commands.Find("Canvas/NotePanel/Settings/Modify"));
+            Assert.Null(Player.Commands.Find("Canvas/NotePanel/Settings/Delete"));
+            Drag();
+            Assert.Equal(5, note.transform.localPosition.x, 1);
         }
     }
 

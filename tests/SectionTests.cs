@@ -90,14 +90,17 @@ public class SectionTests
         }
     }
 
+    /// <summary>An empty section of Bea's, 6 by 4 around the point (x, 0).</summary>
+    static void BeaSection(Peer bea, string id, float x) => bea.Send("new section", new JObject
+    {
+        ["id"] = id, ["name"] = "Bea's", ["color"] = "#FFFFFFFF", ["position"] = new JObject { ["x"] = x, ["y"] = 0, ["z"] = 1 },
+        ["size"] = new JObject { ["x"] = 6, ["y"] = 4 }, ["childrenInformation"] = Children()
+    }.ToString());
+
     /// <summary>Bea's section, 6 by 4 around the board's centre, holding her notes "2#1" and "2#2".</summary>
     static void BeaSectionWithTwoNotes(Peer bea)
     {
-        bea.Send("new section", new JObject
-        {
-            ["id"] = "2#Section1", ["name"] = "Bea's", ["color"] = "#FFFFFFFF", ["position"] = new JObject { ["x"] = 0, ["y"] = 0, ["z"] = 1 },
-            ["size"] = new JObject { ["x"] = 6, ["y"] = 4 }, ["childrenInformation"] = Children()
-        }.ToString());
+        BeaSection(bea, "2#Section1", 0);
         var inside = new[] { ("2#1", new Vector3(1.5f, 1, -1)), ("2#2", new Vector3(-1.5f, -1, -1)) };
         foreach (var (id, at) in inside)
         {
@@ -106,6 +109,24 @@ public class SectionTests
             bea.Send("update note", new JObject { ["id"] = id, ["parentId"] = "2#Section1" }.ToString());
         }
         bea.Send("update section", new JObject { ["id"] = "2#Section1", ["childrenInformation"] = Children(inside) }.ToString());
+    }
+
+    [Fact]
+    public void NotesBeaMovesToAnotherSectionLeaveTheFirstOnesList()
+    {
+        using var run = BoardTests.OnBoard(out Peer bea, out _, BeaSectionWithTwoNotes);
+        using (bea)
+        {
+            run.Until(() => Sections().Length == 1 && Sections()[0].notesParentInSection.childCount == 2, "Bea's section with its notes");
+            SectionObject first = Sections().Single();
+            BeaSection(bea, "2#Section2", 10);
+            bea.Send("update section", new JObject { ["id"] = "2#Section2", ["childrenInformation"] = Children(("2#1", Vector3.zero), ("2#2", Vector3.one)) }.ToString());
+            run.Until(() => first.notesParentInSection.childCount == 0, "the notes to move");
+            bea.Send("update section", new JObject { ["id"] = "2#Section1", ["childrenInformation"] = Children() }.ToString());
+            run.Until(() => first.sectionProperties.childrenInformation.iDList.Count < 2, "Bea's update");
+            Assert.Empty(first.sectionProperties.childrenInformation.iDList);
+            Assert.Empty(first.sectionProperties.childrenInformation.positionList);
+        }
     }
 
     [Fact]

@@ -268,6 +268,7 @@ namespace Player
             ShapeButtons(creator.transform, notes, creator.notePreview);
             creator.noteEffect = NoteEffect(creator.transform);
             creator.confirmBtn = Ui.Button("Confirm", creator.transform, "Publish", creator.Confirm);
+            creator.noteEffect.sendButton = creator.confirmBtn;
             Ui.Button("Close", creator.transform, "X", creator.ClosePanel);
             ConfirmButton(creator.gameObject, creator.confirmBtn, creator.noteText, notes, creator.noteEffect);
             Ui.Button("NewNote", canvas, "New note", creator.OpenPanel);
