@@ -572,7 +572,6 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         JObject messageReceived = JObject.Parse(properties);
         JArray commentsDestroyed = JArray.Parse(messageReceived["comments"]?.ToString());
-        int localCounter = 0;
         foreach (var comment in commentsDestroyed)
         {
             int id = (int)((JObject)comment)["idComment"];
@@ -587,10 +586,10 @@ public class BrainstormCommentsManager : MonoBehaviour
                     {
                         if (brainstormReceived.commentsList[j].idComment == id.ToString())
                         {
-                            // localCounter adds back the children already removed in this loop:
-                            // Destroy only acts at the end of the frame, so they still count in
-                            // childCount.
-                            actualComment = commentParent.transform.GetChild(j + localCounter).gameObject;
+                            // The shown comment with this id; none when another brainstorm's
+                            // comments are shown.
+                            actualComment = commentParent.GetComponentsInChildren<BrainstormCommentObject>()
+                                .FirstOrDefault(c => c.properties.idComment == id.ToString())?.gameObject;
                             actualCommentProperties = brainstormReceived.commentsList[j];
                             brainstormReceived.commentsList.Remove(brainstormReceived.commentsList[j]);
                             found = true;
@@ -602,7 +601,6 @@ public class BrainstormCommentsManager : MonoBehaviour
                     if (found && actualBrainstormCode == messageReceived["brainstormCode"]?.ToString())
                     {
                         DeleteComment(true);
-                        localCounter += 1;
                     }
 
                     break;

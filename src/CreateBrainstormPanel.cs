@@ -232,18 +232,19 @@ public class CreateBrainstormPanel : MonoBehaviour
         
         brainstormMinute.value = minutesNowInt / 5;
         
-        // Rect is a struct, so these assignments change only the local copy.
-        var fondRect = fondPanelRectTransform.rect;
+        // The size is a struct, so the copy is changed and then set back on the frame.
+        var fondRect = fondPanelRectTransform.sizeDelta;
 
         if (fondPanel.animateOnWidth)
         {
-            fondRect.width = fondPanel.startWidth; 
+            fondRect.x = fondPanel.startWidth; 
         }
 
         if (fondPanel.animateOnHeight)
         {
-            fondRect.height = fondPanel.startHeight;
+            fondRect.y = fondPanel.startHeight;
         }
+        fondPanelRectTransform.sizeDelta = fondRect;
     }
 
     /// <summary>

@@ -141,6 +141,8 @@ public class EmojiDetector : MonoBehaviour
             inputField = inputField != newInputField ? newInputField : inputField;
             validText = inputField.text;
         }
+        // The caret is where the user left it, which may have moved since the last edit.
+        caretPosition = inputField.caretPosition;
         // Raw index of the caret, computed before any entry is removed.
         int posToReplace = CheckNewTextWithEmojiAllreadyInString();
         bool listWasPresent = false;

@@ -455,13 +455,13 @@ public class LobbyManager : MonoBehaviour
                                         break;
                                     }
                                 }
-                                // Counts down the pending downloads; when the last one finishes,
-                                // any unmatched entries are cleared.
-                                GalleryExampleScript.brainstormNumber--;
-                                if (GalleryExampleScript.brainstormNumber == 0)
-                                {
-                                    GalleryExampleScript.brainstormAndImageID.Clear();
-                                }
+                }
+                // Counts down the pending downloads, whatever their outcome; when the last one
+                // finishes, any unmatched entries are cleared.
+                GalleryExampleScript.brainstormNumber--;
+                if (GalleryExampleScript.brainstormNumber == 0)
+                {
+                    GalleryExampleScript.brainstormAndImageID.Clear();
                 }
                    
                 }, TaskScheduler.FromCurrentSynchronizationContext()).LogExceptions();

@@ -178,8 +178,8 @@ public class MemberSelectorManager : MonoBehaviour
         string updatedMembers = "[";
         foreach (MemberSelector memberSelector in memberSelectors)
         {
-            // The comparison uses the raw dropdown index, but the value sent is the mapped role,
-            // so the two may be on different scales.
+            // The stored role is a dropdown index too (CreateBrainstormPanel.ReceiveParticipant
+            // maps it); the value sent is the mapped role.
             if (memberSelector.toggle.isOn == true && participants.Exists(x => x.idMember == memberSelector.idMember && x.idBrainstormRole != memberSelector.dropdown.value))
             {
                 int role = memberSelector.dropdown.value;

@@ -97,6 +97,36 @@ public class CommentTests
             bea.Send("delete brainstorm comment", new JObject { ["brainstormCode"] = code, ["comments"] = gone }.ToString());
             run.Until(() => Shown().Length == 1, "Bea's comment to go");
             Assert.Equal("Ada Roy: Mine", Shown()[0]);
+
+            // Two of Bea's comments go in one message, the later one first.
+            string[] ids = new[] { "Two", "Three" }.Select(text =>
+            {
+                string created = bea.Api("/v1/entity/brainstorms/comments/create.php", ("idBrainstorm", id.ToString()), ("comment", text));
+                bea.Send("new brainstorm comment", created);
+                return (string)JObject.Parse(created)["idComment"];
+            }).ToArray();
+            run.Until(() => Shown().Length == 3, "Bea's two comments");
+            var both = new JArray(ids.Reverse().Select(c => JArray.Parse(bea.Api("/v1/entity/brainstorms/comments/delete.php", ("idBrainstorm", id.ToString()), ("idComment", c)))[0]));
+            bea.Send("delete brainstorm comment", new JObject { ["brainstormCode"] = code, ["comments"] = both.ToString() }.ToString());
+            run.Until(() => Shown().Length == 1, "Bea's two comments to go");
+            Assert.Equal("Ada Roy: Mine", Shown()[0]);
+
+            // Bea's second comment on another brainstorm goes while this one's comments are shown.
+            JObject second = bea.Organise("Second", 1, 3);
+            bea.Send("create brainstorm", new JObject { ["idBrainstorm"] = second["idBrainstorm"] }.ToString());
+            string[] secondIds = new[] { "One", "Two" }.Select(text => (string)JObject.Parse(bea.Api("/v1/entity/brainstorms/comments/create.php",
+                ("idBrainstorm", (string)second["idBrainstorm"]), ("comment", text)))["idComment"]).ToArray();
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[1]");
+            run.Do("click Canvas/RightPanel/Details/CommentsButton");
+            run.Until(() => Shown().Length == 2, "the second brainstorm's comments");
+            run.Do("click Canvas/Brainstorms/Brainstorm(Clone)[0]");
+            run.Do("click Canvas/RightPanel/Details/CommentsButton");
+            run.Until(() => Shown().Length == 1, "this brainstorm's comments again");
+            gone = bea.Api("/v1/entity/brainstorms/comments/delete.php", ("idBrainstorm", (string)second["idBrainstorm"]), ("idComment", secondIds[1]));
+            bea.Send("delete brainstorm comment", new JObject { ["brainstormCode"] = second["code"], ["comments"] = gone }.ToString());
+            var secondInfo = Player.Commands.Find("Canvas/Brainstorms/Brainstorm(Clone)[1]").GetComponent<BrainstormInfo>();
+            run.Until(() => secondInfo.commentsList.Count < 2, "the second brainstorm's comment to go");
+            Assert.Equal(new[] { "Ada Roy: Mine" }, Shown());
         }
     }
 

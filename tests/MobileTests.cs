@@ -67,6 +67,10 @@ public class MobileTests
             Assert.Equal("hi", input.text);
             run.Do("click GameManager/Keyboard/Emojis/Category0/Emoji(Clone)");
             run.Do("click GameManager/Keyboard/Keys/!");
+            // A tap between the letters moves the caret: the delete key takes the letter before it.
+            input.caretPosition = 1;
+            run.Do("click GameManager/Keyboard/Delete");
+            Assert.Equal("i<sprite name=\"1f600\">!", input.text);
             run.Do("click GameManager/Keyboard/Submit");
             Assert.Null(Player.Commands.Find("GameManager/Keyboard"));
             run.Do("click " + Widget + "/Input");
@@ -76,7 +80,7 @@ public class MobileTests
             Assert.Equal(keys, Player.Commands.Find("GameManager/Keyboard/Emojis/Category0").transform.childCount);
             run.Do("click " + Widget + "/Send");
             run.Until(() => bea.Got("new brainstorm comment") != null, "Bea's copy");
-            Assert.Equal("hi<sprite name=\"1f600\">!", (string)bea.Got("new brainstorm comment")["comment"]);
+            Assert.Equal("i<sprite name=\"1f600\">!", (string)bea.Got("new brainstorm comment")["comment"]);
         }
     }
 }
