@@ -112,11 +112,10 @@ public class Model : MonoBehaviour, IPointerClickHandler,IPointerDownHandler
                 ? this.lightDarkObject.GetSecondLightColor()
                 : this.lightDarkObject.GetSecondDarkColor();
 
-            // Unlike SelectModel, the selected text here takes the opposite mode's second colour
-            // (dark colour in light mode).
+            // As in SelectModel, the selected text takes the current mode's second colour.
             this.text.color = textLightDark.GetCurrentMode() == 0
-                ? this.textLightDark.GetSecondDarkColor()
-                : this.textLightDark.GetSecondLightColor();
+                ? this.textLightDark.GetSecondLightColor()
+                : this.textLightDark.GetSecondDarkColor();
 
         }else{
             this.button.color = lightDarkObject.GetCurrentMode() == 0

@@ -49,7 +49,7 @@ public class VoteState
 #endregion
 
 #region Base
-[SerializeField]
+[Serializable]
 public class Vote
 {
     public int idUser;
@@ -64,25 +64,25 @@ public class Vote
 #endregion
 
 #region Vote types
-[SerializeField]
+[Serializable]
 public class PositionVote : Vote
 {
     public Vector2 voteData;
 }
 
-[SerializeField]
+[Serializable]
 public class SingleVote : Vote
 {
     public int voteData;
 }
 
-[SerializeField]
+[Serializable]
 public class MultipleVote : Vote
 {
     public List<int> voteData = new List<int>();
 }
 
-[SerializeField]
+[Serializable]
 public class BoolVote : Vote
 {
     public bool voteData;

@@ -257,13 +257,12 @@ public class VotePanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets isTimerRunning to false without stopping the coroutine, so a countdown still running
-    /// keeps ticking; a later StopTimer then returns early.
+    /// Stops a countdown still running, so it no longer ticks and a later StartTimer starts afresh.
     /// </summary>
     public void ShowResults(VoteModelType modelTypeSelected, List<VoteParticipant> participants, List<Vote> votes)
     {
         gameObject.SetActive(true);
-        isTimerRunning = false;
+        StopTimer();
         userBubbleManager.ManageCommentIcon(votes);
         userScroll.SetActive(true);
         touchDetector.SetActive(false);

@@ -235,10 +235,13 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
     /// Reset les tokens
     /// </summary>
     public void ResetToken() {
-        // Only children that are VoteToken fade out and are destroyed; the average and bubble are
-        // left as they are.
+        // Children that are VoteToken fade out and are destroyed, and the average goes with them;
+        // the bubble is left as it is.
         foreach (Transform child in transform) {
             child.GetComponent<VoteToken>()?.LaunchAnimationDestroy();
+        }
+        if (voteAverage) {
+            Destroy(voteAverage);
         }
         // References are dropped at once, even though the objects are destroyed after their
         // animation.

@@ -49,12 +49,14 @@ public class VoteViewer : VoteManager_Data
 
 
         votePanel.ResetVote(modelTypeSelected);
-        // Assumes at least one non-empty group remains; if every group was empty, results[0]
-        // throws.
-        votePanel.ShowResults(modelTypeSelected, participants, results[0]);
+        // With no results left, nothing is shown and the current subject is not changed.
+        if (results.Count > 0)
+        {
+            votePanel.ShowResults(modelTypeSelected, participants, results[0]);
 
-        votes = results[0];
+            votes = results[0];
 
-        votePanel.currentSubject = results[0][0].subject;
+            votePanel.currentSubject = results[0][0].subject;
+        }
     }
 }

@@ -165,6 +165,16 @@ public class VoteTests
             run.Frames(10);
             run.Do("click Canvas/VoteButtons/Voting/ValidateVote");
             run.Until(() => PlayerRun.Text("Canvas/VotePanel/StillVoting") == "1/2", "Ada's vote on the second subject");
+            bea.Send("newVote", BeaVote(LastRoom(bea), new JObject { ["x"] = 0.5, ["y"] = 0.5 }));
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Models/KANO(Clone)/VoteResult(Clone)") != null, "the second result");
+
+            // Each subject's results, one after the other, have one average each.
+            run.Frames(10);
+            run.Do("click Canvas/VoteButtons/Result/End");
+            run.Until(() => Player.Commands.Find("Canvas/VotePanel/Subjects") != null, "the results of each subject");
+            run.Do("pick Canvas/VotePanel/Subjects 1");
+            run.Frames(5);
+            Assert.Single(Player.Commands.Find("Canvas/VotePanel/Models/KANO(Clone)").transform.Cast<Transform>(), t => t.name == "VoteResult(Clone)");
         }
     }
 
@@ -201,6 +211,20 @@ public class VoteTests
             run.Do("click Canvas/VotePanel/Comment/AskPanel/Send");
             run.Until(() => bea.Got("sendComment") != null, "the comment");
             Assert.Equal("Because", (string)bea.Got("sendComment")["comment"]);
+
+            // A vote that nobody votes in leaves a result panel that opens with nothing to show.
+            bea.Send("closeVote", new JObject { ["x"] = 0, ["y"] = 0 }.ToString());
+            bea.Send("openRoomVote", new JObject { ["voteType"] = "OBO", ["modelType"] = 3, ["subjects"] = subjects, ["timerMax"] = 2, ["idVoteViewer"] = -1, ["title"] = "Empty" }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/JoinNotice") != null, "the next vote's notice");
+            run.Do("click Canvas/JoinNotice/Join");
+            run.Until(() => Rows() == 1, "Ada in the waiting room");
+            bea.Send("changeVoteState", new JObject { ["stateVote"] = "voting" }.ToString());
+            run.Until(() => Object.FindFirstObjectByType<VotePhase>().voteTime == VoteTime.RESULT, "the time to run out again");
+            bea.Send("closeVote", new JObject { ["x"] = 0, ["y"] = 0 }.ToString());
+            run.Until(() => Player.Commands.Find("Canvas/VoteViewers/VoteViewerManager(Clone)[1]") != null, "the empty vote's panel");
+            run.Do("click Canvas/VoteViewers/VoteViewerManager(Clone)[1]/Icons/Icon(Clone)");
+            run.Frames(2);
+            Assert.Empty(PlayerRun.Find<TMPro.TMP_Dropdown>("Canvas/VoteViewers/VoteViewerManager(Clone)[1]/Viewers/VoteViewer(Clone)/VotePanel/Subjects").options);
         }
     }
 
