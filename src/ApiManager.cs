@@ -94,11 +94,19 @@ public class ApiManager : MonoBehaviour
                     {
                         StartCoroutine(AskForNewTokenOnStart(callback));
                     }
+                    else
+                    {
+                        callback?.Invoke("fail");
+                    }
                 }
                 else
                 {
                     callback?.Invoke("fail");
                 }
+            }
+            else
+            {
+                callback?.Invoke("fail");
             }
         }
     }
@@ -637,7 +645,12 @@ public class ApiManager : MonoBehaviour
                 catch (Exception ex)
                 {
                     Debug.LogError("Refresh token not valid");
+                    callback?.Invoke("fail");
                 }
+            }
+            else
+            {
+                callback?.Invoke("fail");
             }
         }
     }

@@ -16,6 +16,12 @@ public class AccountTests
         PlayerPrefs.SetString("refreshToken", "refused");
         run.Restart();
         run.UntilScene("Login");
+
+        // With the API out of reach while the socket answers, the start goes on to the login scene.
+        PlayerPrefs.SetString("serverUrl", "http://127.0.0.1:9");
+        EngineLoop.Reset();
+        Player.Program.Start(null, false);
+        run.UntilScene("Login");
     }
 
     [Fact]
