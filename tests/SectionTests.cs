@@ -111,14 +111,21 @@ public class SectionTests
         bea.Send("update section", new JObject { ["id"] = "2#Section1", ["childrenInformation"] = Children(inside) }.ToString());
     }
 
+    /// <summary>Ada on the board once Bea's section with its two notes has arrived.</summary>
+    static PlayerRun WithBeasSection(out Peer bea, out SectionObject section)
+    {
+        var run = BoardTests.OnBoard(out bea, out _, BeaSectionWithTwoNotes);
+        run.Until(() => Sections().Length == 1 && Sections()[0].notesParentInSection.childCount == 2, "Bea's section with its notes");
+        section = Sections().Single();
+        return run;
+    }
+
     [Fact]
     public void NotesBeaMovesToAnotherSectionLeaveTheFirstOnesList()
     {
-        using var run = BoardTests.OnBoard(out Peer bea, out _, BeaSectionWithTwoNotes);
+        using var run = WithBeasSection(out Peer bea, out SectionObject first);
         using (bea)
         {
-            run.Until(() => Sections().Length == 1 && Sections()[0].notesParentInSection.childCount == 2, "Bea's section with its notes");
-            SectionObject first = Sections().Single();
             BeaSection(bea, "2#Section2", 10);
             bea.Send("update section", new JObject { ["id"] = "2#Section2", ["childrenInformation"] = Children(("2#1", Vector3.zero), ("2#2", Vector3.one)) }.ToString());
             run.Until(() => first.notesParentInSection.childCount == 0, "the notes to move");
@@ -132,11 +139,9 @@ public class SectionTests
     [Fact]
     public void ALateJoinerGetsTheSectionsWithTheirNotesAndAClickMakesATwoByTwoSection()
     {
-        using var run = BoardTests.OnBoard(out Peer bea, out _, BeaSectionWithTwoNotes);
+        using var run = WithBeasSection(out Peer bea, out SectionObject beas);
         using (bea)
         {
-            run.Until(() => Sections().Length == 1 && Sections()[0].notesParentInSection.childCount == 2, "Bea's section with its notes");
-            SectionObject beas = Sections().Single();
             run.Frames(25);
             Pointer(run, "Camera", At(1.5f, 1), At(3, 1), At(6, 1));
             run.Until(() => Last(bea, "update section")?["childrenInformation"] != null, "the section's children");
