@@ -60,19 +60,18 @@ public class NoteReaction : MonoBehaviour
     {
         for (int i = 0; i < reactionReceived.reactionList.Count; i++)
         {
-            // Despite its name, this flag is true when the reaction is already listed.
-            bool reactionNotListed = false;
+            bool reactionListed = false;
 
             for (int j = 0; j < noteGestion.note.reactionListWrapper.reactionList.Count; j++)
             {
                 if (reactionReceived.reactionList[i].reactionIndex == noteGestion.note.reactionListWrapper.reactionList[j].reactionIndex)
                 {
-                    reactionNotListed = true;
+                    reactionListed = true;
                     break;
                 }
             }
             
-            if (!reactionNotListed)
+            if (!reactionListed)
             {
                 noteGestion.note.reactionListWrapper.reactionList.Add(reactionReceived.reactionList[i]);
                 GameObject newReaction = Instantiate(reactionPrefab, transform);
@@ -114,18 +113,18 @@ public class NoteReaction : MonoBehaviour
     {
         for (int i = 0; i < noteGestion.note.reactionListWrapper.reactionList.Count; i++)
         {
-            bool stillitHere = false;
+            bool stillListed = false;
 
             for (int j = 0; j < reactionReceived.reactionList.Count; j++)
             {
                 if (noteGestion.note.reactionListWrapper.reactionList[i].reactionIndex == reactionReceived.reactionList[j].reactionIndex)
                 {
-                    stillitHere = true;
+                    stillListed = true;
                     break;
                 }
             }
             
-            if (!stillitHere)
+            if (!stillListed)
             {
                 // The list entry is removed before the child is destroyed, so the index still
                 // points to the matching child only because Destroy takes effect at the end of the
@@ -199,17 +198,17 @@ public class NoteReaction : MonoBehaviour
                     // list's order must be the same for every client.
                     if (noteGestion.note.reactionListWrapper.reactionList[i].reactionIndex == newNoteSystemManager.noteReactions.IndexOf(reactionSprite))
                      {
-                        foreach (string t in noteGestion.note.reactionListWrapper.reactionList[i].usersId)
+                        foreach (string reactedUserId in noteGestion.note.reactionListWrapper.reactionList[i].usersId)
                         {
                             // Only the first user id is used; callers pass a single-entry list.
-                            if (t == userId[0])
+                            if (reactedUserId == userId[0])
                             {
                                 if (noteGestion.note.reactionListWrapper.reactionList[i].usersId.Count > 1)
                                 {
                                     // The user already reacted, so tapping again removes their
                                     // vote.
                                     transform.GetChild(i).GetComponentInChildren<TextMeshPro>().text = (noteGestion.note.reactionListWrapper.reactionList[i].usersId.Count - 1).ToString();
-                                    noteGestion.note.reactionListWrapper.reactionList[i].usersId.Remove(t);
+                                    noteGestion.note.reactionListWrapper.reactionList[i].usersId.Remove(reactedUserId);
                                     SendReaction();
                                     // Returns right away; the usersId list has just been changed,
                                     // so the foreach must not run on.
@@ -257,7 +256,7 @@ public class NoteReaction : MonoBehaviour
             // No reaction with this sprite exists yet, so one is created with a count of 1.
             GameObject newReaction = Instantiate(reactionPrefab, transform);
             newReaction.transform.SetSiblingIndex(transform.childCount -3);
-            newReaction.GetComponentInChildren<TextMeshPro>().text = 1.ToString();
+            newReaction.GetComponentInChildren<TextMeshPro>().text = "1";
 
             newReaction.GetComponentInChildren<SpriteRenderer>().sprite = reactionSprite;
             
@@ -320,8 +319,8 @@ public class NoteReaction : MonoBehaviour
     /// </summary>
     private void CheckRemainingReactions()
     {
-        ReactionObject[] reactionObject = GetComponentsInChildren<ReactionObject>(true);
-        foreach (var reaction in reactionObject)
+        ReactionObject[] reactionObjects = GetComponentsInChildren<ReactionObject>(true);
+        foreach (var reaction in reactionObjects)
         {
             if (hideMoreReaction.gameObject.activeSelf)
             {

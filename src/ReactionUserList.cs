@@ -24,8 +24,8 @@ public class ReactionUserList : MonoBehaviour
         emojiSprite.sprite = newNoteSystemManager.noteReactions[reactionIndex];
         for (int j = 0; j < usersId.Count; j++)
         {
-            GameObject send = Instantiate(userPrefab, transform);
-            TextMeshProUGUI text = send.GetComponentInChildren<TextMeshProUGUI>();
+            GameObject userRow = Instantiate(userPrefab, transform);
+            TextMeshProUGUI text = userRow.GetComponentInChildren<TextMeshProUGUI>();
             text.text = usersId[j];
         }
     }
