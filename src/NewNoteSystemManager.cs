@@ -66,9 +66,8 @@ public class NewNoteSystemManager : MonoBehaviour
     /// </summary>
     public void NewPosition(Vector3 position, bool notePicked)
     {
-        var v3mod = new Vector3((float)System.Math.Round(position.x, 2), (float)System.Math.Round(position.y, 2),
+        localNoteProperties.position = new Vector3((float)System.Math.Round(position.x, 2), (float)System.Math.Round(position.y, 2),
             position.z);
-        localNoteProperties.position = v3mod;
         localNoteProperties.isPicked = notePicked;
         positionChanged = true;
     }
@@ -131,8 +130,7 @@ public class NewNoteSystemManager : MonoBehaviour
             case "update":
                 // UpdateNote applies the changes locally and returns only the changed fields, so
                 // the update message is a partial JSON keyed by id.
-                var notePropertiesToSend = UpdateNote();
-                SendNote("update note", notePropertiesToSend);
+                SendNote("update note", UpdateNote());
                 break;
 
             default:
@@ -156,10 +154,10 @@ public class NewNoteSystemManager : MonoBehaviour
     {
         // Ids have the form "<idMember>#<number>", for example "42#3", and the part before '#' is
         // the creator's member id.
-        string noteId = receivedNoteProperties.id.Split('#')[0];
+        string creatorId = receivedNoteProperties.id.Split('#')[0];
         // When one of our own notes comes back from the session, the counter moves past it, so the
         // next local id ("42#4") does not reuse a number already on the board.
-        if (receiveNote && noteId == gameManager.idMember)
+        if (receiveNote && creatorId == gameManager.idMember)
         {
             noteNumber++;
         }
@@ -176,8 +174,7 @@ public class NewNoteSystemManager : MonoBehaviour
             // Each local note takes the next number, so ids stay unique per member within a
             // session as long as noteNumber only grows.
             noteNumber++;
-            string id = gameManager.idMember + "#" + noteNumber;
-            localNoteProperties.id = id;
+            localNoteProperties.id = gameManager.idMember + "#" + noteNumber;
             // A local anonymous note only gets its id and a camera-centred position here. It
             // returns before any object is created or any list is touched.
             if (localNoteProperties.isAnonymous)
@@ -735,51 +732,51 @@ public class NewNoteSystemManager : MonoBehaviour
         noteEmission.GetComponent<SpriteRenderer>().sprite = noteShapes[shapeIndex];
         var reaction = note.transform.GetChild(3);
         reaction.GetComponent<SpriteRenderer>().sprite = noteShapes[shapeIndex];
-        Transform tmpText1 = note.transform.GetChild(2);
-        Transform tmpText2 = note.transform.GetChild(1);
+        Transform noteTextTransform = note.transform.GetChild(2);
+        Transform nameTextTransform = note.transform.GetChild(1);
 
         switch (shapeIndex)
         {
             case 0:
-                tmpText1.GetComponent<RectTransform>().localPosition = new Vector3(0, 0, -1);
-                tmpText1.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 1);
-                tmpText2.GetComponent<RectTransform>().localPosition = new Vector3(0, -0.4f, -1);
-                tmpText2.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.2f);
-                tmpText1.GetComponent<TextMeshPro>().margin = new Vector4(0, 0, 0, 0.2f);
-                tmpText2.GetComponent<TextMeshPro>().margin = new Vector4(0, 0, 0, 0f);
+                noteTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, 0, -1);
+                noteTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 1);
+                nameTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, -0.4f, -1);
+                nameTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.2f);
+                noteTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0, 0, 0, 0.2f);
+                nameTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0, 0, 0, 0f);
                 break;
             case 1:
-                tmpText1.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.1f, -1);
-                tmpText1.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.8f);
-                tmpText2.GetComponent<RectTransform>().localPosition = new Vector3(-0.351f, 0.4f, -1);
-                tmpText2.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.2f);
-                tmpText1.GetComponent<TextMeshPro>().margin = new Vector4(0.1627434f, 0.1749238f, 0.1664369f, 0.103412f);
-                tmpText2.GetComponent<TextMeshPro>().margin =
+                noteTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.1f, -1);
+                noteTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.8f);
+                nameTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(-0.351f, 0.4f, -1);
+                nameTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.2f);
+                noteTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0.1627434f, 0.1749238f, 0.1664369f, 0.103412f);
+                nameTextTransform.GetComponent<TextMeshPro>().margin =
                     new Vector4(0.3662098f, 0.01917809f, 0.2766615f, 0.05545372f);
                 break;
             case 2:
-                tmpText1.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.02794999f, -1);
-                tmpText1.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.9441f);
-                tmpText2.GetComponent<RectTransform>().localPosition = new Vector3(0.565f, 0.371f, -1);
-                tmpText2.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.1429f);
-                tmpText1.GetComponent<TextMeshPro>().margin = new Vector4(0.09936422f, 0.1465623f, 0.01490515f, 0f);
-                tmpText2.GetComponent<TextMeshPro>().margin = new Vector4(-0.01242065f, 0f, -0.01242065f, 0f);
+                noteTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.02794999f, -1);
+                noteTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.9441f);
+                nameTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0.565f, 0.371f, -1);
+                nameTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.1429f);
+                noteTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0.09936422f, 0.1465623f, 0.01490515f, 0f);
+                nameTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(-0.01242065f, 0f, -0.01242065f, 0f);
                 break;
             case 3:
-                tmpText1.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.02794999f, -1);
-                tmpText1.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.9441f);
-                tmpText2.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.208f, -1);
-                tmpText2.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.1429f);
-                tmpText1.GetComponent<TextMeshPro>().margin = new Vector4(0.08976626f, 0.3529186f, 0.08688992f, -0.09118074f);
-                tmpText2.GetComponent<TextMeshPro>().margin = new Vector4(0.2119315f, 0f, 0.2050605f, 0f);
+                noteTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.02794999f, -1);
+                noteTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.9441f);
+                nameTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.208f, -1);
+                nameTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.1429f);
+                noteTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0.08976626f, 0.3529186f, 0.08688992f, -0.09118074f);
+                nameTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0.2119315f, 0f, 0.2050605f, 0f);
                 break;
             case 4:
-                tmpText1.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.02794999f, -1);
-                tmpText1.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.9441f);
-                tmpText2.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.42855f, -1);
-                tmpText2.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.1429f);
-                tmpText1.GetComponent<TextMeshPro>().margin = new Vector4(0.08976626f, 0.140389f, 0.08688992f, 0.2643237f);
-                tmpText2.GetComponent<TextMeshPro>().margin = new Vector4(0.2119315f, 0f, 0.2050605f, 0f);
+                noteTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.02794999f, -1);
+                noteTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.9441f);
+                nameTextTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, 0.42855f, -1);
+                nameTextTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(1, 0.1429f);
+                noteTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0.08976626f, 0.140389f, 0.08688992f, 0.2643237f);
+                nameTextTransform.GetComponent<TextMeshPro>().margin = new Vector4(0.2119315f, 0f, 0.2050605f, 0f);
                 break;
         }
     }

@@ -240,9 +240,9 @@ public class NoteEffect : MonoBehaviour
             }
             theta3 -= Mathf.PI / 2; // soustrait 90°
 
-            noteBackPivot.eulerAngles = new Vector3(0,0, ((180 / Mathf.PI) * theta2) + offset);
+            noteBackPivot.eulerAngles = new Vector3(0,0, (Mathf.Rad2Deg * theta2) + offset);
             mask.position = ((C.position + EB.position) / 2);
-            mask.eulerAngles = new Vector3(0, 0, ((180 / Mathf.PI) * theta3) + offsetMask);
+            mask.eulerAngles = new Vector3(0, 0, (Mathf.Rad2Deg * theta3) + offsetMask);
 
     }
 

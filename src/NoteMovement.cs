@@ -445,17 +445,17 @@ public class NoteMovement : MonoBehaviour
     {
         if (collidingObjects.Count > 0)
         {
-            float maxZAxis = 0;
+            float minZAxis = 0;
             for (int i = 0; i < collidingObjects.Count; i++)
             {
-                if (collidingObjects[i].transform.localPosition.z < maxZAxis)
+                if (collidingObjects[i].transform.localPosition.z < minZAxis)
                 {
-                    maxZAxis = collidingObjects[i].transform.localPosition.z;
+                    minZAxis = collidingObjects[i].transform.localPosition.z;
                 }
             }
-            if (maxZAxis <= actualZAxis)
+            if (minZAxis <= actualZAxis)
             {
-                actualZAxis = maxZAxis - 0.0001f;
+                actualZAxis = minZAxis - 0.0001f;
                 transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, actualZAxis);
                 noteGestion.note.position = transform.localPosition;
             }

@@ -34,16 +34,15 @@ public class NoteViewManager : MonoBehaviour
                 // Instantiate the prefab and modify it based on noteView
                 GameObject instance = Instantiate(noteViewPrefab, noteViewsParent);
 
-                NoteGestion _noteGestion = instance.GetComponent<NoteGestion>();
+                NoteGestion noteGestion = instance.GetComponent<NoteGestion>();
                 UiNotesObject uiNotesObject = instance.GetComponent<UiNotesObject>();
-                _noteGestion.note = noteView;
-                _noteGestion.SetNoteViewManager(this);
-                _noteGestion.uiNotesObject = uiNotesObject;
+                noteGestion.note = noteView;
+                noteGestion.SetNoteViewManager(this);
+                noteGestion.uiNotesObject = uiNotesObject;
 
                 EventTrigger eventTrigger = instance.GetComponent<EventTrigger>();
 
                 #region Fix ui note on PC
-                string[] splitted;
                 // On desktop, hovering an entry also opens its options.
                 if (noteSystemManager.gameManager.plateforme == "Desktop")
                 {
@@ -64,9 +63,8 @@ public class NoteViewManager : MonoBehaviour
                 uiNotesObject.noteTMP.text = noteView.text;
                 uiNotesObject.creatorNameTMP.text = noteView.creatorName;
                 uiNotesObject.baseNoteId = noteView.id;
-                splitted = noteView.id.Split("#");
                 // An entry is the user's own when the creator part of the id matches this member.
-                uiNotesObject.isMine = noteSystemManager.gameManager.idMember == splitted[0];
+                uiNotesObject.isMine = noteSystemManager.gameManager.idMember == noteView.id.Split("#")[0];
                 uiNotesObject.isVisible = noteView.isVisible;
             }
         }

@@ -19,15 +19,15 @@ public class NotificationManager : MonoBehaviour
         if (!notification)
         {
             // Needs a GameObject named "Canvas" in the scene.
-            GameObject local = Instantiate(notificationPrefab, GameObject.Find("Canvas").transform);
+            GameObject newNotification = Instantiate(notificationPrefab, GameObject.Find("Canvas").transform);
             Scene scene = SceneManager.GetActiveScene();
             // The position depends on the scene name. Any other scene keeps the prefab's own
             // position.
             if (scene.name == "Brainstorm-View")
-                local.transform.localPosition = new Vector3(760,340,0);
+                newNotification.transform.localPosition = new Vector3(760,340,0);
             else if (scene.name == "Brainstorm-View - Mobile")
-                local.transform.localPosition = new Vector3(450, 650, 0);
-            notification = local;
+                newNotification.transform.localPosition = new Vector3(450, 650, 0);
+            notification = newNotification;
         }
         else
         {

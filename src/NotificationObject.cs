@@ -65,20 +65,18 @@ public class NotificationObject : MonoBehaviour
 
         Vector2 initialSizeBkgd = notifBkgd.sizeDelta;
 
-        float targetSize = targetLength;
-
         while (Time.time < startTime + duration)
         {
             float elapsedTime = (Time.time - startTime) / duration;
 
             float adjustedTime = openCurve.Evaluate(elapsedTime);
-            float width = Mathf.Lerp(initialSizeBkgd.x, targetSize, adjustedTime);
+            float width = Mathf.Lerp(initialSizeBkgd.x, targetLength, adjustedTime);
 
             notifBkgd.sizeDelta = new Vector2(width, initialSizeBkgd.y);
             yield return null;
         }
 
-        notifBkgd.sizeDelta = new Vector2(targetSize, initialSizeBkgd.y);
+        notifBkgd.sizeDelta = new Vector2(targetLength, initialSizeBkgd.y);
 
         if (canClose)
         {
