@@ -36,9 +36,9 @@ public class Administrator : MonoBehaviour
         }
     }
 
-    public void SaveBrainstormInfo(string brainsormInfo)
+    public void SaveBrainstormInfo(string brainstormInfo)
     {
-        PlayerPrefs.SetString("brainstorm QUADARIA", brainsormInfo);
+        PlayerPrefs.SetString("brainstorm QUADARIA", brainstormInfo);
         PlayerPrefs.Save();
     }
     

@@ -280,12 +280,12 @@ public class SectionManager : MonoBehaviour
         }
 
 
-        var data2 = new DataEmit
+        var updateData = new DataEmit
         {
             action = "update section",
             properties = updateSection.ToString()
         };
-        ws.SendData(JsonUtility.ToJson(data2));
+        ws.SendData(JsonUtility.ToJson(updateData));
     }
 
     private void SendDestroySection(SectionProperties actualProperties)
@@ -328,7 +328,7 @@ public class SectionManager : MonoBehaviour
     {
         NoteGestion[] noteGestions = FindObjectsByType<NoteGestion>(FindObjectsSortMode.None);
         SectionObject[] sectionsObjects = FindObjectsByType<SectionObject>(FindObjectsSortMode.None);
-        SectionObject selectedsectionsObjects = sectionsObjects.FirstOrDefault(item => item.sectionProperties.id == properties.id);
+        SectionObject selectedSectionObject = sectionsObjects.FirstOrDefault(item => item.sectionProperties.id == properties.id);
 
         switch (action)
         {
@@ -341,20 +341,20 @@ public class SectionManager : MonoBehaviour
                 }
 
                 // Ids have the form "<memberId>#Section<n>". An id without that marker makes
-                // splitedID[1] throw, and a non-numeric suffix makes Parse throw.
-                string[] splitedID = properties.id.Split("#Section");
-                int counter = System.Int32.Parse(splitedID[1]);
+                // idParts[1] throw, and a non-numeric suffix makes Parse throw.
+                string[] idParts = properties.id.Split("#Section");
+                int sectionNumber = int.Parse(idParts[1]);
 
                 // Raising the counters to the highest number seen keeps later local ids and
                 // default names from reusing numbers already on the board.
-                if (gameManager.idMember == splitedID[0] && localSectionsNumber < counter)
+                if (gameManager.idMember == idParts[0] && localSectionsNumber < sectionNumber)
                 {
-                    localSectionsNumber = counter;
+                    localSectionsNumber = sectionNumber;
                 }
 
-                if (globalSectionsNumber < counter)
+                if (globalSectionsNumber < sectionNumber)
                 {
-                    globalSectionsNumber = counter;
+                    globalSectionsNumber = sectionNumber;
                 }
 
                 instance.transform.SetParent(sectionParent.transform);
@@ -383,9 +383,9 @@ public class SectionManager : MonoBehaviour
                 break;
             case "section pickState update":
             case "update section":
-                if (selectedsectionsObjects)
+                if (selectedSectionObject)
                 {
-                    instance = selectedsectionsObjects.gameObject;
+                    instance = selectedSectionObject.gameObject;
                     ActiveSectionVariable();
 
                     if (properties.name != null)
@@ -562,13 +562,13 @@ public class SectionManager : MonoBehaviour
                 break;
 
             case "destroy section":
-                if (selectedsectionsObjects)
+                if (selectedSectionObject)
                 {
-                    instance = selectedsectionsObjects.gameObject;
+                    instance = selectedSectionObject.gameObject;
                     // A remote destroy does not touch the children's parentId. The owner sends
                     // those updates through UpdateChildrenWhenSectionDestroy. The children stay
                     // on the board, out of the section, as they do for the owner.
-                    foreach (Transform child in selectedsectionsObjects.notesParentInSection.Cast<Transform>().ToList())
+                    foreach (Transform child in selectedSectionObject.notesParentInSection.Cast<Transform>().ToList())
                     {
                         SectionObject childSection = child.GetComponent<SectionObject>();
                         if (childSection) childSection.actualSectionParent = sectionParent.transform;
