@@ -48,9 +48,9 @@ public class SubjectSelector : MonoBehaviour
         else
         {
             // Remove alpha all notes border and select subject mode
-            foreach (var noteSelected in this.noteSelected)
+            foreach (var selectedNote in this.noteSelected)
             {
-                NoteMovement noteMovement = noteSelected.GetComponent<NoteMovement>();
+                NoteMovement noteMovement = selectedNote.GetComponent<NoteMovement>();
                 noteMovement.SetSelectSubject(false);
                 noteMovement.SetAlphaBorder(0);
             }
@@ -96,11 +96,11 @@ public class SubjectSelector : MonoBehaviour
         // Subject ids follow selection order from 0, so for example three picked notes give ids 0,
         // 1 and 2.
         int index = 0;
-        foreach (var noteSelected in this.noteSelected)
+        foreach (var selectedNote in this.noteSelected)
         {
             Subject newSubject = new Subject();
             newSubject.id = index;
-            newSubject.name = noteSelected.note.text;
+            newSubject.name = selectedNote.note.text;
             listSubjects.Add(newSubject);
 
             index++;

@@ -20,8 +20,8 @@ public class TouchDetector : MonoBehaviour, IPointerClickHandler
         // An id of -1 clears the displayed user tokens.
         this.votePanel.ShowTokenUser(-1);
 
-        UserBubble tmpBubble = this.userBubbleManager.FindLastHighlight();
-        tmpBubble?.SetHighlight(false);
+        UserBubble highlighted = this.userBubbleManager.FindLastHighlight();
+        highlighted?.SetHighlight(false);
 
         this.votePanel.buttonManager.SetInteractShowCommentBtn(false);
         this.votePanel.commentManager.ToggleUserComment(false);

@@ -38,8 +38,8 @@ public class UserBubble : MonoBehaviour, IPointerClickHandler
         {
             this.votePanel.ShowTokenUser(-1);
 
-            UserBubble tmpBubble = userBubbleManager.FindLastHighlight();
-            tmpBubble?.SetHighlight(false);
+            UserBubble highlighted = userBubbleManager.FindLastHighlight();
+            highlighted?.SetHighlight(false);
             this.votePanel.commentManager.ToggleUserComment(false);
             this.votePanel.buttonManager.SetInteractAskCommentBtn(false);
             this.votePanel.buttonManager.SetInteractShowCommentBtn(false);
@@ -58,8 +58,8 @@ public class UserBubble : MonoBehaviour, IPointerClickHandler
 
         // Any previous highlight is cleared before this bubble lights up, so at most one bubble is
         // highlighted.
-        UserBubble tmpBubble = userBubbleManager.FindLastHighlight();
-        tmpBubble?.SetHighlight(false);
+        UserBubble highlighted = userBubbleManager.FindLastHighlight();
+        highlighted?.SetHighlight(false);
         SetHighlight(true);
 
         // Show-comment becomes available only when this user's comment icon is visible.

@@ -111,11 +111,11 @@ public class UserBubbleManager : MonoBehaviour
         {
 
             // Votes from users without a bubble are skipped.
-            UserBubble userBubbleFind = this.userBubbles.Find(x => x.id == vote.idUser);
-            if (userBubbleFind)
+            UserBubble userBubble = this.userBubbles.Find(x => x.id == vote.idUser);
+            if (userBubble)
             {
                 // An empty comment hides the icon, so this call can also turn icons off.
-                userBubbleFind.iconComment.SetActive(vote.comment != "");
+                userBubble.iconComment.SetActive(vote.comment != "");
             }
         }
     }
@@ -127,11 +127,11 @@ public class UserBubbleManager : MonoBehaviour
     public void ManageCommentIcon(int id)
     {
         // Only turns the icon on; an unknown id does nothing.
-        UserBubble tmpUser = this.userBubbles.Find(x => x.id == id);
+        UserBubble userBubble = this.userBubbles.Find(x => x.id == id);
 
-        if (tmpUser)
+        if (userBubble)
         {
-            tmpUser.iconComment.SetActive(true);
+            userBubble.iconComment.SetActive(true);
         }
     }
 
