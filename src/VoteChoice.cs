@@ -14,7 +14,7 @@ public class VoteChoice : MonoBehaviour, IPointerClickHandler
     public bool clicked = false;
     private int nbVote = 0;
     public TextMeshProUGUI nbVoteTxt;
-    private Coroutine cor;
+    private Coroutine borderCoroutine;
     public RectTransform rtParent;
     public RectTransform rt;
     public FlexibleAnimationController animationController;
@@ -66,10 +66,10 @@ public class VoteChoice : MonoBehaviour, IPointerClickHandler
     /// Stops the running border animation so two never fight over the same Image.
     /// </summary>
     public void ManageBorder(int finalSize) {
-        if (cor != null) {
-            StopCoroutine(cor);
+        if (borderCoroutine != null) {
+            StopCoroutine(borderCoroutine);
         }
-        cor = StartCoroutine(ChangeBorderSize(finalSize));
+        borderCoroutine = StartCoroutine(ChangeBorderSize(finalSize));
     }
 
     private IEnumerator ChangeBorderSize(int finalSize) {

@@ -71,9 +71,9 @@ public class VoteMultipleChoice : VoteOneChoice
         if (voteManager != null && voteManager.voteTime != VoteTime.VOTING) {
             return;
         }
-        VoteChoice test = objClicked.GetComponent<VoteChoice>();
-        if (test.clicked) {
-            test.clicked = false;
+        VoteChoice choiceClicked = objClicked.GetComponent<VoteChoice>();
+        if (choiceClicked.clicked) {
+            choiceClicked.clicked = false;
             int index = Unselect(objClicked);
             if (votePanel.myVote is MultipleVote multipleVote) {
                 multipleVote.voteData.Remove(index);
@@ -87,7 +87,7 @@ public class VoteMultipleChoice : VoteOneChoice
                 }
             }
         } else {
-            test.clicked = true;
+            choiceClicked.clicked = true;
             int index = Select(objClicked);
             if (votePanel.myVote is MultipleVote multipleVote) {
                 multipleVote.voteData.Add(index);

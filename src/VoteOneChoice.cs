@@ -156,12 +156,12 @@ public class VoteOneChoice : MonoBehaviour
         if (voteManager != null && voteManager.voteTime != VoteTime.VOTING) {
             return;
         }
-        VoteChoice test = objClicked.GetComponent<VoteChoice>();
+        VoteChoice choiceClicked = objClicked.GetComponent<VoteChoice>();
         // Clicking the option already chosen does nothing, so a single vote cannot be withdrawn,
         // only moved.
-        if (!test.clicked) {
+        if (!choiceClicked.clicked) {
             UnselectAll();
-            test.clicked = true;
+            choiceClicked.clicked = true;
             int index = Select(objClicked);
             if (votePanel.myVote is SingleVote singleVote) {
                 singleVote.voteData = index;

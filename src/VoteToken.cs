@@ -27,7 +27,7 @@ public class VoteToken : MonoBehaviour, IPointerClickHandler
     public AnimationCurve curveAppear;
     public AnimationCurve curveDisappear;
     #endregion
-    private Coroutine animationCor = null;
+    private Coroutine animationCoroutine = null;
 
     #region Start
     private void Start() {
@@ -67,9 +67,9 @@ public class VoteToken : MonoBehaviour, IPointerClickHandler
 
     public void LaunchBothAnimation(Vector2 localCursor, Vote myVote) {
         // Stops every coroutine on this token, including an appear in progress, before moving it.
-        if (animationCor != null)
+        if (animationCoroutine != null)
             StopAllCoroutines();
-        animationCor = StartCoroutine(AnimationsSequentially(localCursor, myVote));
+        animationCoroutine = StartCoroutine(AnimationsSequentially(localCursor, myVote));
     }
     #endregion
 
