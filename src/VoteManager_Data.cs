@@ -186,11 +186,11 @@ public class VoteManager_Data : MonoBehaviour
     {
         int index = 0;
         this.results.Clear();
-        foreach (List<T> vote in result)
+        foreach (List<T> subjectVotes in result)
         {
             this.results.Add(new List<Vote>());
 
-            this.results[index].AddRange(vote);
+            this.results[index].AddRange(subjectVotes);
 
             index++;
         }

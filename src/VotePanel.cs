@@ -105,8 +105,8 @@ public class VotePanel : MonoBehaviour
             case VoteModelType.KANO:
                 // Find returns null when no category has this exact name, and reading prefab then
                 // throws; names must match the enum text.
-                GameObject newTemplate = Instantiate(categories.Find(x => x.name == "KANO").prefab, categorieParent);
-                votePosition = newTemplate.GetComponent<VotePosition>();
+                GameObject kanoTemplate = Instantiate(categories.Find(x => x.name == "KANO").prefab, categorieParent);
+                votePosition = kanoTemplate.GetComponent<VotePosition>();
                 votePosition.SetPanel(this);
                 if (voteManager.votePhase)
                 {
@@ -117,8 +117,8 @@ public class VotePanel : MonoBehaviour
                 break;
 
             case VoteModelType.SWOT:
-                GameObject newTemplate2 = Instantiate(categories.Find(x => x.name == "SWOT").prefab, categorieParent);
-                voteMultipleChoice = newTemplate2.GetComponent<VoteMultipleChoice>();
+                GameObject swotTemplate = Instantiate(categories.Find(x => x.name == "SWOT").prefab, categorieParent);
+                voteMultipleChoice = swotTemplate.GetComponent<VoteMultipleChoice>();
                 voteMultipleChoice.SetPanel(this);
                 if (voteManager.votePhase)
                 {
@@ -130,8 +130,8 @@ public class VotePanel : MonoBehaviour
                 break;
 
             case VoteModelType.POID_TOP:
-                GameObject newTemplate3 = Instantiate(categories.Find(x => x.name == "POID_TOP").prefab, categorieParent);
-                voteOneChoice = newTemplate3.GetComponent<VoteOneChoice>();
+                GameObject poidTopTemplate = Instantiate(categories.Find(x => x.name == "POID_TOP").prefab, categorieParent);
+                voteOneChoice = poidTopTemplate.GetComponent<VoteOneChoice>();
                 voteOneChoice.SetPanel(this);
                 if (voteManager.votePhase)
                 {
@@ -144,8 +144,8 @@ public class VotePanel : MonoBehaviour
 
             // The YN template, unlike the others, is never given the VotePhase reference.
             case VoteModelType.YN:
-                GameObject newTemplate4 = Instantiate(categories.Find(x => x.name == "YN").prefab, categorieParent);
-                voteBool = newTemplate4.GetComponent<VoteBool>();
+                GameObject ynTemplate = Instantiate(categories.Find(x => x.name == "YN").prefab, categorieParent);
+                voteBool = ynTemplate.GetComponent<VoteBool>();
                 voteBool.SetPanel(this);
                 voteBool.SetVoteManagerData(voteManager.voteManagerData);
                 voteBool.SetUserBubbleManager(userBubbleManager);

@@ -404,7 +404,7 @@ public class VotePhase : MonoBehaviour
         votePanelObj.SetActive(true);
 
         // Securite
-        var subjectToRemove = new List<string>();
+        var subjectNames = new List<string>();
         var termToRemove = new List<List<Vote>>();
         foreach (var term in voteManager.voteManagerData.results)
         {
@@ -413,14 +413,14 @@ public class VotePhase : MonoBehaviour
                 termToRemove.Add(term);
                 continue;
             }
-            subjectToRemove.Add(term[0].subject.name);
+            subjectNames.Add(term[0].subject.name);
         }
         foreach (var term in termToRemove)
         {
             voteManager.voteManagerData.results.Remove(term);
         }
 
-        voteManager.votePanel.SetDropDown(subjectToRemove);
+        voteManager.votePanel.SetDropDown(subjectNames);
         voteManager.votePanel.ToggleDdSubject(true);
 
         voteManager.votePanel.SetSubjectText("");

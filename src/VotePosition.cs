@@ -91,7 +91,7 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
 
 
             // A click at (100, 50) on a 400 by 200 board is stored as (0.25, 0.25).
-            if (votePanel.myVote is PositionVote posi) posi.voteData = GetRelativePosition(localCursor, board.width, board.height);
+            if (votePanel.myVote is PositionVote positionVote) positionVote.voteData = GetRelativePosition(localCursor, board.width, board.height);
 
             // The first click creates the marker; later ones play its disappear then appear
             // animation at the new spot.
@@ -135,12 +135,12 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
     }
 
     public void SpawnVoteToken(Vote vote) {
-        if (vote is not PositionVote posVote) {
+        if (vote is not PositionVote positionVote) {
             return;
         }
         voteToken = Instantiate(prefabVoteToken, transform);
         // Turns the stored fraction back into board coordinates at the board's current size.
-        voteToken.GetComponent<RectTransform>().anchoredPosition = GetAbsolutePosition(posVote.voteData, rectTransform.rect.width, rectTransform.rect.height);
+        voteToken.GetComponent<RectTransform>().anchoredPosition = GetAbsolutePosition(positionVote.voteData, rectTransform.rect.width, rectTransform.rect.height);
         voteToken.GetComponent<VoteToken>().voteData.Add(vote);
         tokens.Add(voteToken.GetComponent<VoteToken>());
     }
@@ -153,8 +153,6 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
     /// <param name="range">Distance entre position et target</param>
     /// <returns>True si le curseur est proche du token</returns>.
     private bool IsWithinRange(Vector2 position, Vector2 target, float range) {
-        float divx = rectTransform.rect.width / 500;
-        float divy = rectTransform.rect.height / 500;
         // Compares each axis separately, so the zone is a square of half-side range, not a circle.
         return Mathf.Abs(position.x - target.x) <= range && Mathf.Abs(position.y - target.y) <= range;
     }
@@ -166,8 +164,8 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
     public Vector2 GetAveragePosition(List<Vote> votes) {
         Vector2 average = new(0, 0);
         foreach (Vote vote in votes) {
-            if (vote is PositionVote posiVote) {
-                average += GetAbsolutePosition(posiVote.voteData, rectTransform.rect.width, rectTransform.rect.height);
+            if (vote is PositionVote positionVote) {
+                average += GetAbsolutePosition(positionVote.voteData, rectTransform.rect.width, rectTransform.rect.height);
             }
         }
         // Divides by every vote, even non-position ones, which pulls the average towards the
@@ -215,8 +213,8 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
         bool found = false;
         foreach (VoteToken token in tokens) {
             foreach (var voteData in token.voteData) {
-                if (voteData is PositionVote posi) {
-                    if (posi.idUser == id) {
+                if (voteData is PositionVote positionVote) {
+                    if (positionVote.idUser == id) {
                         // Moving the token last draws it over the others, and sprites[1] marks it;
                         // the first match stops both loops.
                         token.transform.SetAsLastSibling();
@@ -259,9 +257,6 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
     /// <param name="position">Position du point</param>
     /// <returns>Position relative du point</returns>
     public Vector2 GetRelativePosition(Vector2 position, float width, float height) {
-        // Obtenir le rectangle englobant de l'image
-        Rect board = image.GetComponent<RectTransform>().rect;
-
         // Calculer le ratio de la position du point par rapport à la taille de l'image
         return new Vector2(position.x / width, position.y / height);
     }
@@ -270,9 +265,6 @@ public class VotePosition : MonoBehaviour, IPointerClickHandler
     /// Inverse of GetRelativePosition: (0.25, 0.25) on a 400 by 200 board gives (100, 50).
     /// </summary>
     public Vector2 GetAbsolutePosition(Vector2 position, float width, float height) {
-        // Obtenir le rectangle englobant de l'image
-        Rect board = image.GetComponent<RectTransform>().rect;
-
         return new Vector2(position.x * width, position.y * height);
     }
 }
