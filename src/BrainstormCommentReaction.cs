@@ -61,27 +61,27 @@ public class BrainstormCommentReaction : MonoBehaviour
         // a message that brings two new types at once shows just one.
         for (int i = 0; i < reactionReceived.reactionList.Count; i++)
         {
-            bool reactionFounded = false;
+            bool reactionFound = false;
             for (int j = 0; j < commentObject.properties.reactionListWrapper.reactionList.Count; j++)
             {
                 if (reactionReceived.reactionList[i].reactionIndex == commentObject.properties.reactionListWrapper.reactionList[j].reactionIndex)
                 {
-                    reactionFounded = true;
+                    reactionFound = true;
                     break;
                 }
             }
 
-            if (!reactionFounded)
+            if (!reactionFound)
             {
                 commentObject.properties.reactionListWrapper.reactionList.Add(reactionReceived.reactionList[i]);
-                GameObject instantiate = Instantiate(reactionPrefab, transform);
+                GameObject newReaction = Instantiate(reactionPrefab, transform);
                 // The new button shows the count of users from the received entry, e.g. three ids
                 // give "3", with its data, sprite and click listener as a local reaction has them.
-                instantiate.GetComponentInChildren<TextMeshProUGUI>().text = reactionReceived.reactionList[i].usersId.Count.ToString();
-                CommentReactionUIObject reactionUI = instantiate.GetComponent<CommentReactionUIObject>();
+                newReaction.GetComponentInChildren<TextMeshProUGUI>().text = reactionReceived.reactionList[i].usersId.Count.ToString();
+                CommentReactionUIObject reactionUI = newReaction.GetComponent<CommentReactionUIObject>();
                 reactionUI.reactionProperties = reactionReceived.reactionList[i];
                 reactionUI.reactionImage.sprite = brainstormCommentsManager.commentReactionSprites[reactionReceived.reactionList[i].reactionIndex];
-                instantiate.GetComponent<Button>().onClick.AddListener(() =>
+                newReaction.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     brainstormCommentsManager.commentAction.CommentMenuReactionInteraction(reactionUI.reactionImage.gameObject);
                 });
@@ -99,17 +99,17 @@ public class BrainstormCommentReaction : MonoBehaviour
         // same order.
         for (int i = 0; i < commentObject.properties.reactionListWrapper.reactionList.Count; i++)
         {
-            bool reactionFounded = false;
+            bool reactionFound = false;
             for (int j = 0; j < reactionReceived.reactionList.Count; j++)
             {
                 if (commentObject.properties.reactionListWrapper.reactionList[i].reactionIndex == reactionReceived.reactionList[j].reactionIndex)
                 {
-                    reactionFounded = true;
+                    reactionFound = true;
                     break;
                 }
             }
 
-            if (!reactionFounded)
+            if (!reactionFound)
             {
                 commentObject.properties.reactionListWrapper.reactionList.Remove(
                     commentObject.properties.reactionListWrapper.reactionList[i]);
@@ -256,11 +256,8 @@ public class BrainstormCommentReaction : MonoBehaviour
         jsonObject["idComment"] = commentObject.properties.idComment;
         jsonObject["brainstormCode"] = brainstormCommentsManager.actualBrainstormCode;
 
-        ReactionWrapper reactionWrapper = new ReactionWrapper();
-        reactionWrapper.reactionList = commentObject.properties.reactionListWrapper.reactionList;
-        
         JArray reactions = new JArray();
-        foreach (var reaction in reactionWrapper.reactionList)
+        foreach (var reaction in commentObject.properties.reactionListWrapper.reactionList)
         {
             foreach (var user in reaction.usersId)
             {

@@ -122,29 +122,29 @@ public class BrainstormCommentsManager : MonoBehaviour
                 List<ReactionProperties> reactionList = new List<ReactionProperties>();
                 for (int i = 0; i < reactions.Count; i++)
                 {
-                    JObject j = JObject.Parse(reactions[i].ToString());
+                    JObject reactionRow = JObject.Parse(reactions[i].ToString());
                     if (reactionList.Count > 0)
                     {
                         // if reaction type already exist, add the user to the same reaction else add another reaction
-                        bool reaction_type_exist = false;
+                        bool reactionTypeExists = false;
                         foreach (var reaction in reactionList)
                         {
-                            if (reaction.reactionIndex == (int)j["id_react"] - 1)
+                            if (reaction.reactionIndex == (int)reactionRow["id_react"] - 1)
                             {
-                                reaction_type_exist = true;
-                                if (reaction.usersId.Contains(j["id_mb"]?.ToString()))
+                                reactionTypeExists = true;
+                                if (reaction.usersId.Contains(reactionRow["id_mb"]?.ToString()))
                                     break;
-                                reaction.usersId.Add(j["id_mb"]?.ToString());
+                                reaction.usersId.Add(reactionRow["id_mb"]?.ToString());
                                 break;
                             }
                         }
 
-                        if (!reaction_type_exist)
+                        if (!reactionTypeExists)
                         {
                             reactionList.Add(new ReactionProperties
                             {
-                                reactionIndex = (int)j["id_react"] - 1,
-                                usersId = new List<string> { j["id_mb"]?.ToString() }
+                                reactionIndex = (int)reactionRow["id_react"] - 1,
+                                usersId = new List<string> { reactionRow["id_mb"]?.ToString() }
                             });
                         }
                     }
@@ -152,8 +152,8 @@ public class BrainstormCommentsManager : MonoBehaviour
                     {
                         reactionList.Add(new ReactionProperties
                         {
-                            reactionIndex = (int)j["id_react"] - 1,
-                            usersId = new List<string> { j["id_mb"]?.ToString() }
+                            reactionIndex = (int)reactionRow["id_react"] - 1,
+                            usersId = new List<string> { reactionRow["id_mb"]?.ToString() }
                         });
                     }
                 }
@@ -330,10 +330,10 @@ public class BrainstormCommentsManager : MonoBehaviour
             properties = commentProperties
         };
         ws.SendData(JsonUtility.ToJson(castedProperties));
-        BrainstormCommentProperties actualComment =
+        BrainstormCommentProperties createdComment =
             JsonUtility.FromJson<BrainstormCommentProperties>(commentProperties);
         // The sender shows its own comment through the same path as comments received from others.
-        CheckNewCommentReceived(actualComment);
+        CheckNewCommentReceived(createdComment);
     }
 
     private void CommentUpdatedOnBDD(string commentProperties)
@@ -344,9 +344,8 @@ public class BrainstormCommentsManager : MonoBehaviour
             properties = commentProperties
         };
         ws.SendData(JsonUtility.ToJson(castedProperties));
-        BrainstormCommentProperties actualComment =
+        actualCommentProperties =
             JsonUtility.FromJson<BrainstormCommentProperties>(commentProperties);
-        actualCommentProperties = actualComment;
         ModifyComment(true);
     }
 
@@ -387,10 +386,10 @@ public class BrainstormCommentsManager : MonoBehaviour
         {
             if (comment.properties.idComment == parentId)
             {
-                var t = comment.properties.comment.Split(" ");
+                var words = comment.properties.comment.Split(" ");
                 // Shows at most the first two words, e.g. "Great idea here" gives " "Great idea
                 // ..."". A one-word text leaves an empty second slot.
-                string result = " \"" + t[0] + " " + t.ElementAtOrDefault(1) + " ...\"";
+                string result = " \"" + words[0] + " " + words.ElementAtOrDefault(1) + " ...\"";
                 // First and last name are joined with no space.
                 return comment.properties.firstname + comment.properties.lastname + result;
             }
@@ -501,14 +500,14 @@ public class BrainstormCommentsManager : MonoBehaviour
     {
         for (int j = 0; j < brainstormGrid.transform.childCount; j++)
         {
-            GameObject go = brainstormGrid.transform.GetChild(j).gameObject;
-            if (go.GetComponent<BrainstormInfo>().properties.code ==
+            GameObject brainstorm = brainstormGrid.transform.GetChild(j).gameObject;
+            if (brainstorm.GetComponent<BrainstormInfo>().properties.code ==
                 updateComment.brainstormCode)
             {
                 if (actualBrainstormCode == updateComment.brainstormCode)
                 {
                     // The edit lands on the comment it names, found at its place in the list.
-                    int index = go.GetComponent<BrainstormInfo>().commentsList.FindIndex(c => c.idComment == updateComment.idComment);
+                    int index = brainstorm.GetComponent<BrainstormInfo>().commentsList.FindIndex(c => c.idComment == updateComment.idComment);
                     if (index < 0) return;
                     actualComment = commentParent.transform.GetChild(index).gameObject;
                     actualCommentProperties = updateComment;
@@ -516,11 +515,11 @@ public class BrainstormCommentsManager : MonoBehaviour
                 }
 
                 // The stored list is updated even when another brainstorm is on screen.
-                for (int i = 0; i < go.GetComponent<BrainstormInfo>().commentsList.Count; i++)
+                for (int i = 0; i < brainstorm.GetComponent<BrainstormInfo>().commentsList.Count; i++)
                 {
-                    if (go.GetComponent<BrainstormInfo>().commentsList[i].idComment == updateComment.idComment)
+                    if (brainstorm.GetComponent<BrainstormInfo>().commentsList[i].idComment == updateComment.idComment)
                     {
-                        go.GetComponent<BrainstormInfo>().commentsList[i] = updateComment;
+                        brainstorm.GetComponent<BrainstormInfo>().commentsList[i] = updateComment;
                         return;
                     }
                 }
@@ -546,19 +545,19 @@ public class BrainstormCommentsManager : MonoBehaviour
                             // with what the shown comment holds.
                             Transform shownComment = commentParent.transform
                                 .GetChild(actualBrainstorm.GetComponent<BrainstormInfo>().commentsList.IndexOf(comment));
-                            BrainstormCommentReaction cmtReact = shownComment.GetComponentInChildren<BrainstormCommentReaction>();
+                            BrainstormCommentReaction commentReaction = shownComment.GetComponentInChildren<BrainstormCommentReaction>();
                             List<ReactionProperties> shownReactions = shownComment.GetComponent<BrainstormCommentObject>().properties.reactionListWrapper.reactionList;
                             if (shownReactions.Count > reactionWrapper.reactionList.Count)
                             {
-                                cmtReact.NewServerReaction(-1, reactionWrapper);
+                                commentReaction.NewServerReaction(-1, reactionWrapper);
                             }
                             else if (shownReactions.Count < reactionWrapper.reactionList.Count)
                             {
-                                cmtReact.NewServerReaction(1, reactionWrapper);
+                                commentReaction.NewServerReaction(1, reactionWrapper);
                             }
                             else
                             {
-                                cmtReact.NewServerReaction(0, reactionWrapper);
+                                commentReaction.NewServerReaction(0, reactionWrapper);
                             }
                         }
                     }
@@ -635,7 +634,7 @@ public class BrainstormCommentsManager : MonoBehaviour
 
     private void SendDeleteComment()
     {
-        JObject j = new JObject()
+        JObject deletedComment = new JObject()
         {
             ["id"] = actualCommentProperties.idComment,
             ["brainstormCode"] = actualCommentProperties.brainstormCode
@@ -643,7 +642,7 @@ public class BrainstormCommentsManager : MonoBehaviour
         DataEmit comment = new DataEmit
         {
             action = "delete brainstorm comment",
-            properties = j.ToString()
+            properties = deletedComment.ToString()
         };
         ws.SendData(JsonUtility.ToJson(comment));
     }

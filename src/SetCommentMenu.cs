@@ -29,12 +29,12 @@ public class SetCommentMenu : MonoBehaviour
     {
         EventTrigger eventTrigger = copyOption.GetComponent<EventTrigger>();
         commentManager = FindFirstObjectByType<BrainstormCommentsManager>();
-        EventTrigger.Entry tmp = new EventTrigger.Entry()
+        EventTrigger.Entry clickEntry = new EventTrigger.Entry()
         {
             eventID = EventTriggerType.PointerClick
         };
         // Adds a click entry with no callback attached to the copy option's trigger list.
-        eventTrigger.triggers.Add(tmp);
+        eventTrigger.triggers.Add(clickEntry);
         // The menu starts hidden and is only shown through ShowCommentMenu.
         gameObject.SetActive(false);
     }
@@ -76,11 +76,11 @@ public class SetCommentMenu : MonoBehaviour
         // The response's "data" is parsed a second time; its 1-based idReact is turned back into a
         // list index, so "2" maps to index 1.
         int idReact = (int)JObject.Parse(JObject.Parse(reactionProperties)["data"].ToString())["idReact"] - 1;
-        List<string> list = new List<string>();
+        List<string> userId = new List<string>();
         commentReaction = commentManager.actualComment.GetComponent<BrainstormCommentObject>().commentReaction;
         // The new reaction is recorded under the local member id only.
-        list.Add(commentReaction.client.gameManager.idMember);
-        commentReaction.NewReaction(commentManager.commentReactionSprites[idReact], list, false);
+        userId.Add(commentReaction.client.gameManager.idMember);
+        commentReaction.NewReaction(commentManager.commentReactionSprites[idReact], userId, false);
     }
 
     public void CommentMenuModificationInteraction()
