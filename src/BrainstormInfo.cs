@@ -67,9 +67,9 @@ public class BrainstormInfo : MonoBehaviour
         commentsList = roomProperties.comments.commentsList;
 
         // Time
-        DateTime tmpDate = DateTime.Parse(roomProperties.brainstormDate);
-        dateText.text = tmpDate.ToString("d");
-        hourText.text = tmpDate.ToString("t");
+        DateTime brainstormDate = DateTime.Parse(roomProperties.brainstormDate);
+        dateText.text = brainstormDate.ToString("d");
+        hourText.text = brainstormDate.ToString("t");
         organisatorName.text = roomProperties.organisatorName;
 
         // Gérer tool en fonction du role du membre
@@ -91,13 +91,13 @@ public class BrainstormInfo : MonoBehaviour
 
     public void SetImageBackground(string imageID)
     {
-        BrainstormAndimageID tmpValue = new BrainstormAndimageID();
+        BrainstormAndimageID pendingPhoto = new BrainstormAndimageID();
 
-        tmpValue.brainstormInfo = gameObject.GetComponent<BrainstormInfo>();
-        tmpValue.imageID = imageID;
+        pendingPhoto.brainstormInfo = gameObject.GetComponent<BrainstormInfo>();
+        pendingPhoto.imageID = imageID;
         // The entry and its ID are recorded in shared static state, and the counter is raised,
         // before the load starts.
-        GalleryExampleScript.brainstormAndImageID.Add(tmpValue);
+        GalleryExampleScript.brainstormAndImageID.Add(pendingPhoto);
         ++GalleryExampleScript.brainstormNumber;
         GalleryExampleScript.LoadPhotoById(imageID, GalleryExampleScript.OnPhotoLoaded);
     }

@@ -90,17 +90,17 @@ public class CreateBrainstormPanel : MonoBehaviour
         ClearChoices();
         // Expects the stored format "yyyy-MM-dd HH:mm..."; a value without a space or with fewer
         // parts throws IndexOutOfRangeException, and non-numeric parts make int.Parse throw.
-        var parceDate = properties.brainstormDate.Split(' ');
-        var parceDateSplit = parceDate[0].Split('-');
-        var parceHourSplit = parceDate[1].Split(':');
+        var dateAndTime = properties.brainstormDate.Split(' ');
+        var dateParts = dateAndTime[0].Split('-');
+        var timeParts = dateAndTime[1].Split(':');
 
 
         // Reorders yyyy-MM-dd into the dd-MM-yyyy form that ResetPanel also writes.
-        brainstormDate.text = parceDateSplit[2] + "-" + parceDateSplit[1] + "-" + parceDateSplit[0];
-        brainstormHour.value = int.Parse(parceHourSplit[0]);
+        brainstormDate.text = dateParts[2] + "-" + dateParts[1] + "-" + dateParts[0];
+        brainstormHour.value = int.Parse(timeParts[0]);
         // Minute dropdown entries are five minutes apart, so 35 maps to index 7. Minutes that are
         // not a multiple of five are truncated down, so 37 also shows as 35.
-        brainstormMinute.value = int.Parse(parceHourSplit[1])/5;
+        brainstormMinute.value = int.Parse(timeParts[1])/5;
 
         var param = new SerializableDictionary<string, string>
         {
@@ -117,12 +117,11 @@ public class CreateBrainstormPanel : MonoBehaviour
     public void ReceiveParticipant(string data)
     {
       
-        var jobject = JArray.Parse(data);
+        var participantArray = JArray.Parse(data);
         List<string> json = new List<string>();
-        foreach (var jt in jobject)
+        foreach (var participant in participantArray)
         {
-            var jsonElement = jt.ToString();
-            json.Add(jsonElement);
+            json.Add(participant.ToString());
         }
         
         // Cleared after the whole array has parsed, so malformed JSON throws before the previous
@@ -195,16 +194,11 @@ public class CreateBrainstormPanel : MonoBehaviour
         }
 
         //Date
-        var dateNow = DateTime.Now.ToString("dd-MM-yyyy"); 
-        var heuresNow = DateTime.Now.Hour.ToString();
-        var minutesNow = DateTime.Now.ToString("mm");
-      
-        brainstormDate.text = dateNow;
-        brainstormHour.value = Int32.Parse(heuresNow); 
-       
-        
+        brainstormDate.text = DateTime.Now.ToString("dd-MM-yyyy");
+        brainstormHour.value = DateTime.Now.Hour;
+
         //Heure et minutes
-        var minutesNowInt = Int32.Parse(minutesNow);
+        var minutesNowInt = DateTime.Now.Minute;
 
         // Rounds up to the next multiple of five so the minute dropdown, whose index is minutes /
         // 5, always lands on a valid slot. Example: 47 becomes (47 / 5 + 1) * 5 = 50, index 10; 58

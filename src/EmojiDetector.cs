@@ -50,7 +50,7 @@ public class EmojiDetector : MonoBehaviour
         }
         else
         {
-            inputField = inputField != newInputField ? newInputField : inputField;
+            inputField = newInputField;
             validText = inputField.text;
         }
         caretPosition = inputField.caretPosition;
@@ -138,7 +138,7 @@ public class EmojiDetector : MonoBehaviour
         }
         else
         {
-            inputField = inputField != newInputField ? newInputField : inputField;
+            inputField = newInputField;
             validText = inputField.text;
         }
         // The caret is where the user left it, which may have moved since the last edit.
@@ -200,14 +200,14 @@ public class EmojiDetector : MonoBehaviour
         return validText;
     }
 
-    private void UpdateListOfEmojiData(int newPos, int pas)
+    private void UpdateListOfEmojiData(int newPos, int step)
     {
         for (int i = 0; i < listOfEmojiDataInNoteString.Count; i++)
         {
-            // Entries at or after the edit point shift by pas; earlier ones keep their index.
+            // Entries at or after the edit point shift by step; earlier ones keep their index.
             if (newPos <= listOfEmojiDataInNoteString[i].Item1) // Item1 == emojiPos
             {
-                listOfEmojiDataInNoteString[i] = (listOfEmojiDataInNoteString[i].Item1 + pas, listOfEmojiDataInNoteString[i].Item2);
+                listOfEmojiDataInNoteString[i] = (listOfEmojiDataInNoteString[i].Item1 + step, listOfEmojiDataInNoteString[i].Item2);
             }
         }
     }

@@ -144,7 +144,7 @@ public class LobbyManager : MonoBehaviour
         DateTime utcTime = localTime.ToUniversalTime();
         string brainstormDate = utcTime.ToString("yyyy-MM-dd HH:mm");
 
-        // The stored date is local time, formatted in CreateBrainstromWidget, so it is compared
+        // The stored date is local time, formatted in CreateBrainstormWidget, so it is compared
         // with localTime, while the UTC value is what gets sent.
         if (actualBrainstormProperties.brainstormDate != localTime.ToString("yyyy-MM-dd HH:mm"))
         {
@@ -207,7 +207,7 @@ public class LobbyManager : MonoBehaviour
         roomInfo["participant"] = argument["participant"];
         Debug.Log("Room Properties: " + roomInfo.ToString());
         wsClient.CreateRequest("create brainstorm", roomInfo.ToString());
-        CreateBrainstromWidget(roomInfo);
+        CreateBrainstormWidget(roomInfo);
     }
 
     /// <summary>
@@ -274,18 +274,17 @@ public class LobbyManager : MonoBehaviour
     public void GetBrainstorm(string brainstormInfo)
     {
         JArray response = JArray.Parse(brainstormInfo);
-        List<string> brainstorm = new List<string>();
+        List<string> brainstorms = new List<string>();
 
-        foreach (JToken contact in response)
+        foreach (JToken brainstorm in response)
         {
-            string contactJson = contact.ToString();
-            brainstorm.Add(contactJson);
+            brainstorms.Add(brainstorm.ToString());
         }
 
-        foreach (string contactJson in brainstorm)
+        foreach (string brainstormJson in brainstorms)
         {
-            JObject brainstormData = JObject.Parse(contactJson);
-            CreateBrainstromWidget(brainstormData);
+            JObject brainstormData = JObject.Parse(brainstormJson);
+            CreateBrainstormWidget(brainstormData);
         }
     }
 
@@ -311,7 +310,7 @@ public class LobbyManager : MonoBehaviour
         wsClient.SendData(JsonUtility.ToJson(commentData));
     }
 
-    public void CreateBrainstromWidget(JObject roomInfo)
+    public void CreateBrainstormWidget(JObject roomInfo)
     {
         BrainstormProperties properties = new BrainstormProperties
         {
@@ -445,13 +444,13 @@ public class LobbyManager : MonoBehaviour
                              // Gives the texture to the first pending widget waiting for this
                              // photo id. The break is required because the entry is removed while
                              // the collection is being enumerated.
-                             foreach (var brainstormAnd in GalleryExampleScript.brainstormAndImageID)
+                             foreach (var pendingWidget in GalleryExampleScript.brainstormAndImageID)
                                 {
-                                    if (brainstormAnd.imageID == photo.id)
+                                    if (pendingWidget.imageID == photo.id)
                                     {
-                                        brainstormAnd.brainstormInfo.brainstormImage.texture = texture2D;
-                                        brainstormAnd.brainstormInfo.brainstormImage.GetComponent<AspectRatioFitter>().aspectRatio = (float)texture2D.width / (float)texture2D.height;
-                                        GalleryExampleScript.brainstormAndImageID.Remove(brainstormAnd);
+                                        pendingWidget.brainstormInfo.brainstormImage.texture = texture2D;
+                                        pendingWidget.brainstormInfo.brainstormImage.GetComponent<AspectRatioFitter>().aspectRatio = (float)texture2D.width / texture2D.height;
+                                        GalleryExampleScript.brainstormAndImageID.Remove(pendingWidget);
                                         break;
                                     }
                                 }
@@ -489,7 +488,7 @@ public class LobbyManager : MonoBehaviour
         {   
             rightPanelManager.ShowPanel();
         }
-        lobbyBrainstormCode = (brainstorm.properties.code);
+        lobbyBrainstormCode = brainstorm.properties.code;
         brainstormInvitationManager.SetStateBtn(actualBrainstormProperties.idInvState == 1);
         organisatorName.text = brainstorm.organisatorName.text;
         creationDate.text = brainstorm.dateText.text;
@@ -523,7 +522,7 @@ public class LobbyManager : MonoBehaviour
         brainstormCommentsManager.commentsInputField = brainstorm.commentInputField;
         brainstormInvitationManager.btnsObject = brainstorm.btnsObject;
         brainstormInvitationManager.btnJoin = brainstorm.btnJoin;
-        brainstormInvitationManager.SetStateBtn(actualBrainstormProperties.idInvState == 1 ? true : false);
+        brainstormInvitationManager.SetStateBtn(actualBrainstormProperties.idInvState == 1);
     }
 
     public void LeaveLobby()

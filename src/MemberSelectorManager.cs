@@ -72,8 +72,7 @@ public class MemberSelectorManager : MonoBehaviour
 
         foreach (JToken contact in response)
         {
-            string contactJson = contact.ToString();
-            contacts.Add(contactJson);
+            contacts.Add(contact.ToString());
         }
         
         foreach (string contactJson in contacts)
@@ -98,7 +97,7 @@ public class MemberSelectorManager : MonoBehaviour
     /// </summary>
     public string GetSelectedMembers()
     {
-        String selectedMembers = "[";
+        string selectedMembers = "[";
         foreach (MemberSelector memberSelector in memberSelectors)
         {
             if (memberSelector.toggle.isOn == true)

@@ -44,7 +44,7 @@ public class WS_Lobby : WS_Client
                 ReceiveCommentReaction(JObject.Parse(dataReceive.properties));
                 break;
             case "create brainstorm":
-                lobbyManager.CreateBrainstromWidget(JObject.Parse(dataReceive.properties));
+                lobbyManager.CreateBrainstormWidget(JObject.Parse(dataReceive.properties));
                 break;
             case "update brainstorm":
                 lobbyManager.UpdateBrainstormWidget(JObject.Parse(dataReceive.properties));
