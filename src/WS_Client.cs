@@ -91,10 +91,10 @@ public class WS_Client : MonoBehaviour
             {
                 case "Brainstorm-View":
                 case "Brainstorm-View - Mobile":
-                    JObject BrainstormPropertiesJoin = new JObject();
-                    BrainstormPropertiesJoin["code"] = gameManager.room.code;
-                    BrainstormPropertiesJoin["idEntity"] = gameManager.entityID;
-                    DataEmit dataEmit = new DataEmit() { action = "brainstorm joined", properties = BrainstormPropertiesJoin.ToString() };
+                    JObject joinedRoom = new JObject();
+                    joinedRoom["code"] = gameManager.room.code;
+                    joinedRoom["idEntity"] = gameManager.entityID;
+                    DataEmit dataEmit = new DataEmit() { action = "brainstorm joined", properties = joinedRoom.ToString() };
                     UserLogManager.Instance.AddLog("Brainstorm " +  gameManager.room.code + " joined !");
                     SendData(JsonUtility.ToJson(dataEmit));
                     break;
