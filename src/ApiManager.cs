@@ -71,11 +71,11 @@ public class ApiManager : MonoBehaviour
 
     IEnumerator CheckDeviceToken(Action<string> callback)
     {
-        WWWForm form1 = new WWWForm();
-        form1.AddField("jeton", jeton);
-        form1.AddField("deviceInfo", _deviceInfo);
-        form1.AddField("accessToken", _gameManager.accessToken);
-        using (UnityWebRequest www = UnityWebRequest.Post(url + "/verifToken.php", form1))
+        WWWForm form = new WWWForm();
+        form.AddField("jeton", jeton);
+        form.AddField("deviceInfo", _deviceInfo);
+        form.AddField("accessToken", _gameManager.accessToken);
+        using (UnityWebRequest www = UnityWebRequest.Post(url + "/verifToken.php", form))
         {
             activeRequests.Add(www);
             yield return www.SendWebRequest();
@@ -262,8 +262,7 @@ public class ApiManager : MonoBehaviour
     IEnumerator SendValidationCodeConnection(string login, string code, Action<string> callback = null)
     {
         WWWForm form = new WWWForm();
-        System.Guid guid = System.Guid.NewGuid();
-        uuid = guid.ToString();
+        uuid = Guid.NewGuid().ToString();
         form.AddField("jeton", jeton);
         form.AddField("email", login);
         form.AddField("deviceInfo", _deviceInfo);
@@ -439,12 +438,12 @@ public class ApiManager : MonoBehaviour
         }
     }
 
-    public void SendRequest2(string file, Action<string, SerializableDictionary<string, string>> callback, SerializableDictionary<string, string> argument = null)
+    public void SendRequestWithArguments(string file, Action<string, SerializableDictionary<string, string>> callback, SerializableDictionary<string, string> argument = null)
     {
-        StartCoroutine(SendRequestCoroutine2(url + "/api" + file, callback, argument));
+        StartCoroutine(SendRequestWithArgumentsCoroutine(url + "/api" + file, callback, argument));
     }
 
-    IEnumerator SendRequestCoroutine2(string file, Action<string, SerializableDictionary<string, string>> callback, SerializableDictionary<string, string> argument = null, bool alreadyNew = false)
+    IEnumerator SendRequestWithArgumentsCoroutine(string file, Action<string, SerializableDictionary<string, string>> callback, SerializableDictionary<string, string> argument = null, bool alreadyNew = false)
     {
         WWWForm form = new WWWForm();
         form.AddField("accessToken", _gameManager.accessToken);
@@ -477,7 +476,7 @@ public class ApiManager : MonoBehaviour
                         case "Problem access token":
                             if (!alreadyNew)
                             {
-                                StartCoroutine(AskForNewToken2(file, callback, argument, true));
+                                StartCoroutine(AskForNewTokenWithArguments(file, callback, argument, true));
                             }
                             break;
                         case "No access to entity":
@@ -550,10 +549,10 @@ public class ApiManager : MonoBehaviour
     /// </summary>
     public void AskForRefreshToken2()
     {
-        StartCoroutine(AskForNewToken2());
+        StartCoroutine(AskForNewTokenWithArguments());
     }
 
-    IEnumerator AskForNewToken2(string file = null, Action<string, SerializableDictionary<string, string>> callback = null, SerializableDictionary<string, string> argument = null, bool alreadyNew = false)
+    IEnumerator AskForNewTokenWithArguments(string file = null, Action<string, SerializableDictionary<string, string>> callback = null, SerializableDictionary<string, string> argument = null, bool alreadyNew = false)
     {
         WWWForm form = new WWWForm();
         form.AddField("accessToken", _gameManager.accessToken);
@@ -583,7 +582,7 @@ public class ApiManager : MonoBehaviour
                         _gameManager.ws.Close();
                         if (file != null)
                         {
-                            StartCoroutine(SendRequestCoroutine2(file, callback, argument, alreadyNew));
+                            StartCoroutine(SendRequestWithArgumentsCoroutine(file, callback, argument, alreadyNew));
                         }
                     }
                     else

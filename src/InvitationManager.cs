@@ -32,7 +32,7 @@ public class InvitationManager : MonoBehaviour
         SerializableDictionary<string, string> acceptArgument = new SerializableDictionary<string, string>();
         acceptArgument.Add("idBrainstorm", lobbyManager.actualBrainstormProperties.idBrainstorm.ToString());
         acceptArgument.Add("idInvState", "2");
-        ApiManager.Instance.SendRequest2("/v1/entity/brainstorms/participants/updateInvState.php", CallbackAccept, acceptArgument);
+        ApiManager.Instance.SendRequestWithArguments("/v1/entity/brainstorms/participants/updateInvState.php", CallbackAccept, acceptArgument);
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ public class InvitationManager : MonoBehaviour
         SerializableDictionary<string, string> declineArgument = new SerializableDictionary<string, string>();
         declineArgument.Add("idBrainstorm", lobbyManager.actualBrainstormProperties.idBrainstorm.ToString());
         declineArgument.Add("idInvState", "3");
-        ApiManager.Instance.SendRequest2("/v1/entity/brainstorms/participants/updateInvState.php", CallbackDecline, declineArgument);
+        ApiManager.Instance.SendRequestWithArguments("/v1/entity/brainstorms/participants/updateInvState.php", CallbackDecline, declineArgument);
     }
 
     public void CallbackAccept(string message, SerializableDictionary<string, string> argument)

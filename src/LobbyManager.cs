@@ -122,7 +122,7 @@ public class LobbyManager : MonoBehaviour
         }else{
             argument.Add("imageID", galleryExampleScript.actualPhotoID);
         }
-        ApiManager.Instance.SendRequest2("/v1/entity/brainstorms/create.php", BrainstormCodeReceived, argument);
+        ApiManager.Instance.SendRequestWithArguments("/v1/entity/brainstorms/create.php", BrainstormCodeReceived, argument);
     }
 
     /// <summary>
@@ -182,7 +182,7 @@ public class LobbyManager : MonoBehaviour
         {
             return;
         }
-        ApiManager.Instance.SendRequest2("/v1/entity/brainstorms/update.php", BrainstormUpdated, argument);
+        ApiManager.Instance.SendRequestWithArguments("/v1/entity/brainstorms/update.php", BrainstormUpdated, argument);
     }
 
     /// <summary>
@@ -191,7 +191,7 @@ public class LobbyManager : MonoBehaviour
     public void DeleteBrainstormOnBDD(int idBrainstorm){
         argument = new SerializableDictionary<string, string>();
         argument.Add("idBrainstorm", idBrainstorm.ToString());
-        ApiManager.Instance.SendRequest2("/v1/entity/brainstorms/delete.php", BrainstormDeleted, argument);
+        ApiManager.Instance.SendRequestWithArguments("/v1/entity/brainstorms/delete.php", BrainstormDeleted, argument);
     }
 
     /// <summary>
